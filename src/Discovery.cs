@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using System.Net.NetworkInformation;
-using AMC.XmlData;
-using AMC.Docking.Resources;
 using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -10,14 +8,12 @@ using System.Text.RegularExpressions;
 using System.Text;
 using System.Linq;
 using System.Diagnostics;
-using AMC.REST;
 using System.Net;
 using System.IO.Compression;
 using System.IO;
 using System.Runtime.Serialization.Json;
 using System.Resources;
 using System.Windows.Threading;
-using AMC.Rest.Session;
 
 
 namespace NORLEVEL

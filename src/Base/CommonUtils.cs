@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Forms;
-using System.Net.Json;
 using System.IO;
 using System.Diagnostics;
 using System.Security.Principal;

@@ -994,7 +994,10 @@ namespace NORLEVEL
                 if (cachingProcess.Count > 0)
                 {
                     Global.VNCProcess_List.Clear();
-                    Global.VNCProcess_List.Add(cachingProcess);
+                    foreach (int processId in cachingProcess)
+                    {
+                        Global.VNCProcess_List.Add(processId);
+                    }
                 }
                 else
                 {

@@ -1,5 +1,5 @@
 using Microsoft.Win32;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Net;
 using System.Text;
-using System.Web.Services.Protocols;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -368,7 +367,7 @@ namespace NORLEVEL
             try
             {
                 //Serialization of the KVM redirection request that is used in HTTP Request
-                JSONSerializable<SerializeKVMRedirectionRequest>.Serialize(KVMRedirectionRequest, ref request);
+                JsonSerializable<SerializeKVMRedirectionRequest>.Serialize(KVMRedirectionRequest, ref request);
                 //Construct HTTP Request
                 httprequest = Global.ConstructHttpRequest(command, request);
 
@@ -456,7 +455,7 @@ namespace NORLEVEL
                         pipeSecurity.AddAccessRule(new PipeAccessRule(currentIdentity.User, PipeAccessRights.FullControl, AccessControlType.Allow));
                     }
                     pipeSecurity.AddAccessRule(new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null), PipeAccessRights.FullControl, AccessControlType.Allow));
-                    var SendPassPipe = new NamedPipeServerStream("myLANLETRANamedPipe", PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.None, 0, 0, pipeSecurity);
+                    var SendPassPipe = NamedPipeServerStreamAcl.Create("myLANLETRANamedPipe", PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.None, 0, 0, pipeSecurity);
                     StreamReader streamReader = new StreamReader(SendPassPipe);
 
                     SendPassPipe.WaitForConnection();

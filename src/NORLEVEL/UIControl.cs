@@ -10,8 +10,6 @@ using System.ServiceProcess;
 using System.Text;
 using System.Threading.Tasks;
 using System.Web;
-using System.Web.Configuration;
-using System.Web.Services.Protocols;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;

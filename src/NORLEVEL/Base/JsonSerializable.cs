@@ -32,7 +32,7 @@ namespace NORLEVEL
             FileSecurity sec = new FileSecurity();
             FileSystemAccessRule f = new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.Modify, AccessControlType.Allow);
             sec.AddAccessRule(f);
-            using (FileStream fileStream = new FileStream(filePath, FileMode.Create, FileSystemRights.Modify, FileShare.None, 8, FileOptions.None, sec))
+            using (FileStream fileStream = FileSystemAclExtensions.Create(new FileInfo(filePath), FileMode.Create, FileSystemRights.Modify, FileShare.None, 8, FileOptions.None, sec))
             { 
                 var memoryStream = new MemoryStream();
 

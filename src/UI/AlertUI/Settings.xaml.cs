@@ -1,5 +1,4 @@
 using NORLEVEL.Properties;
-using ConnUtility_;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -1521,7 +1520,7 @@ namespace NORLEVEL
 
         private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
-            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
+            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
             e.Handled = true;
         }
 

@@ -145,7 +145,7 @@ namespace NORLEVEL
 
     #region ExceptionError
 
-    public class ExceptionError
+    public class ExceptionError : JsonSerializable<ExceptionError>
     {
         public ExceptionError()
         {

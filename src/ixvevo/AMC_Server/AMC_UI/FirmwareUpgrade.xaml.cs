@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.IO;
-using System.Web.Services.Description;
 using System.Windows.Media;
 using Microsoft.Win32;
 using System.Windows.Threading;
@@ -1040,7 +1039,7 @@ namespace NORLEVEL
 
         private void Hyperlink_RequestNavigate(object sender, System.Windows.Navigation.RequestNavigateEventArgs e)
         {
-            Process.Start(new System.Diagnostics.ProcessStartInfo(e.Uri.AbsoluteUri));
+            Process.Start(new System.Diagnostics.ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
             e.Handled = true;
         }
 

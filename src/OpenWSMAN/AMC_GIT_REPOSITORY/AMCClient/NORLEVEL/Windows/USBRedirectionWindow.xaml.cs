@@ -1,4 +1,3 @@
-using FileManagement;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,0 +1,29 @@
+using NORLEVEL;
+using Xunit;
+
+namespace AMC.Tests
+{
+    public class GlobalTests
+    {
+        [Fact]
+        public void CheckForHostErrorRest_ThrowsOnlyForANonZeroCode()
+        {
+            Global.CheckForHostErrorRest(new WinError { ErrorCode = 0, ErrorMessage = "" });
+
+            HostException failure = Assert.Throws<HostException>(() => Global.CheckForHostErrorRest(new WinError { ErrorCode = 6504, ErrorMessage = "No USB redirection instance." }));
+            Assert.Equal(6504, failure.ErrorCode);
+            Assert.Equal("No USB redirection instance.", failure.Message);
+
+            HostException transport = Assert.Throws<HostException>(() => Global.CheckForHostErrorRest(new WinError { ErrorCode = -1, ErrorMessage = "The operation has timed out." }));
+            Assert.Equal(-1, transport.ErrorCode);
+        }
+
+        [Fact]
+        public void StringEndsWithDot_EndsTheMessageWithOneDot()
+        {
+            Assert.Equal("No BootToTextImage data found.", Utils.StringEndsWithDot("No BootToTextImage data found"));
+            Assert.Equal("Access is denied.", Utils.StringEndsWithDot("Access is denied.\r\n"));
+            Assert.Equal(string.Empty, Utils.StringEndsWithDot(null));
+        }
+    }
+}
