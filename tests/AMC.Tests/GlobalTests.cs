@@ -1,10 +1,32 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using NORLEVEL;
 using Xunit;
 
 namespace AMC.Tests
 {
+    [Collection(StandInCollection.Name)]
     public class GlobalTests
     {
+        [Fact]
+        public async Task RestRequestAsync_HandsOnATransportFailureAsAnErrorTheCallersRead()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int deadPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create("https://localhost:" + deadPort + "/AMCServices/" + Command.HOSTCONNECT);
+            request.Method = "POST";
+            request.ContentLength = 0;
+
+            DeserializeRestErrorStrings reply = Client.Read<DeserializeRestErrorStrings>(await Global.RestRequestAsync(request));
+
+            WinError error = Client.Read<WinError>(reply.error);
+            Assert.Equal(-1, error.ErrorCode);
+            Assert.False(string.IsNullOrEmpty(error.ErrorMessage));
+        }
+
         [Fact]
         public void CheckForHostErrorRest_ThrowsOnlyForANonZeroCode()
         {
