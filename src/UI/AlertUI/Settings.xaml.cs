@@ -196,6 +196,11 @@ namespace NORLEVEL
         }
         private void Cmb_selecttheme_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (cmb_selecttheme.SelectedIndex >= 0 && cmb_selecttheme.SelectedIndex != Global.cmb_selectthemeValue)
+            {
+                Global.cmb_selectthemeValue = cmb_selecttheme.SelectedIndex;
+                Global.Applyingthemes();
+            }
         }
         private void Hide_PortMessages()
         {
@@ -1223,7 +1228,7 @@ namespace NORLEVEL
                             responseSettings.settings.AuthenticationList.ElementAt(i).Priority = i + 1;
                         }
                         authenticationList = responseSettings.settings.AuthenticationList;
-                        authentication_Datagrid.ItemsSource = responseSettings.settings.AuthenticationList;
+                        authentication_Datagrid.ItemsSource = selectedItem_Authentication;
                     }
                     else
                     {
@@ -2324,14 +2329,14 @@ namespace NORLEVEL
                 servername_Textbox.BorderThickness = new Thickness(1);
                 if (this.ConnectivityApplyValidity)
                 {
-                    if (getSettings.Servername.Equals(servername_Textbox.Text))
+                    if (getSettings.acmsSettings.ServerName.Equals(servername_Textbox.Text))
                     {
                         ServerNameChanged = false;
                         ChangeApplyButtonAuthentication();
                     }
                     else
                     {
-                        if (getSettings.EnableCloudService.Equals(Enable_cloud_details_checkbox.IsChecked))
+                        if (getSettings.acmsSettings.Enable.Equals(Enable_cloud_details_checkbox.IsChecked))
                         {
                             EnablecloudStatusChanged = false;
                             ServerNameChanged = true;
