@@ -517,6 +517,7 @@ namespace NORLEVEL
                         comboboxSelectionchanged_EventHandeled = false;                
                 return;
             }
+            combobox_LastSelectedIndex = elementName_Combobox.SelectedIndex;
             comboboxSelectedItem_BootConfiguration();
         }
 
@@ -537,6 +538,11 @@ namespace NORLEVEL
                         bootConfig_Selection_Combobox.SelectedItem = bootConfig_Text;
                         bootConfig_Textblock.Text = bootConfig_Text + ".";
                     }
+                    else
+                    {
+                        bootConfig_Selection_Combobox.SelectedItem = null;
+                        bootConfig_Textblock.Text = String.Empty;
+                    }
                     listboxItems.Clear();
                     foreach (string str in Itemselected.BootDevices)
                     {
@@ -552,11 +558,19 @@ namespace NORLEVEL
                     if (Itemselected.BootConfigIsCurrent)
                     {
                         IsCurrent_label.Text = "Yes";
+                        bootConfiguration_Status.Text = "This boot configuration was used during last boot.";
                     }
                     else
+                    {
                         IsCurrent_label.Text = "No";
+                        bootConfiguration_Status.Text = "This boot configuration was not used during last boot.";
+                    }
+                    IsNext.IsEnabled = true;
+                    IsNextSingle.IsEnabled = true;
                     if (Itemselected.BootConfigIsNext == (int)BootConfigNextValues.BootConfigNextOff)
                     {
+                        IsNext.IsChecked = false;
+                        IsNextSingle.IsChecked = false;
                         IsNext.IsEnabled = false;
                         IsNextSingle.IsEnabled = false;
                     }
@@ -580,6 +594,7 @@ namespace NORLEVEL
                     break;
                 }
             }
+            ValidateConfigurationSettings();
         }
 
 
@@ -691,13 +706,6 @@ namespace NORLEVEL
 
                             return;
                         }
-                        if (deserializeRestError.boot_config_instances[i].BootConfigIsCurrent)
-                        {
-                            bootConfiguration_Status.Text = "This boot configuration was used during last boot.";
-                        }
-                        else
-                            bootConfiguration_Status.Text = "This boot configuration was not used during last boot.";
-
                         if (Global.BOOT_CONFIG_ADVANCED)
                         {
                             bootConfig_Selection_Combobox.IsEnabled = true;
@@ -759,6 +767,7 @@ namespace NORLEVEL
         private void bootOrder_Checkbox_Unchecked(object sender, RoutedEventArgs e)
         {
             next.IsEnabled = false;
+            Rightlstbox.Items.Clear();
             this.moveButton_Grid.Visibility = Visibility.Hidden;
             rightListbox_Grid.Visibility = Visibility.Hidden;
 

@@ -585,6 +585,8 @@ namespace NORLEVEL
             powerStateText.Text = Global.rmLookup.GetString("NoStates");
             PowerStateDescriptionTextbox.Text = String.Empty;
             powerStatesCombobox.IsEnabled = false;
+            //Keep only the states listed in the combo box, so that its index is the list index
+            groupPowerStateList.RemoveAll(state => !Technical_To_HumanReadable_Name_Mapping.ContainsKey(state.Value));
 
             for (int i = 0; i < groupPowerStateList.Count; i++) {
                 dynamic outValue = new ExpandoObject();
@@ -741,6 +743,7 @@ namespace NORLEVEL
         /// <param name="powerState">New State</param>
         public async Task<int> ScheduleGroupPowerState(int GroupID, UInt32 powerState)
         {
+            int result = 0;
             busyIcon.Visibility = Visibility.Visible;
             Apply_PowerState.Visibility = Visibility.Visible;
 
@@ -766,14 +769,16 @@ namespace NORLEVEL
 
             } catch (HostException exception) {
                 // Report only real errors X = >0    >0 actual error.   0 = no error   <0 = action was success
-                if (exception.ErrorCode > 0)
+                if (exception.ErrorCode > 0) {
                     MessageBox.Show(this, exception.Message, _MODULE_, MessageBoxButton.OK, MessageBoxImage.Hand);
+                    result = exception.ErrorCode;
+                }
             } finally {
                 Apply_PowerState.Visibility = Visibility.Hidden;
                 busyIcon.Visibility = Visibility.Hidden;
                 finish.IsEnabled = true;
             }
-            return 0;
+            return result;
         }
         #endregion
 
@@ -940,6 +945,8 @@ namespace NORLEVEL
                     }
                 }
                 
+                //Keep only the states listed in the combo box, so that its index is the list index
+                groupPowerStateList.RemoveAll(state => !Technical_To_HumanReadable_Name_Mapping.ContainsKey(state.Value));
                 //Update UI
                 for (int i = 0; i < groupPowerStateList.Count; i++) {
                     dynamic outValue = new ExpandoObject();
@@ -1066,7 +1073,14 @@ namespace NORLEVEL
 
                     //Check to see if the member GroupId = 0
                     DeserializeRestErrorTargets outputParameters = new DeserializeRestErrorTargets();
-                    JsonSerializable<DeserializeRestErrorTargets>.Deserialize(ref outputParameters, response);
+                    DeserializeRestErrorTargetsList deserializedTargets = (DeserializeRestErrorTargetsList)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorTargetsList));
+                    outputParameters.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedTargets.error, typeof(WinError));
+                    if (deserializedTargets.target != null) {
+                        outputParameters.target = new List<Targets>();
+                        foreach (string target in deserializedTargets.target) {
+                            outputParameters.target.Add((Targets)JSONDoubleSerializable.ReadToObject(target, typeof(Targets)));
+                        }
+                    }
 
                     try {
                         Global.CheckForHostErrorRest(outputParameters.error);
@@ -1320,6 +1334,8 @@ namespace NORLEVEL
             powerStatesCombobox.IsEnabled = false;
             powerStateText.Text = Global.rmLookup.GetString("NoStates");
             PowerStateDescriptionTextbox.Text = String.Empty;
+            //Keep only the states listed in the combo box, so that its index is the list index
+            targetPowerStateList.RemoveAll(state => !Technical_To_HumanReadable_Name_Mapping.ContainsKey(state.Value));
 
             for (int i = 0; i < targetPowerStateList.Count; i++) {
                 dynamic outValue = new ExpandoObject();
