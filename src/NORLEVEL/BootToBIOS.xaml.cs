@@ -314,6 +314,7 @@ namespace NORLEVEL
             // start the process
             // then begin asynchronous read
             m_SSHProcess.Start();
+            Global.VNCProcess_List.Add(m_SSHProcess.Id);
             m_SSHProcess.BeginOutputReadLine();
             m_SSHProcess.BeginErrorReadLine();
         }
@@ -835,16 +836,19 @@ namespace NORLEVEL
                             if (comboBox_BootToBoisKVMRedirectionName.Items.Count > 0)
                                 comboBox_BootToBoisKVMRedirectionName.SelectedIndex = 0;
 
-                            if (deserializeRestError.KVM_instances[i].MaxCurrentEnabledSAPs > 0)
+                            if (comboBox_BootToBoisKVMRedirectionName.Items.Count == 1)
                             {
-                                lbl_BootToBoisAvailableVNCSessions.Content = deserializeRestError.KVM_instances[i].MaxCurrentEnabledSAPs.ToString();
+                                if (deserializeRestError.KVM_instances[i].MaxCurrentEnabledSAPs > 0)
+                                {
+                                    lbl_BootToBoisAvailableVNCSessions.Content = deserializeRestError.KVM_instances[i].MaxCurrentEnabledSAPs.ToString();
+                                }
+                                else
+                                {
+                                    lbl_BootToBoisAvailableVNCSessions.Content = "N/A";
+                                }
+                                lbl_BootToBoisProtocol.Content = deserializeRestError.KVM_instances[i].RedirectionProtocol.ToString();
+                                lbl_BootToBoisStatus.Content = deserializeRestError.KVM_instances[i].RedirectionStatus.ToString();
                             }
-                            else
-                            {
-                                lbl_BootToBoisAvailableVNCSessions.Content = "N/A";
-                            }
-                            lbl_BootToBoisProtocol.Content = deserializeRestError.KVM_instances[i].RedirectionProtocol.ToString();
-                            lbl_BootToBoisStatus.Content = deserializeRestError.KVM_instances[i].RedirectionStatus.ToString();
                             redirection_Instance = i;
 
                             countVNCRFB++;
@@ -975,8 +979,8 @@ namespace NORLEVEL
                 {
                     lbl_BootToBoisAvailableVNCSessions.Content = resp.MaxCurrentEnabledSAPs;
                     lbl_BootToBoisProtocol.Content = resp.RedirectionProtocol;
+                    lbl_BootToBoisStatus.Content = resp.RedirectionStatus;
                 }
-                lbl_BootToBoisStatus.Content = resp.RedirectionStatus;
             }
         }
 

@@ -247,7 +247,7 @@ namespace NORLEVEL
             try
             {
                 // End Session
-                await sendKVMRedirectionCommand(Redirection_Action.SessionEnd);
+                await sendKVMRedirectionCmd(Redirection_Action.SessionEnd);
 
                 RemoveProcess();
             }
@@ -371,7 +371,7 @@ namespace NORLEVEL
                 //Construct HTTP Request
                 httprequest = Global.ConstructHttpRequest(command, request);
 
-                string KVMRedirectionActionStr = KVMRedirectionAction == Redirection_Action.Enable ? "Enable" : "Disable";
+                string KVMRedirectionActionStr = KVMRedirectionAction.ToString();
 
                 Log.Trace("Sending KVM '" + KVMRedirectionActionStr + "' on instance: " + redirection_Instance.ToString());
                 response = await Global.RestRequestAsync(httprequest);
@@ -623,6 +623,7 @@ namespace NORLEVEL
 
             in_Band_KVM.IsEnabled = false;
             in_Band_KVM.IsChecked = false;
+            finish.IsEnabled = true;
         }
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)

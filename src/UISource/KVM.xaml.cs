@@ -403,6 +403,7 @@ namespace NORLEVEL
             };
 
             proc.Start();
+            Global.VNCProcess_List.Add(proc.Id);
             proc.BeginOutputReadLine();
             proc.BeginErrorReadLine();
         }
@@ -502,6 +503,7 @@ namespace NORLEVEL
                 processstartinfo.FileName = path;                
                 processstartinfo.Arguments = arg;
                 processstartinfo.Verb = "runas";
+                processstartinfo.UseShellExecute = true;
                 processstartinfo.WindowStyle = ProcessWindowStyle.Hidden;
                 processstartinfo.CreateNoWindow = true;
                 process.StartInfo = processstartinfo;
@@ -727,9 +729,12 @@ namespace NORLEVEL
                             {
                                 comboBox_BootToBoisKVMRedirectionName.SelectedIndex = 0;
                             }
-                            lbl_BootToBoisAvailableVNCSessions.Content = deserializeOutput.KVM_instances[k].MaxCurrentEnabledSAPs.ToString();
-                            lbl_BootToBoisProtocol.Content = deserializeOutput.KVM_instances[k].RedirectionProtocol.ToString();
-                            lbl_BootToBoisStatus.Content = deserializeOutput.KVM_instances[k].RedirectionStatus.ToString();
+                            if (comboBox_BootToBoisKVMRedirectionName.Items.Count == 1)
+                            {
+                                lbl_BootToBoisAvailableVNCSessions.Content = deserializeOutput.KVM_instances[k].MaxCurrentEnabledSAPs.ToString();
+                                lbl_BootToBoisProtocol.Content = deserializeOutput.KVM_instances[k].RedirectionProtocol.ToString();
+                                lbl_BootToBoisStatus.Content = deserializeOutput.KVM_instances[k].RedirectionStatus.ToString();
+                            }
                             redirection_Instance = k;
                             countVNCRFB = countVNCRFB + 1; ;
                             if (deserializeOutput.KVM_instances[k].RedirectionStatus.ToString().Equals("Disabled"))
@@ -851,8 +856,8 @@ namespace NORLEVEL
                 {
                     lbl_BootToBoisAvailableVNCSessions.Content = kvmRedirectionEmumerate_SAP.MaxCurrentEnabledSAPs;
                     lbl_BootToBoisProtocol.Content = kvmRedirectionEmumerate_SAP.RedirectionProtocol;                    
+                    lbl_BootToBoisStatus.Content = kvmRedirectionEmumerate_SAP.RedirectionStatus;
                 }
-                lbl_BootToBoisStatus.Content = kvmRedirectionEmumerate_SAP.RedirectionStatus;
             }
         }
 
