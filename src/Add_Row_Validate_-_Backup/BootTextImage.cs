@@ -885,6 +885,20 @@ namespace NORLEVEL
             if (connect == null)
                 return;
             
+            // close the boot Text Image window.
+            Close();
+
+            dispatcherTimer.Tick -= new EventHandler(this.getaccentcolor);
+            dispatcherTimer.Stop();
+            process = StartPutty(connect, new EventHandler(Process_Exit));
+            if (process != null)
+                totalPutty++;
+        }
+
+        // Builds the PuTTY arguments of the Connect reply and starts "putty.exe" (TextRedirection starts it the same way).
+        // Returns the process, whose Exited calls exited, or null when PuTTY does not start.
+        internal static Process StartPutty(TextRedirectionConnect connect, EventHandler exited)
+        {
             TextRedirectionConnect textRedirectionConnectInfo = new TextRedirectionConnect();
             textRedirectionConnectInfo = connect;
 
@@ -901,25 +915,19 @@ namespace NORLEVEL
             else if (connectionmode.Equals("telnet"))
                 putty_arguments = String.Format(@"-{0} -P ""{1}"" ""{2}""",connectionmode,textRedirectionConnectInfo.RedirectionPort, textRedirectionConnectInfo.Hostname);
             
-            // close the boot Text Image window.
-            Close();
-
-            dispatcherTimer.Tick -= new EventHandler(this.getaccentcolor);
-            dispatcherTimer.Stop();
-            process = new Process();
-
             string putty_path = string.Empty;
             try {
                     putty_path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + Path.DirectorySeparatorChar + "putty.exe";
                    
-                    process = Process.Start(putty_path, putty_arguments);
+                    Process process = Process.Start(putty_path, putty_arguments);
                     process.EnableRaisingEvents = true;
-                    process.Exited += new EventHandler(Process_Exit);
-                    totalPutty++;
+                    process.Exited += exited;
+                    return process;
             }
             catch (Exception e) {
                 Log.Trace( "putty error: <"+putty_path+"> "+e.Message );
             }
+            return null;
         }
 
         // Function calls when PuTTY process exists.
