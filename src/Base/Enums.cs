@@ -101,6 +101,7 @@ namespace NORLEVEL
         HID_Boot,
         HID_Discovery,
         HID_GroupCreation,
+        HID_GroupDeletion,
         HID_Health,
         HID_KVMRedirection,
         HID_LayoutOfNORLEVEL,

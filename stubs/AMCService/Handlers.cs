@@ -33,7 +33,7 @@ public partial class State
         Add("clear-JobQueue", ClearJobQueue, "Inventory");
         Add("get-Groups", request => Ok().WithList("group", Groups.OrderBy(g => I(g["GroupID"]) == AllSystems ? 0 : I(g["GroupID"]))
             .Select(g => new JsonObject { ["GroupID"] = I(g["GroupID"]), ["GroupName"] = GroupName(g) })), null, "group[]");
-        Add("get-GroupInfo", request => Ok().WithList("target", Members(Group(I(request["group"]?["GroupID"]))).Select(s => s["target"])), null, "target[]");
+        Add("get-GroupInfo", GroupInfo, null, "target[]");
         Add("group-Action", GroupAction, "Group");
         Add("target-Action", TargetAction, "System");
         Add("get-TargetSettings", TargetSettings, null, "target_settings");
@@ -51,6 +51,18 @@ public partial class State
             : Systems.Select(States).Aggregate((a, b) => a.Intersect(b).ToList())), null, "supported_power_states[]");
         Add("get-PowerStatus", PowerStatus, null, "group_power", "target_power_info[]");
         AddRedirectionCommands();
+    }
+
+    /// <summary>The systems of a group; an empty group answers "target":null, which the console shows as a group with no systems.</summary>
+    private JsonObject GroupInfo(JsonNode request)
+    {
+        List<JsonObject> members = Members(Group(I(request["group"]?["GroupID"])));
+        JsonObject reply = Ok().WithList("target", members.Select(s => s["target"]));
+        if (members.Count == 0)
+        {
+            reply["target"] = null;
+        }
+        return reply;
     }
 
     #region Session and settings

@@ -21,15 +21,20 @@ namespace AMC.Tests
         [Fact]
         public async Task GetGroups_ListsAllSystemsFirst_AndGetGroupInfoItsSystems()
         {
-            DeserializeRestErrorGroupsList groups = Client.Read<DeserializeRestErrorGroupsList>(await Global.RestRequestAsync(Command.GETGROUPS, await Client.SessionIdJson()));
-            Client.Check(groups.error);
-            Groups allSystems = Client.Read<Groups>(groups.group[0]);
+            Groups allSystems = (await GroupList())[0];
             Assert.Equal(Global.DASH_SYSTEM_GROUPID, allSystems.GroupID);
 
             List<Targets> targets = await GroupInfo(allSystems.GroupID);
 
             Assert.NotEmpty(targets);
             Assert.All(targets, target => Assert.False(string.IsNullOrEmpty(target.DNSName)));
+        }
+
+        internal static async Task<List<Groups>> GroupList()
+        {
+            DeserializeRestErrorGroupsList reply = Client.Read<DeserializeRestErrorGroupsList>(await Global.RestRequestAsync(Command.GETGROUPS, await Client.SessionIdJson()));
+            Client.Check(reply.error);
+            return reply.group.Select(Client.Read<Groups>).ToList();
         }
 
         internal static async Task<List<Targets>> GroupInfo(int groupID)

@@ -54,7 +54,7 @@ namespace NORLEVEL
         private void help_Click(object sender, RoutedEventArgs e)
         {
             // Navigate to Group Deletion part of Help file.
-            Global.ShowHTMLHelpTopic(HelpIdDefines.HID_RenameGroup, "#group-deletion");
+            Global.ShowHTMLHelpTopic(HelpIdDefines.HID_GroupDeletion, "#group-deletion");
         }
     }
 }
