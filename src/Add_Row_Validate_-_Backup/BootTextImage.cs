@@ -39,7 +39,7 @@ namespace NORLEVEL
         private Task<string> response_Async;
         private static string isoFolderPath = string.Empty;
         public static int totalPutty = 0;
-        private int redirection_Instance;
+        private int redirection_Instance = 1;
         private int IMage_Count;
         private bool disposedValue;
         
@@ -137,6 +137,8 @@ namespace NORLEVEL
                 if (ShowMessage().Equals(MessageBoxResult.Cancel))
                     e.Cancel = true;
             }
+            if (e.Cancel)
+                return;
                 dispatcherTimer.Tick -= new EventHandler(this.getaccentcolor);
                 dispatcherTimer.Stop();
                 BootTextImageGroupbox_Grid.Children.Clear();
@@ -917,7 +919,7 @@ namespace NORLEVEL
             
             string putty_path = string.Empty;
             try {
-                    putty_path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + Path.DirectorySeparatorChar + "putty.exe";
+                    putty_path = Path.Combine(AppContext.BaseDirectory, "putty.exe");
                    
                     Process process = Process.Start(putty_path, putty_arguments);
                     process.EnableRaisingEvents = true;
@@ -990,7 +992,7 @@ namespace NORLEVEL
             textRedirectionRequest.session.UniqueID = session.UniqueID;
             textRedirectionRequest.text_redirection_request.TargetID = (uint)targetID;
             textRedirectionRequest.text_redirection_request.RedirectionAction = textRedirectionAction;
-            textRedirectionRequest.text_redirection_request.RedirectionInstance = 1;
+            textRedirectionRequest.text_redirection_request.RedirectionInstance = (uint)redirection_Instance;
 
             JsonSerializable<SerializeTextRedirectionRequest>.Serialize(textRedirectionRequest, ref request);
 
@@ -1004,10 +1006,6 @@ namespace NORLEVEL
         private void Close_Button_Click(object sender, RoutedEventArgs e)
         {
             Close();
-            dispatcherTimer.Tick -= new EventHandler(this.getaccentcolor);
-            dispatcherTimer.Stop();
-            BootTextImageGroupbox_Grid.Children.Clear();
-            Log.Trace("DASH Boot Text image window closed");
         }
 
         private void help_Click(object sender, RoutedEventArgs e)

@@ -141,6 +141,11 @@ namespace NORLEVEL
                 img.Height = 16;
                 menuitemusbRedirection.Icon = img;
                 ListMenu.Add(menuitemusbRedirection);
+
+                MenuItem menuitemFirmwareUpgrade = new MenuItem() { Header = Global.rmLookup.GetString("MenuItem_FirmwareUpgrade"), HorizontalContentAlignment = System.Windows.HorizontalAlignment.Stretch, VerticalContentAlignment = System.Windows.VerticalAlignment.Stretch };
+                menuitemFirmwareUpgrade.Click += new RoutedEventHandler(LaunchFirmwareUpgradeOnGroup);
+                menuitemFirmwareUpgrade.Icon = new Image() { Source = new BitmapImage(new Uri(@"/images/FirmwareUpgrade.png", UriKind.Relative)), Width = 17, Height = 16 };
+                ListMenu.Add(menuitemFirmwareUpgrade);
             }
             else
             {
@@ -171,6 +176,11 @@ namespace NORLEVEL
                 img.Height = 16;
                 menuitemusbRedirection.Icon = img;
                 ListMenu.Add(menuitemusbRedirection);
+
+                MenuItem menuitemFirmwareUpgrade = new MenuItem() { Header = Global.rmLookup.GetString("MenuItem_FirmwareUpgrade"), HorizontalContentAlignment = System.Windows.HorizontalAlignment.Stretch, VerticalContentAlignment = System.Windows.VerticalAlignment.Stretch };
+                menuitemFirmwareUpgrade.Click += new RoutedEventHandler(LaunchFirmwareUpgradeOnGroup);
+                menuitemFirmwareUpgrade.Icon = new Image() { Source = new BitmapImage(new Uri(@"/images/FirmwareUpgrade.png", UriKind.Relative)), Width = 17, Height = 16 };
+                ListMenu.Add(menuitemFirmwareUpgrade);
 
 
                 Separator separator = new Separator();

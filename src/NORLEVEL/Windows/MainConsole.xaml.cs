@@ -801,27 +801,21 @@ namespace NORLEVEL
         }
         private void LaunchFirmwareUpgradeOnGroup(object sender, RoutedEventArgs e)
         {
-            if (systemgrid.SelectedItems.Count == 1)
+            TreeViewItem groups = selectedTreeItem;
+            if (groups != null)
             {
-                Targets target = new Targets();
-                target = (Targets)systemgrid.SelectedItem;
-
-                int id = target.TargetID;
-                String ipaddress = (target as Targets).DNSName;
+                String groupName = groups.Header.ToString();
+                treeItemContainer = groups.Tag as TreeList;
 
                 FirmwareUpgrade objFirm = new FirmwareUpgrade(
-                     PowerUIMode.Group, id, ipaddress, 0, null);
+                     PowerUIMode.Group, 0, groupName, treeItemContainer.groupID, groupName);
                 objFirm.Owner = this;
                 _ = objFirm.ShowDialog();
 
             }
-            else if (systemgrid.SelectedItems.Count > 1)
+            else
             {
-                MessageBox.Show(this, systemGrid_MultipleSystems_SelectedMessage, Global.APPNAME, MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK);
-            }
-            else if (systemgrid.SelectedItems.Count == 0)
-            {
-                MessageBox.Show(this, systemGrid_NoSystems_AvailableMessage + " for performing firmware upgrade task.", Global.APPNAME, MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.OK);
+                MessageBox.Show(this, systemTree_NoGroups_SelectedMessage + " for performing firmware upgrade task.", Global.APPNAME, MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.OK);
             }
         }
         private void LaunchFirmwareUpgradeOnTarget(object sender, RoutedEventArgs e)

@@ -938,8 +938,8 @@ namespace NORLEVEL
             string errorResponse = string.Empty;
             try
             {
-                string strURL = DeployImageDataList.ElementAt(checkedRow).ImageURL; ;
-                fwname = DeployImageDataList.ElementAt(checkedRow).ImageName;
+                string strURL = FirmwareUpgrade_on_ISO_Radiobutton.IsChecked == true ? FetchURL.strURLISO : DeployImageDataList.ElementAt(checkedRow).ImageURL;
+                fwname = FirmwareUpgrade_on_ISO_Radiobutton.IsChecked == true ? FetchURL.nameISO : DeployImageDataList.ElementAt(checkedRow).ImageName;
 
                 if (string.IsNullOrEmpty(strURL) == false)
                 {
@@ -952,7 +952,7 @@ namespace NORLEVEL
 
                         FirmwareUpgradeCollection objFirmwareUpgradeCollection = new FirmwareUpgradeCollection();
                         objFirmwareUpgradeCollection.CollectionID = GroupID;
-                        objFirmwareUpgradeCollection.InstanceNum = 1;
+                        objFirmwareUpgradeCollection.InstanceNum = instanceNum;
                         objFirmwareUpgradeCollection.Uri = strURL;
 
                         Session objSession = new Session();
@@ -1033,7 +1033,7 @@ namespace NORLEVEL
                     }
             }
             busyIcon.Visibility = System.Windows.Visibility.Hidden;
-            FirmwareUpgrade_Groupbox.Visibility = System.Windows.Visibility.Visible;
+            FirmwareUpgrade_Groupbox.Visibility = confirmation_canvas.Visibility == System.Windows.Visibility.Visible ? System.Windows.Visibility.Hidden : System.Windows.Visibility.Visible;
             close.IsEnabled = true;
         }
 

@@ -805,6 +805,7 @@ namespace NORLEVEL
                 USBRedirectionEmumerate tempInstance = usbRedirectionEnumeration_List.ElementAt(counter);
                 if (tempInstance.RedirectionSAPName.Equals(selectedInstance))
                 {
+                    redirection_Instance = (uint)counter;
                     System_present_URL_Textbox.Text = tempInstance.RedirectionUSBUri;
                     System_ConnectionMode_Label.Content = tempInstance.ConnectionMode;
                     System_Enabled_State_Label.Content = tempInstance.EnabledState;
