@@ -5,7 +5,9 @@ namespace NORLEVEL
 using NORLEVEL.Properties;
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Security;
 using System.Security.Principal;
 using System.ServiceProcess;
@@ -385,7 +387,7 @@ public partial class MainConsole : Window
                 {
                     ApplicationString = Global.APPLICATIONSTRING,
                     Hostname = Dns.GetHostName().ToString(),
-                    IPAddress = Dns.GetHostAddresses(Dns.GetHostName())[1].ToString(),
+                    IPAddress = Dns.GetHostAddresses(Dns.GetHostName()).OrderBy(address => address.AddressFamily != AddressFamily.InterNetwork).First().ToString(),
                     UniqueID = string.Empty,
                     Username = WindowsIdentity.GetCurrent().Name.ToString()
                 };

@@ -523,7 +523,7 @@ namespace NORLEVEL
 
                 expandAll_Expanded_IsCheckedBefore = true;
             }
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
 
         private async void ComputerGroups_GotMouseCapture(object sender, MouseEventArgs e)
@@ -665,7 +665,10 @@ namespace NORLEVEL
                 }
                 Global.VNCProcess_List.Clear();
             }
-            systemgrid.ItemsSource = new List<string>();
+            if (!e.Cancel)
+            {
+                systemgrid.ItemsSource = new List<string>();
+            }
         }
 
         private void KillProcess(int pid)
