@@ -601,7 +601,6 @@ namespace NORLEVEL
             if (treeViewItem != null)
             {
                 treeViewItem.IsSelected = true;
-                e.Handled = true;
 
                 treeItemContainer = treeViewItem.Tag as TreeList;
                 if (treeViewItem != selectedTreeItem)

@@ -231,7 +231,7 @@ public partial class State
         return Ok();
     }
 
-    /// <summary>The console sends the selected system's TargetID here too; without a known system, the instances of all systems.</summary>
+    /// <summary>The request names no group (the group window sends TargetID 0): the instances of all systems; a known TargetID gives that system's.</summary>
     private JsonObject FirmwareCollection(JsonNode request)
     {
         JsonObject system = Systems.Find(s => ID(s) == I(request["bticonfig_req"]?["TargetID"]));
