@@ -1,3 +1,4 @@
+// Part of the stand-in AMC service (see Program.cs): it commands no real computer.
 using System.Text.Json.Nodes;
 using static AMCService.Json;
 

@@ -1,3 +1,4 @@
+// Part of the stand-in AMC service (see Program.cs): it commands no real computer.
 using System.Net;
 using System.Net.Sockets;
 using System.Text.Encodings.Web;
