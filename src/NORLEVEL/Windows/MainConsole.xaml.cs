@@ -201,6 +201,7 @@ namespace NORLEVEL
         {
             try
             {
+                allSystems = await getAllSystems(Global.DASH_SYSTEM_GROUPID);
                 if (allSystems.Count == 0)
                 {
                     MessageBox.Show(this, systemGrid_NoSystems_AvailableMessage + " for adding into group.", Global.APPNAME, MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.OK);
