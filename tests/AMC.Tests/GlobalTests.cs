@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
@@ -38,6 +39,13 @@ namespace AMC.Tests
 
             HostException transport = Assert.Throws<HostException>(() => Global.CheckForHostErrorRest(new WinError { ErrorCode = -1, ErrorMessage = "The operation has timed out." }));
             Assert.Equal(-1, transport.ErrorCode);
+        }
+
+        [Fact]
+        public void AuthenticationSchemes_NameEachSchemeDistinctlyFromTheResources()
+        {
+            Assert.Equal(3, Authentication_Schemes.authenticationScheme_Dictionary.Values.Distinct().Count(name => !string.IsNullOrEmpty(name)));
+            Assert.Equal(Global.rmLookup.GetString("ActiveDirectory") + " *", Authentication_Schemes.authenticationScheme_Dictionary[Authentication.GSSUSER]);
         }
 
         [Fact]
