@@ -14,7 +14,7 @@ namespace AMC.Tests
         [Fact]
         public async Task SetPowerState_ThenGetPowerStateReadsIt()
         {
-            uint targetID = (uint)(await MainConsoleTests.GroupInfo(Global.DASH_SYSTEM_GROUPID))[0].TargetID;
+            uint targetID = (uint)(await MainConsoleTests.FirstSystem()).TargetID;
             int offSoft = (await SupportedPowerStates(targetID)).Single(state => state.Value == 8).Value;
 
             Client.Check(Client.Read<DeserializeRestErrorStrings>(await Power(Command.SETPOWERSTATE, targetID, (uint)offSoft)).error);
@@ -35,7 +35,7 @@ namespace AMC.Tests
         [Fact]
         public async Task ChangeBootOrder_ThenEnumerateShowsTheNewOrder()
         {
-            uint targetID = (uint)(await MainConsoleTests.GroupInfo(Global.DASH_SYSTEM_GROUPID))[0].TargetID;
+            uint targetID = (uint)(await MainConsoleTests.FirstSystem()).TargetID;
             string[] newOrder = (await EnumerateBoot(targetID))[0].BootDevices.Reverse().ToArray();
 
             SerializeBootconfigRequest request = new SerializeBootconfigRequest();
@@ -52,7 +52,7 @@ namespace AMC.Tests
         [Fact]
         public async Task UpdateAlertFiltersOverHttp_ThenEnumerateShowsThem()
         {
-            int targetID = (await MainConsoleTests.GroupInfo(Global.DASH_SYSTEM_GROUPID))[0].TargetID;
+            int targetID = (await MainConsoleTests.FirstSystem()).TargetID;
             string[] filters = Client.Read<IndicationEnumerate>(Client.Read<DeserializeRestErrorIndicationStrings>(await Indication(IndicationRequest.Indication_Action.Enumerate, null, targetID)).indication_instance).FilterCollection.Take(2).ToArray();
 
             Client.Check(Client.Read<DeserializeRestErrorStrings>(await Indication(IndicationRequest.Indication_Action.UpdateHTTP, filters, targetID)).error);
@@ -65,7 +65,7 @@ namespace AMC.Tests
         [Fact]
         public async Task InventoryRefresh_IsAcceptedAndLogged()
         {
-            Targets system = (await MainConsoleTests.GroupInfo(Global.DASH_SYSTEM_GROUPID))[0];
+            Targets system = await MainConsoleTests.FirstSystem();
             int startLogID = (await MainConsoleTests.ActivityLog(7, "", 0)).Max(entry => entry.LogID);
             SerializeInventoryRequest request = new SerializeInventoryRequest();
             request.session = await Client.Session();
@@ -82,7 +82,7 @@ namespace AMC.Tests
         {
             SerializeRecordLogRequest request = new SerializeRecordLogRequest();
             request.session = await Client.Session();
-            request.bticonfig_req.TargetID = (await MainConsoleTests.GroupInfo(Global.DASH_SYSTEM_GROUPID))[0].TargetID;
+            request.bticonfig_req.TargetID = (await MainConsoleTests.FirstSystem()).TargetID;
 
             DeserializeRestErrorLogEntryList reply = Client.Read<DeserializeRestErrorLogEntryList>(await Client.Send("LogEntryAll-System", Client.Json(request)));
 
@@ -97,7 +97,7 @@ namespace AMC.Tests
         {
             SerializeSytemHealthRequest request = new SerializeSytemHealthRequest();
             request.session = await Client.Session();
-            request.target.TargetID = (await MainConsoleTests.GroupInfo(Global.DASH_SYSTEM_GROUPID))[0].TargetID;
+            request.target.TargetID = (await MainConsoleTests.FirstSystem()).TargetID;
 
             DeserializeRestErrorInventoryItemList reply = Client.Read<DeserializeRestErrorInventoryItemList>(await Client.Send(Command.SYSTEMHEALTH, Client.Json(request)));
 

@@ -80,7 +80,7 @@ namespace AMC.Tests
         {
             SerializeTargetSettingsData request = new SerializeTargetSettingsData();
             request.session = await Client.Session();
-            request.target_info.TargetID = (await MainConsoleTests.GroupInfo(Global.DASH_SYSTEM_GROUPID))[0].TargetID;
+            request.target_info.TargetID = (await MainConsoleTests.FirstSystem()).TargetID;
 
             DeserializeRestErrorTargetSettingsStrings reply = Client.Read<DeserializeRestErrorTargetSettingsStrings>(await Global.RestRequestAsync(Command.GETTARGETSETTINGS, Client.Json(request)));
 

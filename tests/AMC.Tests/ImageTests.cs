@@ -14,7 +14,7 @@ namespace AMC.Tests
         [Fact]
         public async Task TextRedirection_EnumerateConnectAndDisable()
         {
-            uint targetID = await RedirectionTests.FirstSystem();
+            uint targetID = (uint)(await MainConsoleTests.FirstSystem()).TargetID;
             TextRedirectionEmumerate instance = (await EnumerateText(targetID))[0];
 
             DeserializeRestErrorTextConnectStrings reply = Client.Read<DeserializeRestErrorTextConnectStrings>(await Text(targetID, Redirection_Action.Connect, instance.RedirectionInstance));
@@ -50,7 +50,7 @@ namespace AMC.Tests
         [Fact]
         public async Task BootToImage_WithAUrl_IsAcceptedAndLogged()
         {
-            Targets system = (await MainConsoleTests.GroupInfo(Global.DASH_SYSTEM_GROUPID))[0];
+            Targets system = await MainConsoleTests.FirstSystem();
             int startLogID = (await MainConsoleTests.ActivityLog(7, "", 0)).Max(entry => entry.LogID);
             string url = "http://images.norlevel.test/boot-" + startLogID + ".iso";
             SerializeBootToImageRequest request = new SerializeBootToImageRequest();
@@ -74,7 +74,7 @@ namespace AMC.Tests
         [Fact]
         public async Task UsbConnect_ThenEnumerateShowsTheUri_AndDisableClearsIt()
         {
-            int targetID = (int)await RedirectionTests.FirstSystem();
+            int targetID = (await MainConsoleTests.FirstSystem()).TargetID;
             string url = "http://images.norlevel.test/usb.iso";
 
             Client.Check(Client.Read<DeserializeRestErrorStrings>(await Usb(targetID, Redirection_Action.Connect, url)).error);
@@ -110,7 +110,7 @@ namespace AMC.Tests
         [Fact]
         public async Task FirmwareUpgrade_EnumerateThenStart_IsLogged()
         {
-            Targets system = (await MainConsoleTests.GroupInfo(Global.DASH_SYSTEM_GROUPID))[0];
+            Targets system = await MainConsoleTests.FirstSystem();
             SerializeTargetConfigRequest enumerate = new SerializeTargetConfigRequest();
             enumerate.session = await Client.Session();
             enumerate.bticonfig_req.TargetID = system.TargetID;
@@ -127,7 +127,7 @@ namespace AMC.Tests
         [Fact]
         public async Task FirmwareUpgrade_WithAnEmptyUri_IsAHostError()
         {
-            string error = await StartFirmwareUpgrade((int)await RedirectionTests.FirstSystem(), 1, "");
+            string error = await StartFirmwareUpgrade((await MainConsoleTests.FirstSystem()).TargetID, 1, "");
 
             Assert.True(Assert.Throws<HostException>(() => Client.Check(error)).ErrorCode > 0);
         }

@@ -35,7 +35,7 @@ namespace AMC.Tests
         {
             SerializeInventoryRequest request = new SerializeInventoryRequest();
             request.session = await Client.Session();
-            request.target.TargetID = (await GroupInfo(Global.DASH_SYSTEM_GROUPID))[0].TargetID;
+            request.target.TargetID = (await FirstSystem()).TargetID;
 
             DeserializeRestErrorInventoryItemList reply = Client.Read<DeserializeRestErrorInventoryItemList>(await Global.RestRequestAsync(Command.GETTARGETINFO, Client.Json(request)));
 
@@ -91,6 +91,12 @@ namespace AMC.Tests
             DeserializeRestErrorActivtyLogResponseList reply = Client.Read<DeserializeRestErrorActivtyLogResponseList>(await Global.RestRequestAsync(Command.ACTIVITYLOG, Client.Json(request)));
             Client.Check(reply.error);
             return reply.activity_log_response.Select(Client.Read<ActivtyLogResponse>).ToList();
+        }
+
+        /// <summary>The first system of All Systems.</summary>
+        internal static async Task<Targets> FirstSystem()
+        {
+            return (await GroupInfo(Global.DASH_SYSTEM_GROUPID))[0];
         }
 
         internal static async Task<List<Groups>> GroupList()

@@ -13,7 +13,7 @@ namespace AMC.Tests
         [Fact]
         public async Task Kvm_EnumerateStartAndEnd()
         {
-            uint targetID = await FirstSystem();
+            uint targetID = (uint)(await MainConsoleTests.FirstSystem()).TargetID;
             uint instance = (uint)(await EnumerateKvm(targetID)).FindIndex(kvm => kvm.RedirectionSAPName == "Realtek Software KVM");
 
             DeserializeRestErrorKVMStartStrings reply = Client.Read<DeserializeRestErrorKVMStartStrings>(await Kvm(targetID, Redirection_Action.Start, instance));
@@ -29,7 +29,7 @@ namespace AMC.Tests
         [Fact]
         public async Task RemoteAccess_EnableThenEnumerateShowsItEnabled_ThenDisable()
         {
-            uint targetID = await FirstSystem();
+            uint targetID = (uint)(await MainConsoleTests.FirstSystem()).TargetID;
             uint instance = (uint)(await EnumerateKvm(targetID)).FindIndex(kvm => kvm.RedirectionProtocol == "RDP");
 
             Client.Check(Client.Read<DeserializeRestErrorStrings>(await Kvm(targetID, Redirection_Action.Enable, instance)).error);
@@ -42,7 +42,7 @@ namespace AMC.Tests
         [Fact]
         public async Task BootToBios_StartsTheBiosKvm_AndReadsTheIPInterfaces()
         {
-            uint targetID = await FirstSystem();
+            uint targetID = (uint)(await MainConsoleTests.FirstSystem()).TargetID;
             uint instance = (uint)(await EnumerateKvm(targetID)).FindIndex(kvm => kvm.RedirectionProtocol == "VNC-RFB-BDA");
 
             DeserializeRestErrorKVMStartStrings reply = Client.Read<DeserializeRestErrorKVMStartStrings>(await Kvm(targetID, Redirection_Action.Start, instance));
@@ -61,16 +61,11 @@ namespace AMC.Tests
         [Fact]
         public async Task StartOnAnInstanceThatDoesNotExist_IsAHostError()
         {
-            uint targetID = await FirstSystem();
+            uint targetID = (uint)(await MainConsoleTests.FirstSystem()).TargetID;
 
             string error = Client.Read<DeserializeRestErrorKVMStartStrings>(await Kvm(targetID, Redirection_Action.Start, (uint)(await EnumerateKvm(targetID)).Count)).error;
 
             Assert.True(Assert.Throws<HostException>(() => Client.Check(error)).ErrorCode > 0);
-        }
-
-        internal static async Task<uint> FirstSystem()
-        {
-            return (uint)(await MainConsoleTests.GroupInfo(Global.DASH_SYSTEM_GROUPID))[0].TargetID;
         }
 
         /// <summary>dash-KVMRedirection as the KVM, RemoteAccess and BootToBIOS windows send it.</summary>
