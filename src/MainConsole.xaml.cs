@@ -405,7 +405,6 @@ public partial class MainConsole : Window
                 sessionResponse.error = new WinError();
                 sessionResponse.session = new Session();
                 sessionResponse.error = (WinError)JSONDoubleSerializable.ReadToObject(rcvobj.error, typeof(WinError));
-                sessionResponse.session = (Session)JSONDoubleSerializable.ReadToObject(rcvobj.session, typeof(Session));
 
                 try
                 {
@@ -418,6 +417,7 @@ public partial class MainConsole : Window
                     MessageBox.Show(this, messageStr, Global.APPNAME, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
                     throw;
                 }
+                sessionResponse.session = (Session)JSONDoubleSerializable.ReadToObject(rcvobj.session, typeof(Session));
 
                 SessionUniqueID sessionId = new SessionUniqueID();
                 // Unique ID is a string and used to restore info into Global while multiwindow is enabled.

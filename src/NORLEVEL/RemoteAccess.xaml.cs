@@ -555,10 +555,7 @@ namespace NORLEVEL
                     {
                         if (RestResponse.KVM_instances[i].RedirectionProtocol == "RDP" || (RestResponse.KVM_instances[i].RedirectionProtocol == "VNC-RFB" && RestResponse.KVM_instances[i].RedirectionSAPName == "Realtek Software KVM"))
                         {
-                            if (RestResponse.KVM_instances[i].RedirectionProtocol == "VNC-RFB" && RestResponse.KVM_instances[i].RedirectionSAPName == "Realtek Software KVM")
-                            {
-                                kvmProtcol_RDP = false;
-                            }
+                            kvmProtcol_RDP = RestResponse.KVM_instances[i].RedirectionProtocol == "RDP";
 
                             kvm_RedirectionNamelbl.IsEnabled = true;
                             systemNamelbl.IsEnabled = true;

@@ -278,6 +278,7 @@ namespace NORLEVEL
                     }
                     start.IsEnabled = false;
                     close.IsEnabled = true;
+                    return;
                 }
                 if ((strRedirectionProtocolName == "VNC-RFB-DWB") || (strRedirectionProtocolName == "VNC-RFB-BDA"))
                 {

@@ -227,6 +227,7 @@ namespace NORLEVEL
                         this.https_checkbox.IsChecked = true;
                     }
                 }
+                apply.IsEnabled = false;
 
                 https_checkbox.Content = Global.rmLookup.GetString("indication_https_checkbox") + " (" + Global.CONNTECTED_ALERTPORT_HTTPS + " preferred" + ")";
                 http_checkbox.Content = Global.rmLookup.GetString("indication_http_checkbox") + " (" + Global.CONNTECTED_ALERTPORT.ToString() + ")";
@@ -406,10 +407,12 @@ namespace NORLEVEL
 
         private void httpscheckbox_Checked(object sender, RoutedEventArgs e)
         {
+            apply.IsEnabled = true;
         }
 
         private void httpcheckbox_Checked(object sender, RoutedEventArgs e)
         {
+            apply.IsEnabled = true;
         }
 
         private void https_checkbox_Unchecked(object sender, RoutedEventArgs e)

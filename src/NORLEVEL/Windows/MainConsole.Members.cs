@@ -86,6 +86,7 @@ namespace NORLEVEL
         public MainConsole()
         {
             InitializeComponent();
+            selectedTreeItem = computerGroups;
             Global.SESSIONIDJSON = heloAMCAsync();
             getResourceStrings();
             ApplyingAccentcolors();

@@ -70,6 +70,7 @@ namespace NORLEVEL
                     discoveryWindow.Owner = this;
 
                     discoveryWindow.ShowDialog();
+                    RefreshData();
                 }
             }
             catch (Exception callerEx)

@@ -1410,7 +1410,12 @@ namespace NORLEVEL
             RadioButtonChanged = false;
             authentication_Datagrid.ItemsSource = null;
             windowLoadCompleted = true;
-            authentication_Datagrid.ItemsSource = getSettings.AuthenticationList;
+            selectedItem_Authentication = getSettings.AuthenticationList.Select(stored => new AuthenticationList_ConfirmPassword
+            {
+                Identifier = stored.Identifier, Username = stored.Username, Password = stored.Password, ConfirmPassword = stored.Password,
+                Scheme = stored.Scheme, Port = stored.Port, Transport = stored.Transport, SchemeString = stored.SchemeString, Priority = stored.Priority
+            }).ToList();
+            authentication_Datagrid.ItemsSource = selectedItem_Authentication;
             authentication_Datagrid.Items.Refresh();
         }
         private void authenticationFocus()

@@ -989,6 +989,9 @@ namespace NORLEVEL
                             statusMessageTextBlock.Text = ex.Message;
                             return ex.Message;
                         }
+                        confirmationCanvas_Textblock.Foreground = System.Windows.Media.Brushes.Green;
+                        confirmationCanvas_Textblock.Text = "Firmware upgraded successfully.";
+                        LoadCanvas(1);
                     }
                     catch (Exception ex)
                     {
