@@ -293,7 +293,7 @@ namespace NORLEVEL
                     }
                     else if (!IsValidIPAddress(end_ip_text_box.Text))
                     {
-                        alert_end_IP.Text = Global.rmLookup.GetString("discovery_alert_start_IP");
+                        alert_end_IP.Text = Global.rmLookup.GetString("discovery_alert_end_IP");
                         alert_end_IP.Visibility = Visibility.Visible;
                         end_ip_text_box.BorderBrush = Brushes.Red;
                         validated = false;
@@ -408,7 +408,7 @@ namespace NORLEVEL
                     for (int index = 0; index < 4; index++)
                     {
                         if (item[index].Length > 1)
-                            item[index] = item[index].TrimStart('0');
+                            item[index] = item[index].TrimStart('0').PadLeft(1, '0');
                     }
 
                     ip_address = String.Join(".", item);

@@ -430,8 +430,9 @@ public partial class MainConsole : Window
                 // Serializing the SessionUniqueID Object to JSON format.
                 JsonSerializable<SessionUniqueID>.Serialize(sessionId, ref sessionIDJSON);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Log.exception(ex);
                 Application.Current.Shutdown(-1);
             }
             Global.sessionID = sessionIDJSON;

@@ -39,8 +39,14 @@ namespace NORLEVEL
             }
             catch (WebException ex)
             {
-                Log.Trace("Operation timed out");
+                Log.Trace("Operation completed with error");
                 Log.Debug("Exception: " + ex.Message);
+                ExceptionError exceptionError = new ExceptionError();
+                exceptionError.error.ErrorCode = -1;
+                exceptionError.error.ErrorMessage = ex.Message;
+                string errorJson = string.Empty;
+                ExceptionError.Serialize(exceptionError, ref errorJson);
+                return errorJson;
             }
             catch (Exception)
             {
@@ -86,13 +92,13 @@ namespace NORLEVEL
                 httpRequest.ContentType = contentType;
                 dataToSend = Encoding.UTF8.GetBytes(data);
                 httpRequest.ContentLength = dataToSend.Length;
+                httpRequest.KeepAlive = true;
+                httpRequest.Timeout = 500000;
 
                 using (Stream stream = httpRequest.GetRequestStream())
                 {
                     stream.Write(dataToSend, 0, dataToSend.Length);
                 }
-                httpRequest.KeepAlive = true;
-                httpRequest.Timeout = 500000;
 
                 using (HttpWebResponse httpResponse = (HttpWebResponse)httpRequest.GetResponse())
                 {

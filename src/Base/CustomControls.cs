@@ -37,6 +37,7 @@ namespace NORLEVEL
                 {
                     // now try to bring into view and retreive the cell
                     grid.ScrollIntoView(row, grid.Columns[column]);
+                    grid.UpdateLayout();
                     presenter = GetVisualChild<DataGridCellsPresenter>(row);
                 }
 

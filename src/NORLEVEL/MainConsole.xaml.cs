@@ -686,7 +686,7 @@ namespace NORLEVEL
 
         public bool IsServiceRunning()
         {
-            ServiceController oServiceController = new ServiceController("AMCService");
+            using ServiceController oServiceController = new ServiceController("AMCService");
             if (oServiceController.Status == ServiceControllerStatus.Running)
             {
                 return true;

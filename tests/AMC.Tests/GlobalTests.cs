@@ -1,6 +1,9 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using NORLEVEL;
 using Xunit;
@@ -46,6 +49,24 @@ namespace AMC.Tests
         {
             Assert.Equal(3, Authentication_Schemes.authenticationScheme_Dictionary.Values.Distinct().Count(name => !string.IsNullOrEmpty(name)));
             Assert.Equal(Global.rmLookup.GetString("ActiveDirectory") + " *", Authentication_Schemes.authenticationScheme_Dictionary[Authentication.GSSUSER]);
+        }
+
+        [Fact]
+        public void LogTrace_KeepsEachLineWholeWhenThreadsLogAtOnce()
+        {
+            string marker = "concurrent-" + Guid.NewGuid().ToString("N");
+
+            Parallel.For(0, 4000, new ParallelOptions { MaxDegreeOfParallelism = 4 }, i => Log.Trace(marker + " line " + i));
+
+            string logFile = ((FileStream)((StreamWriter)Log.LogListener.Writer).BaseStream).Name;
+            string text;
+            using (StreamReader reader = new StreamReader(new FileStream(logFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                text = reader.ReadToEnd();
+            }
+            Regex wholeLine = new Regex(@"^\S.*\[\d+\]   " + marker + @" line (\d+)\r?$", RegexOptions.Multiline);
+            Assert.Equal(4000, wholeLine.Matches(text).Select(match => match.Groups[1].Value).Distinct().Count());
+            Assert.Equal(4000, Regex.Matches(text, marker).Count);
         }
 
         [Fact]

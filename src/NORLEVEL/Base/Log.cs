@@ -46,11 +46,11 @@ namespace NORLEVEL
         }
         private static void GrantFullAccess(string filePath)
         {
-            // Grant "Everyone" FullControl on the given path.
+            // Grant "Everyone" Modify (read, write and the delete the log rotation needs) on the given path.
             DirectoryInfo fileInfo = new DirectoryInfo(filePath);
             DirectorySecurity fileSecurity = fileInfo.GetAccessControl();
             fileSecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null),
-                FileSystemRights.FullControl,
+                FileSystemRights.Modify,
                 InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                 PropagationFlags.NoPropagateInherit,
                 AccessControlType.Allow));
@@ -73,16 +73,22 @@ namespace NORLEVEL
                 logstring = logstring.Insert(5, v);
                 logstring = logstring.Insert(5, " ");
             }
-            LogListener.WriteLine(formattedTimeThread().Append("   ").Append(logstring).ToString());
-            LogListener.Flush(); 
+            lock (LogListener)
+            {
+                LogListener.WriteLine(formattedTimeThread().Append("   ").Append(logstring).ToString());
+                LogListener.Flush();
+            }
         }
         public static void Debug(String logstring)
         {
         }
         public static void exception(Exception exception)
         {
-            LogListener.WriteLine("ExceptionError: " + exception.Message + exception.StackTrace);
-            LogListener.Flush();
+            lock (LogListener)
+            {
+                LogListener.WriteLine("ExceptionError: " + exception.Message + exception.StackTrace);
+                LogListener.Flush();
+            }
         }
     }
 }

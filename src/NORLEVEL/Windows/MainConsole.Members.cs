@@ -287,6 +287,9 @@ namespace NORLEVEL
             Log.Debug("Sending '" + command + "' of target id = " + targetID.ToString());
             string response = await Global.RestRequestAsync(command, request);
             Log.Debug("'" + command + "' completed of target id = " + targetID.ToString());
+            // A reply for a system that is no longer selected would overwrite the newer selection's inventory.
+            if ((systemgrid.SelectedItem as Targets)?.TargetID != targetID)
+                return;
 
             DeserializeRestErrorInventoryItem inventoryResponse = new DeserializeRestErrorInventoryItem();
             DeserializeRestErrorInventoryItemList inventoryList = (DeserializeRestErrorInventoryItemList)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorInventoryItemList));
