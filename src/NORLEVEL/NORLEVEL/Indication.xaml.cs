@@ -240,11 +240,13 @@ namespace NORLEVEL
             catch (Exception ex)
             {
                 busyIcon.Visibility = Visibility.Hidden;
+                Fetching_indication_Label.Visibility = Visibility.Hidden;
                 indication_Groupbox.Visibility = Visibility.Hidden;
                 confirmationCanvas_Textblock.Foreground = System.Windows.Media.Brushes.Red;
                 confirmationCanvas_Textblock.Text = Utils.StringEndsWithDot(ex.Message);
                 confirmation_canvas.Visibility = Visibility.Visible;
                 apply.IsEnabled = false;
+                close.IsEnabled = true;
                 Log.Trace("ERROR : " + ex.Message); 
             }
         }
@@ -339,32 +341,44 @@ namespace NORLEVEL
                 this.response_Async = SendIndicationCommand(IndicationRequest.Indication_Action.UpdateHTTPS, itemsToAdd, this.targetID);
             }
 
-            String r = await response_Async;
-            Log.Debug("'" + cmd + "' Completed");
-
-            Connecting_Host_Label.Visibility = Visibility.Hidden;
-            busyIcon.Visibility = Visibility.Hidden;
-            LoadCanvas(1);
-            DeserializeRestError jB = new DeserializeRestError();
-            DeserializeRestErrorStrings jsonA = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(r, typeof(DeserializeRestErrorStrings));
-            jB.error = new WinError();
-
-            jB.error = (WinError)JSONDoubleSerializable.ReadToObject(jsonA.error, typeof(WinError));
-
-            try //error checking goes here
+            try
             {
-                Global.CheckForHostErrorRest(jB.error);
+                String r = await response_Async;
+                Log.Debug("'" + cmd + "' Completed");
+
+                Connecting_Host_Label.Visibility = Visibility.Hidden;
+                busyIcon.Visibility = Visibility.Hidden;
+                LoadCanvas(1);
+                DeserializeRestError jB = new DeserializeRestError();
+                DeserializeRestErrorStrings jsonA = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(r, typeof(DeserializeRestErrorStrings));
+                jB.error = new WinError();
+
+                jB.error = (WinError)JSONDoubleSerializable.ReadToObject(jsonA.error, typeof(WinError));
+
+                try //error checking goes here
+                {
+                    Global.CheckForHostErrorRest(jB.error);
+                }
+                catch(HostException ex)
+                {
+                    confirmationCanvas_Textblock.Foreground = Brushes.Red;
+                    confirmationCanvas_Textblock.Text = Global.rmLookup.GetString("alerts_FilterUpdateFailedResult_Label");
+                    if(ex.ErrorCode > 0)
+                        System.Windows.MessageBox.Show(this, ex.Message, _MODULE_, MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
+                confirmationCanvas_Textblock.Foreground = Brushes.Green;
+                confirmationCanvas_Textblock.Text = Global.rmLookup.GetString("alerts_FilterUpdateSuccessfulResult_Label"); ;
             }
-            catch(HostException ex)
+            catch (Exception ex)
             {
+                Connecting_Host_Label.Visibility = Visibility.Hidden;
+                busyIcon.Visibility = Visibility.Hidden;
+                LoadCanvas(1);
                 confirmationCanvas_Textblock.Foreground = Brushes.Red;
-                confirmationCanvas_Textblock.Text = Global.rmLookup.GetString("alerts_FilterUpdateFailedResult_Label");
-                if(ex.ErrorCode > 0)
-                    System.Windows.MessageBox.Show(this, ex.Message, _MODULE_, MessageBoxButton.OK, MessageBoxImage.Error);
-                return;
+                confirmationCanvas_Textblock.Text = Utils.StringEndsWithDot(ex.Message);
+                Log.Trace("ERROR : " + ex.Message);
             }
-            confirmationCanvas_Textblock.Foreground = Brushes.Green;
-            confirmationCanvas_Textblock.Text = Global.rmLookup.GetString("alerts_FilterUpdateSuccessfulResult_Label"); ;
         }
         private void Window_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {

@@ -435,6 +435,8 @@ namespace NORLEVEL
                                  .GroupBy(x => x.Identifier).Where(g => g.Count() > 1).Select(g => g.Key).ToList();
                         if (list.Count > 0)
                         {
+                            this.alert_credentials.Visibility = Visibility.Visible;
+                            applyStatus = false;
                             break;
                         }
 
@@ -578,6 +580,7 @@ namespace NORLEVEL
                                 else if (he.ErrorCode > 0)
                                 {
                                     MessageBox.Show(this, he.Message, _MODULE_, MessageBoxButton.OK, MessageBoxImage.Error);
+                                    this.authentication_apply_button.IsEnabled = true;
                                     return;
                                 }
                             }
@@ -587,6 +590,9 @@ namespace NORLEVEL
                     catch (Exception ex)
                     {
                         Log.Trace("Exception : " + ex.Message);
+                        MessageBox.Show(this, ex.Message, _MODULE_, MessageBoxButton.OK, MessageBoxImage.Error);
+                        this.authentication_apply_button.IsEnabled = true;
+                        return;
                     }
                 }
                 List<AuthenticationList_ConfirmPassword> validAuthentication_List = new List<AuthenticationList_ConfirmPassword>();
@@ -631,12 +637,15 @@ namespace NORLEVEL
                             MessageBox.Show(this, he.Message, _MODULE_, MessageBoxButton.OK, MessageBoxImage.Error);
                         }
                         Log.Trace(he.Message);
+                        authentication_apply_button.IsEnabled = true;
                         return;
                     }
                 }
                 catch (Exception ex)
                 {
                     Log.Trace("Exception : " + ex.Message);
+                    MessageBox.Show(this, ex.Message, _MODULE_, MessageBoxButton.OK, MessageBoxImage.Error);
+                    authentication_apply_button.IsEnabled = true;
                 }
             }
         }
@@ -1090,6 +1099,7 @@ namespace NORLEVEL
                 {
                     this.authenticationFocus();
                     e.Cancel = true;
+                    return;
                 }
             }
             dispatcherTimer.Tick -= getaccentcolor;
@@ -1238,7 +1248,7 @@ namespace NORLEVEL
                         authenticationList = new List<AuthenticationList>();
                         authenticationList.Add(new AuthenticationList { Priority = 1, Scheme = Authentication.NOTUSED });
                         responseSettings.settings.AuthenticationList = authenticationList;
-                        authentication_Datagrid.ItemsSource = authenticationList;
+                        authentication_Datagrid.ItemsSource = selectedItem_Authentication;
                         this.ChangeApplyButtonAuthentication();
                         this.EnableAddbutton();
                     }
@@ -1331,6 +1341,8 @@ namespace NORLEVEL
             catch (Exception ex)
             {
                 Log.Trace("Exception : " + ex.Message);
+                this.busyIcon.Visibility = Visibility.Hidden;
+                MessageBox.Show(this, ex.Message, _MODULE_, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -1798,7 +1810,7 @@ namespace NORLEVEL
                 ChangeCursorFocus(this.authentication_Datagrid.SelectedIndex, 5);
             }
             TextBox textbox = sender as TextBox;
-            if (((e.Key == Key.Back) && textbox.Text.Count() > 0) || e.Key == Key.Delete)
+            if (((e.Key == Key.Back) && textbox.Text.Count() > 0) || ((e.Key == Key.Delete) && (textbox.SelectionLength > 0 || textbox.CaretIndex < textbox.Text.Length)))
             {
                 removeSelectedPasswordText(textbox.SelectionLength);
                 if (textbox.SelectionLength > 0)
@@ -1860,7 +1872,7 @@ namespace NORLEVEL
                 ChangeCursorFocus(this.authentication_Datagrid.SelectedIndex + 1, 1);
             }
             TextBox textbox = sender as TextBox;
-            if (((e.Key == Key.Back) && textbox.Text.Count() > 0) || e.Key == Key.Delete)
+            if (((e.Key == Key.Back) && textbox.Text.Count() > 0) || ((e.Key == Key.Delete) && (textbox.SelectionLength > 0 || textbox.CaretIndex < textbox.Text.Length)))
             {
                 removeSelectedConfirmPasswordText(textbox.SelectionLength);
                 if (textbox.SelectionLength > 0)
@@ -2017,7 +2029,7 @@ namespace NORLEVEL
             {
                 String s1 = "C:\\Program Files (x86)\\LANLETRA\\AutoUpdate";
                 String s2 = " 005";
-                DirectoryInfo di = new DirectoryInfo(@Path.GetDirectoryName(@s1));
+                FileInfo di = new FileInfo(@Path.Combine(@s1, "LANLETRAAutoUpdate.exe"));
                 Process process = new Process();
                 if (di.Exists)
                 {
@@ -2189,7 +2201,7 @@ namespace NORLEVEL
                     }
                 }
                 getSettings.AuthenticationList.Add(new AuthenticationList { Priority = count + 1, Scheme = Authentication.NOTUSED });
-                for (int i = 0; i < selectedItem_Authentication.Count; i++)
+                for (int i = count; i < selectedItem_Authentication.Count; i++)
                 {
                     getSettings.AuthenticationList.ElementAt(i).Identifier = selectedItem_Authentication.ElementAt(i).Identifier;
                     getSettings.AuthenticationList.ElementAt(i).Username = selectedItem_Authentication.ElementAt(i).Username;

@@ -468,8 +468,9 @@ namespace NORLEVEL
         {
             ulong convertEpoch = Convert.ToUInt64(TS);
 
+            // finer than microseconds (100 ns ticks, nanoseconds): scale down to the 10 digits of seconds
             if (TS.Length > 16)
-                convertEpoch /= 10000000000;
+                convertEpoch /= (ulong)Math.Pow(10, TS.Length - 10);
             else
                 convertEpoch /= 1000000;
 
