@@ -488,6 +488,10 @@ namespace NORLEVEL
                     if (DeployImageDataList.ElementAt(DeployImageList.SelectedIndex).IsSelectedImage)
                         start.IsEnabled = false;
 
+                    if (DeployImageList.SelectedIndex < checkedRow)
+                        checkedRow--;
+                    else if (DeployImageList.SelectedIndex == checkedRow)
+                        checkedRow = -1;
                     DeployImageDataList.RemoveAt(DeployImageList.SelectedIndex);
                 
                     DeployImageList.ItemsSource = DeployImageDataList;
@@ -511,6 +515,10 @@ namespace NORLEVEL
                 if (DeployImageDataList.ElementAt(DeployImageList.SelectedIndex).IsSelectedImage)
                     start.IsEnabled = false;
 
+                if (DeployImageList.SelectedIndex < checkedRow)
+                    checkedRow--;
+                else if (DeployImageList.SelectedIndex == checkedRow)
+                    checkedRow = -1;
                 DeployImageDataList.RemoveAt(DeployImageList.SelectedIndex);
 
                 DeployImageList.ItemsSource = DeployImageDataList;
@@ -763,6 +771,7 @@ namespace NORLEVEL
                     statusMessageTextBlock.Foreground = Brushes.Red;
                     statusMessageTextBlock.Text = deserializeOutput.error.ErrorMessage;
                 }
+                return;
             }
             BootTextImage_Save_Button.IsEnabled = false;
             return;
@@ -809,6 +818,10 @@ namespace NORLEVEL
                 if (ex.ErrorCode > 0) {
                     MessageBox.Show(this, ex.Message, _MODULE_, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
+                busyIcon.Visibility = Visibility.Hidden;
+                BootTextImage_Groupbox.Visibility = Visibility.Visible;
+                close.IsEnabled = true;
+                start.IsEnabled = true;
                 return;
             }
             busyIcon.Visibility = Visibility.Visible;
@@ -872,6 +885,7 @@ namespace NORLEVEL
                     statusMessageTextBlock.Foreground = Brushes.Red;
                     statusMessageTextBlock.Text = ex.Message;
                 }
+                await sendTextRedirectionCommand(Redirection_Action.Disable);
                 return;
             }
             
@@ -894,11 +908,13 @@ namespace NORLEVEL
             dispatcherTimer.Stop();
             process = StartPutty(connect, new EventHandler(Process_Exit));
             if (process != null)
-                totalPutty++;
+                System.Threading.Interlocked.Increment(ref totalPutty);
         }
 
         // Builds the PuTTY arguments of the Connect reply and starts "putty.exe" (TextRedirection starts it the same way).
         // Returns the process, whose Exited calls exited, or null when PuTTY does not start.
+        // An SSH password goes to PuTTY in a file of the user's temp folder (-pwfile), not on its command line
+        // where other processes can read it; the file is deleted when PuTTY exits or does not start.
         internal static Process StartPutty(TextRedirectionConnect connect, EventHandler exited)
         {
             TextRedirectionConnect textRedirectionConnectInfo = new TextRedirectionConnect();
@@ -906,11 +922,16 @@ namespace NORLEVEL
 
             string connectionmode = textRedirectionConnectInfo.RedirectionProtocol.ToLower();
             string putty_arguments = string.Empty;
+            string passwordFile = null;
 
             if (connectionmode.Equals("ssh"))
             {
                 if (textRedirectionConnectInfo.RedirectionUser != "" && textRedirectionConnectInfo.RedirectionPassword != "")
-                    putty_arguments = String.Format(@"-{0} -P ""{1}"" -l ""{2}"" -pw ""{3}"" ""{4}""",connectionmode,textRedirectionConnectInfo.RedirectionPort, textRedirectionConnectInfo.RedirectionUser, textRedirectionConnectInfo.RedirectionPassword, textRedirectionConnectInfo.Hostname);
+                {
+                    passwordFile = Path.GetTempFileName();
+                    File.WriteAllText(passwordFile, textRedirectionConnectInfo.RedirectionPassword);
+                    putty_arguments = String.Format(@"-{0} -P ""{1}"" -l ""{2}"" -pwfile ""{3}"" ""{4}""",connectionmode,textRedirectionConnectInfo.RedirectionPort, textRedirectionConnectInfo.RedirectionUser, passwordFile, textRedirectionConnectInfo.Hostname);
+                }
                 else
                     putty_arguments = String.Format(@"-{0} -P ""{1}"" ""{2}""",connectionmode,textRedirectionConnectInfo.RedirectionPort, textRedirectionConnectInfo.Hostname);
                 }
@@ -923,12 +944,16 @@ namespace NORLEVEL
                    
                     Process process = Process.Start(putty_path, putty_arguments);
                     process.EnableRaisingEvents = true;
+                    if (passwordFile != null)
+                        process.Exited += (sender, e) => File.Delete(passwordFile);
                     process.Exited += exited;
                     return process;
             }
             catch (Exception e) {
                 Log.Trace( "putty error: <"+putty_path+"> "+e.Message );
             }
+            if (passwordFile != null)
+                File.Delete(passwordFile);
             return null;
         }
 
@@ -936,7 +961,7 @@ namespace NORLEVEL
         // initiate process of disconnect text redirection
         private async void Process_Exit(object sender, EventArgs e)
         {
-            totalPutty--;
+            System.Threading.Interlocked.Decrement(ref totalPutty);
             string request = null;
             string command = Command.TEXTREDIRECTION;
             SerializeTextRedirectionRequest textRedirectionRequest = new SerializeTextRedirectionRequest();
@@ -1203,7 +1228,7 @@ namespace NORLEVEL
                             {
                                 if (splits.Length == 2)
                                 {
-                                    dict.Add(splits[0].Trim(), splits[1].Trim());
+                                    dict[splits[0].Trim()] = splits[1].Trim();
                                 }
                             }
                         }
@@ -1216,8 +1241,8 @@ namespace NORLEVEL
                         }
                     }
 
-                    DirectoryInfo iso = new DirectoryInfo(@"" + isoFolderPath);
-                    if (iso.Exists)
+                    DirectoryInfo iso = isoFolderPath.Length > 0 ? new DirectoryInfo(@"" + isoFolderPath) : null;
+                    if (iso != null && iso.Exists)
                     {
                         this.BootTextImage_on_ISO_Radiobutton.IsEnabled = true;
 

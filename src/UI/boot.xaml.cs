@@ -335,52 +335,67 @@ namespace NORLEVEL
                 string response = string.Empty;
                 string Isdefaultresponse = string.Empty;
                 string Isnextresponse = string.Empty;
-                if (newBootOrder.Count() != 0 && !IsDefaultchanged && !IsNextchanged)
+                try
                 {
-                    response_Async = SendBootConfigCommand(BootConfigRequest.BootConfig_Action.ChangeBootOrder, newBootOrder, elementName_Combobox.SelectedIndex);
-                    response = await response_Async;
+                    if (newBootOrder.Count() != 0 && !IsDefaultchanged && !IsNextchanged)
+                    {
+                        response_Async = SendBootConfigCommand(BootConfigRequest.BootConfig_Action.ChangeBootOrder, newBootOrder, elementName_Combobox.SelectedIndex);
+                        response = await response_Async;
+                    }
+                    if (newBootOrder.Count() != 0 && IsDefaultchanged && !IsNextchanged)
+                    {
+                        response_Async = SendBootConfigCommand(BootConfigRequest.BootConfig_Action.ChangeBootOrder, newBootOrder, elementName_Combobox.SelectedIndex);
+                        response = await response_Async;
+                        IsDefaultresponse_Async = SendDefaultConfigCommand(BootConfigRequest.BootConfig_Action.SetDefault, null, elementName_Combobox.SelectedIndex);
+                        Isdefaultresponse = await IsDefaultresponse_Async;
+                    }
+                    if (newBootOrder.Count() != 0 && IsDefaultchanged && IsNextchanged)
+                    {   
+                        response_Async = SendBootConfigCommand(BootConfigRequest.BootConfig_Action.ChangeBootOrder, newBootOrder, elementName_Combobox.SelectedIndex);
+                        response = await response_Async;
+                        IsNextresponse_Async = SendIsnextConfigCommand(BootConfigRequest.BootConfig_Action.SetNext, null, elementName_Combobox.SelectedIndex, ChangedNextConfiguration);
+                        Isnextresponse = await IsNextresponse_Async;
+                        IsDefaultresponse_Async = SendDefaultConfigCommand(BootConfigRequest.BootConfig_Action.SetDefault, null, elementName_Combobox.SelectedIndex);
+                        Isdefaultresponse = await IsDefaultresponse_Async;
+                    }
+                    if (newBootOrder.Count() != 0 && !IsDefaultchanged && IsNextchanged)
+                    {
+                        response_Async = SendBootConfigCommand(BootConfigRequest.BootConfig_Action.ChangeBootOrder, newBootOrder, elementName_Combobox.SelectedIndex);
+                        response = await response_Async;
+                        IsNextresponse_Async = SendIsnextConfigCommand(BootConfigRequest.BootConfig_Action.SetNext, null, elementName_Combobox.SelectedIndex, ChangedNextConfiguration);
+                        Isnextresponse = await IsNextresponse_Async;
+                    }
+                    if (newBootOrder.Count() == 0 && IsDefaultchanged && !IsNextchanged)
+                    {                    
+                        IsDefaultresponse_Async = SendDefaultConfigCommand(BootConfigRequest.BootConfig_Action.SetDefault, null, elementName_Combobox.SelectedIndex);
+                        Isdefaultresponse = await IsDefaultresponse_Async;
+                    }
+                    if (newBootOrder.Count() == 0 && IsDefaultchanged && IsNextchanged)
+                    {
+                        IsNextresponse_Async = SendIsnextConfigCommand(BootConfigRequest.BootConfig_Action.SetNext, null, elementName_Combobox.SelectedIndex, ChangedNextConfiguration);
+                        Isnextresponse = await IsNextresponse_Async;
+                        IsDefaultresponse_Async = SendDefaultConfigCommand(BootConfigRequest.BootConfig_Action.SetDefault, null, elementName_Combobox.SelectedIndex);
+                        Isdefaultresponse = await IsDefaultresponse_Async;
+                    }
+                    if (newBootOrder.Count() == 0 && !IsDefaultchanged && IsNextchanged)
+                    {
+                        IsNextresponse_Async = SendIsnextConfigCommand(BootConfigRequest.BootConfig_Action.SetNext, null, elementName_Combobox.SelectedIndex, ChangedNextConfiguration);
+                        Isnextresponse = await IsNextresponse_Async;
+                    }
                 }
-                if (newBootOrder.Count() != 0 && IsDefaultchanged && !IsNextchanged)
+                catch (Exception ex)
                 {
-                    response_Async = SendBootConfigCommand(BootConfigRequest.BootConfig_Action.ChangeBootOrder, newBootOrder, elementName_Combobox.SelectedIndex);
-                    response = await response_Async;
-                    IsDefaultresponse_Async = SendDefaultConfigCommand(BootConfigRequest.BootConfig_Action.SetDefault, null, elementName_Combobox.SelectedIndex);
-                    Isdefaultresponse = await IsDefaultresponse_Async;
+                    Log.Trace("ERROR : " + ex.Message);
+                    Connecting_Host_Label.Visibility = System.Windows.Visibility.Hidden;
+                    busyIcon.Visibility = System.Windows.Visibility.Hidden;
+                    LoadCanvas((int)BootConfigurationWindowCanvasItems.BootConfigurationResultCanvas);
+                    confirmationCanvas_Textblock_IsDefault.Visibility = System.Windows.Visibility.Collapsed;
+                    confirmationCanvas_Textblock_Isnext.Visibility = System.Windows.Visibility.Collapsed;
+                    confirmationCanvas_Textblock.Visibility = System.Windows.Visibility.Visible;
+                    confirmationCanvas_Textblock.Foreground = System.Windows.Media.Brushes.Red;
+                    confirmationCanvas_Textblock.Text = Utils.StringEndsWithDot(ex.Message);
+                    return;
                 }
-                if (newBootOrder.Count() != 0 && IsDefaultchanged && IsNextchanged)
-                {   
-                    response_Async = SendBootConfigCommand(BootConfigRequest.BootConfig_Action.ChangeBootOrder, newBootOrder, elementName_Combobox.SelectedIndex);
-                    response = await response_Async;
-                    IsNextresponse_Async = SendIsnextConfigCommand(BootConfigRequest.BootConfig_Action.SetNext, null, elementName_Combobox.SelectedIndex, ChangedNextConfiguration);
-                    Isnextresponse = await IsNextresponse_Async;
-                    IsDefaultresponse_Async = SendDefaultConfigCommand(BootConfigRequest.BootConfig_Action.SetDefault, null, elementName_Combobox.SelectedIndex);
-                    Isdefaultresponse = await IsDefaultresponse_Async;
-                }
-                if (newBootOrder.Count() != 0 && !IsDefaultchanged && IsNextchanged)
-                {
-                    response_Async = SendBootConfigCommand(BootConfigRequest.BootConfig_Action.ChangeBootOrder, newBootOrder, elementName_Combobox.SelectedIndex);
-                    response = await response_Async;
-                    IsNextresponse_Async = SendIsnextConfigCommand(BootConfigRequest.BootConfig_Action.SetNext, null, elementName_Combobox.SelectedIndex, ChangedNextConfiguration);
-                    Isnextresponse = await IsNextresponse_Async;
-                }
-                if (newBootOrder.Count() == 0 && IsDefaultchanged && !IsNextchanged)
-                {                    
-                    IsDefaultresponse_Async = SendDefaultConfigCommand(BootConfigRequest.BootConfig_Action.SetDefault, null, elementName_Combobox.SelectedIndex);
-                    Isdefaultresponse = await IsDefaultresponse_Async;
-                }
-                if (newBootOrder.Count() == 0 && IsDefaultchanged && IsNextchanged)
-                {
-                    IsNextresponse_Async = SendIsnextConfigCommand(BootConfigRequest.BootConfig_Action.SetNext, null, elementName_Combobox.SelectedIndex, ChangedNextConfiguration);
-                    Isnextresponse = await IsNextresponse_Async;
-                    IsDefaultresponse_Async = SendDefaultConfigCommand(BootConfigRequest.BootConfig_Action.SetDefault, null, elementName_Combobox.SelectedIndex);
-                    Isdefaultresponse = await IsDefaultresponse_Async;
-                }
-                if (newBootOrder.Count() == 0 && !IsDefaultchanged && IsNextchanged)
-                {
-                    IsNextresponse_Async = SendIsnextConfigCommand(BootConfigRequest.BootConfig_Action.SetNext, null, elementName_Combobox.SelectedIndex, ChangedNextConfiguration);
-                    Isnextresponse = await IsNextresponse_Async;
-                }
-                
 
                 Log.Debug("'" + Command.BOOTCONFIG + "' Completed.");
 

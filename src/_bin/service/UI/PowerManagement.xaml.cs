@@ -205,11 +205,13 @@ namespace NORLEVEL
                 TargetSupportedPowerStates_Response = await GetTargetSupportedPowerStates(selectedItemTargetID);
             } catch(Exception exception) {
                 Log.Debug(exception.Message);
+                throw;
             }
             try {
                 groupSupportedPowerStates_Response = await GetGroupSupportedPowerStates();
             } catch(Exception exception) {
                 Log.Debug(exception.Message);
+                throw;
             }
             
             return true;
@@ -858,6 +860,13 @@ namespace NORLEVEL
             } catch (Exception exception) {
                 Log.Trace("Exception: " + exception.Message);
                 Log.Debug(exception.StackTrace);
+                busyIcon.Visibility = Visibility.Hidden;
+                Apply_PowerState.Visibility = Visibility.Hidden;
+                confirmation_canvas.Visibility = Visibility.Visible;
+                confirmationCanvas_Textblock.Foreground = Brushes.Red;
+                confirmationCanvas_Textblock.Text = Utils.StringEndsWithDot(exception.Message);
+                back.IsEnabled = true;
+                finish.IsEnabled = true;
             }
         }
 
@@ -1307,7 +1316,7 @@ namespace NORLEVEL
                 confirmation_canvas.Visibility = Visibility.Visible;
                 busyIcon.Visibility = Visibility.Hidden;
                 confirmationCanvas_Textblock.Foreground = Brushes.Red;
-                confirmationCanvas_Textblock.Text = deserializeOutput.error != null ? deserializeOutput.error.ErrorMessage : exception.Message;
+                confirmationCanvas_Textblock.Text = deserializeOutput.error != null && deserializeOutput.error.ErrorCode != 0 ? deserializeOutput.error.ErrorMessage : exception.Message;
                 finish.IsEnabled = true;
             }
         }

@@ -153,6 +153,8 @@ namespace NORLEVEL
                     e.Cancel = true;
                 }
             }
+            if (e.Cancel)
+                return;
             dispatcherTimer.Tick -= new EventHandler(getaccentcolor);
             dispatcherTimer.Stop();
             Log.Trace("DASH Firmware upgrade window closed");
@@ -537,6 +539,14 @@ namespace NORLEVEL
                     {
                         apply.IsEnabled = false;
                     }
+                    if (FirmwareUpgrade_Datagrid.SelectedIndex < checkedRow)
+                    {
+                        checkedRow--;
+                    }
+                    else if (FirmwareUpgrade_Datagrid.SelectedIndex == checkedRow)
+                    {
+                        checkedRow = -1;
+                    }
                     DeployImageDataList.RemoveAt(FirmwareUpgrade_Datagrid.SelectedIndex);
                     FirmwareUpgrade_Datagrid.ItemsSource = DeployImageDataList;
                     FirmwareUpgrade_Datagrid.Items.Refresh();
@@ -566,6 +576,14 @@ namespace NORLEVEL
                     if (DeployImageDataList.ElementAt(FirmwareUpgrade_Datagrid.SelectedIndex).IsSelectedImage == true)
                     {
                         apply.IsEnabled = false;
+                    }
+                    if (FirmwareUpgrade_Datagrid.SelectedIndex < checkedRow)
+                    {
+                        checkedRow--;
+                    }
+                    else if (FirmwareUpgrade_Datagrid.SelectedIndex == checkedRow)
+                    {
+                        checkedRow = -1;
                     }
                     DeployImageDataList.RemoveAt(FirmwareUpgrade_Datagrid.SelectedIndex);
                     FirmwareUpgrade_Datagrid.ItemsSource = DeployImageDataList;
@@ -829,6 +847,7 @@ namespace NORLEVEL
                     statusMessageTextBlock.Foreground = Brushes.Red;
                     statusMessageTextBlock.Text = deserializeOutput.error.ErrorMessage;
                 }
+                return;
             }
             this.FirmwareUpgrade_Save_Button.IsEnabled = false;
         }
@@ -911,11 +930,23 @@ namespace NORLEVEL
                         return ex.Message;
                     }
                 }
+                else
+                {
+                    statusMessageTextBlock.Visibility = Visibility.Visible;
+                    statusMessageTextBlock.Foreground = Brushes.Red;
+                    statusMessageTextBlock.Text = Global.rmLookup.GetString("URL_Empty");
+                    return statusMessageTextBlock.Text;
+                }
 
             }
             catch (Exception _deserialerror)
             {
                 Log.Trace("Error : " + _deserialerror.Message);
+                confirmationCanvas_Textblock.Foreground = System.Windows.Media.Brushes.Red;
+                confirmationCanvas_Textblock.Text = Utils.StringEndsWithDot(_deserialerror.Message);
+                confirmationCanvas_Textblock.Visibility = System.Windows.Visibility.Visible;
+                LoadCanvas(1);
+                return _deserialerror.Message;
             }            
             finally
             {
@@ -996,6 +1027,10 @@ namespace NORLEVEL
                     catch (Exception ex)
                     {
                         Log.Trace("Exception : " + ex.Message);
+                        statusMessageTextBlock.Visibility = Visibility.Visible;
+                        statusMessageTextBlock.Foreground = Brushes.Red;
+                        statusMessageTextBlock.Text = ex.Message;
+                        errorResponse = ex.Message;
                     }
 
                     #endregion
@@ -1004,6 +1039,10 @@ namespace NORLEVEL
             catch (Exception ex)
             {
                 Log.Trace("Exception : " + ex.Message);
+                statusMessageTextBlock.Visibility = Visibility.Visible;
+                statusMessageTextBlock.Foreground = Brushes.Red;
+                statusMessageTextBlock.Text = ex.Message;
+                errorResponse = ex.Message;
             }
             return errorResponse;
         }
@@ -1241,7 +1280,7 @@ namespace NORLEVEL
                             {
                                 if (parts.Length == 2)
                                 {
-                                    dict.Add(parts[0].Trim(), parts[1].Trim());
+                                    dict[parts[0].Trim()] = parts[1].Trim();
                                 }
                             }
                         }
@@ -1254,8 +1293,8 @@ namespace NORLEVEL
                         }
                     }
 
-                    DirectoryInfo dirInfo1 = new DirectoryInfo(isoFolderPath);
-                    if (dirInfo1.Exists == false)
+                    DirectoryInfo dirInfo1 = isoFolderPath.Length > 0 ? new DirectoryInfo(isoFolderPath) : null;
+                    if (dirInfo1 == null || dirInfo1.Exists == false)
                     {
                         FirmwareUpgrade_on_ISO_Radiobutton.IsEnabled = true;
                         return;

@@ -329,8 +329,7 @@ namespace NORLEVEL
                     {
                         USBRedirectionEmumerate usb_Redirection_Emumerate = new USBRedirectionEmumerate();
                         usb_Redirection_Emumerate = deserializedResponse.USB_instances[counter];
-                        string receivedRedirectionSAPName = deserializedResponse.USB_instances[counter].RedirectionSAPName.ToString();
-                        if (usb_Redirection_Emumerate == null)
+                        if (usb_Redirection_Emumerate == null || usb_Redirection_Emumerate.RedirectionSAPName == null)
                         {
                             Log.Trace("USB Redirection data found in the resposnse is not valid.");
                             USBredirection_Groupbox.Visibility = Visibility.Hidden;
@@ -341,6 +340,7 @@ namespace NORLEVEL
                             LoadCanvas(1);
                             return;
                         }
+                        string receivedRedirectionSAPName = deserializedResponse.USB_instances[counter].RedirectionSAPName.ToString();
 
                         System_USB_Redirection_Instance_ComboBox.Items.Add(receivedRedirectionSAPName);
                         usbRedirectionEnumeration_List.Add(usb_Redirection_Emumerate);
@@ -419,6 +419,10 @@ namespace NORLEVEL
                 {
                     URL_current_string = FetchURL.strURLISO;
                 }
+                else if (USBredirection_on_Group_Radiobutton.IsChecked == true)
+                {
+                    URL_current_string = Group_present_URL_Textbox.Text;
+                }
             }
             else if (uiMode == USBUIMode.Group)
             {
@@ -477,7 +481,7 @@ namespace NORLEVEL
                     alert_System_present_URL.Visibility = Visibility.Visible;
                 }
             }
-            if (uiMode == USBUIMode.Group)
+            if (uiMode == USBUIMode.Group || uiMode == USBUIMode.Both)
             {
                 if (USBredirection_on_Group_Radiobutton.IsChecked == true)
                 {
@@ -611,11 +615,11 @@ namespace NORLEVEL
             USBredirection_Groupbox.Visibility = Visibility.Hidden;
             USB_Redirection_URL_Label.Visibility = Visibility.Hidden;
 
-            if (uiMode == USBUIMode.Target || uiMode == USBUIMode.Both)
+            if ((uiMode == USBUIMode.Target || uiMode == USBUIMode.Both) && usbRedirectionAction_Group == Redirection_Action.Default)
             {
                 response_Async = sendUSBRedirectionCommand(usbRedirectionAction_System, USBUri);
             }
-            else if (uiMode == USBUIMode.Group)
+            else if (uiMode == USBUIMode.Group || uiMode == USBUIMode.Both)
             {
                 response_Async = sendUSBRedirectionGroupCommand(usbRedirectionAction_Group, USBUri);
             }
@@ -649,7 +653,7 @@ namespace NORLEVEL
             }
 
             string response = null;
-            if (USBredirection_on_System_Radiobutton.IsChecked == true || uiMode == USBUIMode.Target || uiMode == USBUIMode.Both)
+            if (USBredirection_on_System_Radiobutton.IsChecked == true || uiMode == USBUIMode.Target || (uiMode == USBUIMode.Both && USBredirection_on_Group_Radiobutton.IsChecked != true))
             {
                 response = await Connect_Disconnect(Redirection_Action.Connect, Redirection_Action.Default, URL_current_string);
                 confirmationCanvas_Textblock.Foreground = Brushes.Green;
@@ -694,7 +698,7 @@ namespace NORLEVEL
             GetCurrentURL();
 
             string response = null;
-            if (USBredirection_on_System_Radiobutton.IsChecked == true || uiMode == USBUIMode.Target || uiMode == USBUIMode.Both)
+            if (USBredirection_on_System_Radiobutton.IsChecked == true || uiMode == USBUIMode.Target || (uiMode == USBUIMode.Both && USBredirection_on_Group_Radiobutton.IsChecked != true))
             {
                 response = await Connect_Disconnect(Redirection_Action.Disable, Redirection_Action.Default, URL_current_string);
                 confirmationCanvas_Textblock.Foreground = Brushes.Green;
@@ -884,7 +888,7 @@ namespace NORLEVEL
                             {
                                 if (pair.Length == 2)
                                 {
-                                    keyValue.Add(pair[0].Trim(), pair[1].Trim());
+                                    keyValue[pair[0].Trim()] = pair[1].Trim();
                                     continue;
                                 }
                             }
@@ -897,8 +901,8 @@ namespace NORLEVEL
                             isoFolderPath = entry.Value;
                         }
                     }
-                    System.IO.DirectoryInfo dirInfo2 = new System.IO.DirectoryInfo(isoFolderPath);
-                    if (dirInfo2.Exists)
+                    System.IO.DirectoryInfo dirInfo2 = isoFolderPath.Length > 0 ? new System.IO.DirectoryInfo(isoFolderPath) : null;
+                    if (dirInfo2 != null && dirInfo2.Exists)
                     {
                         USBredirection_on_ISO_Radiobutton.IsEnabled = true;
                         {
