@@ -235,9 +235,9 @@ namespace NORLEVEL
             List<Tuple<string, string>> iCaclsCommands = new List<Tuple<string, string>>();
 
             iCaclsCommands.Add(new Tuple<string, string>("icacls.exe", string.Format("\"{0}\" /Inheritance:r", sshkeypath)));
-            iCaclsCommands.Add(new Tuple<string, string>("icacls.exe", string.Format("\"{0}\" /Grant {1}:F", sshkeypath, currentUsername)));
+            iCaclsCommands.Add(new Tuple<string, string>("icacls.exe", string.Format("\"{0}\" /Grant \"{1}:F\"", sshkeypath, currentUsername)));
             iCaclsCommands.Add(new Tuple<string, string>("TakeOwn", string.Format("/F \"{0}\"", sshkeypath)));
-            iCaclsCommands.Add(new Tuple<string, string>("icacls.exe", string.Format("\"{0}\" /Grant:r  {1}:F", sshkeypath, currentUsername)));
+            iCaclsCommands.Add(new Tuple<string, string>("icacls.exe", string.Format("\"{0}\" /Grant:r  \"{1}:F\"", sshkeypath, currentUsername)));
             iCaclsCommands.Add(new Tuple<string, string>("icacls.exe", string.Format("\"{0}\" /Remove:g \"Authenticated Users\" BUILTIN\\Administrators BUILTIN Everyone System Users", sshkeypath)));
             iCaclsCommands.Add(new Tuple<string, string>("icacls.exe", string.Format("\"{0}\"", sshkeypath)));
 
@@ -342,8 +342,24 @@ namespace NORLEVEL
             }, ref request);
 
 
-            httprequest = Global.ConstructHttpRequest(command, request);
-            string httpResponse = await Global.RestRequestAsync(httprequest);
+            string httpResponse;
+            try
+            {
+                httprequest = Global.ConstructHttpRequest(command, request);
+                httpResponse = await Global.RestRequestAsync(httprequest);
+            }
+            catch (Exception ex)
+            {
+                Log.Trace(ex.Message);
+                busyIcon.Visibility = Visibility.Hidden;
+                BootToBIOS_Groupbox.Visibility = Visibility.Hidden;
+                confirmationCanvas_Textblock.Foreground = Brushes.Red;
+                confirmation_canvas.Visibility = Visibility.Visible;
+                confirmationCanvas_Textblock.Text = "KVM redirection failed.";
+                start.IsEnabled = false;
+                close.IsEnabled = true;
+                return;
+            }
             Log.Debug("'" + command + "' completed of target id = " + targetID);
 
 
@@ -451,8 +467,25 @@ namespace NORLEVEL
             JsonSerializable<SerializeKVMRedirectionRequest>.Serialize(KVMRedirectionRequest, ref request);
 
             Log.Debug("Sending '" + command + "' Start sending");
-            httprequest = Global.ConstructHttpRequest(command, request);
-            string httpResponse1 = await Global.RestRequestAsync(httprequest);
+            string httpResponse1;
+            try
+            {
+                httprequest = Global.ConstructHttpRequest(command, request);
+                httpResponse1 = await Global.RestRequestAsync(httprequest);
+            }
+            catch (Exception ex)
+            {
+                Log.Trace(ex.Message);
+                busyIcon.Visibility = Visibility.Hidden;
+                Fetching_BootToBIOS_Label.Visibility = Visibility.Hidden;
+                BootToBIOS_Groupbox.Visibility = Visibility.Hidden;
+                confirmationCanvas_Textblock.Foreground = Brushes.Red;
+                confirmation_canvas.Visibility = Visibility.Visible;
+                confirmationCanvas_Textblock.Text = "KVM redirection failed.";
+                start.IsEnabled = false;
+                close.IsEnabled = true;
+                return;
+            }
             Log.Trace("Response received from service: '" + httpResponse1 + "'");
             Log.Trace("Response received for '" + command + "'");
 
@@ -610,6 +643,7 @@ namespace NORLEVEL
                     {
                         Log.Trace(viewerName + " launched failed. path '" + fileName + "' and args: " + arguments);
                         Log.Trace(viewerName + " exception " + exception.Message);
+                        throw;
                     }
                 }
             }
@@ -679,48 +713,55 @@ namespace NORLEVEL
         {
             if (sendSSHCloseCommand)
                 return;
+            sendSSHCloseCommand = true;
             string request = null;
             string command = "dash-KVMRedirection";
             SerializeKVMRedirectionRequest KVMRedirectionRequest = new SerializeKVMRedirectionRequest();
 
             Session session = new Session();
-            string sessionId = await Global.SESSIONIDJSON;
-            JsonSerializable<Session>.Deserialize(ref session, sessionId);
-
-            KVMRedirectionRequest.session.UniqueID = session.UniqueID;
-            KVMRedirectionRequest.KVM_redirection_request.TargetID = (uint)targetID;
-            KVMRedirectionRequest.KVM_redirection_request.RedirectionAction = Redirection_Action.SessionEnd;
-            KVMRedirectionRequest.KVM_redirection_request.RedirectionInstance = (uint)redirection_Instance;
-            JsonSerializable<SerializeKVMRedirectionRequest>.Serialize(KVMRedirectionRequest, ref request);
-
-            Log.Debug("Sending '" + command + "' SessionEnd ");
-            httprequest = Global.ConstructHttpRequest(command, request);
-            string httpResponse = await Global.RestRequestAsync(httprequest);
-            Log.Trace("Response received for '" + command + "'Redirection_Action - " + Redirection_Action.SessionEnd);
-
-            DeserializeRestError deserializeRestError = new DeserializeRestError();
-            DeserializeRestErrorStrings deserializeRestErrorStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(httpResponse, typeof(DeserializeRestErrorStrings));
-            deserializeRestError.error = new WinError();
-            deserializeRestError.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeRestErrorStrings.error, typeof(WinError));
             try
             {
-                Global.CheckForHostErrorRest(deserializeRestError.error);
-            }
-            catch (HostException HostEx)
-            {
-                Dispatcher.Invoke(() =>
+                string sessionId = await Global.SESSIONIDJSON;
+                JsonSerializable<Session>.Deserialize(ref session, sessionId);
+
+                KVMRedirectionRequest.session.UniqueID = session.UniqueID;
+                KVMRedirectionRequest.KVM_redirection_request.TargetID = (uint)targetID;
+                KVMRedirectionRequest.KVM_redirection_request.RedirectionAction = Redirection_Action.SessionEnd;
+                KVMRedirectionRequest.KVM_redirection_request.RedirectionInstance = (uint)redirection_Instance;
+                JsonSerializable<SerializeKVMRedirectionRequest>.Serialize(KVMRedirectionRequest, ref request);
+
+                Log.Debug("Sending '" + command + "' SessionEnd ");
+                httprequest = Global.ConstructHttpRequest(command, request);
+                string httpResponse = await Global.RestRequestAsync(httprequest);
+                Log.Trace("Response received for '" + command + "'Redirection_Action - " + Redirection_Action.SessionEnd);
+
+                DeserializeRestError deserializeRestError = new DeserializeRestError();
+                DeserializeRestErrorStrings deserializeRestErrorStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(httpResponse, typeof(DeserializeRestErrorStrings));
+                deserializeRestError.error = new WinError();
+                deserializeRestError.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeRestErrorStrings.error, typeof(WinError));
+                try
                 {
-                    if (HostEx.ErrorCode > 0)
+                    Global.CheckForHostErrorRest(deserializeRestError.error);
+                }
+                catch (HostException HostEx)
+                {
+                    Dispatcher.Invoke(() =>
                     {
-                        Log.Trace(HostEx.Message);
-                    }
-                    else
-                    {
-                        Log.Trace("KVM session ended with error.");
-                    }
-                });
+                        if (HostEx.ErrorCode > 0)
+                        {
+                            Log.Trace(HostEx.Message);
+                        }
+                        else
+                        {
+                            Log.Trace("KVM session ended with error.");
+                        }
+                    });
+                }
             }
-            sendSSHCloseCommand = true;
+            catch (Exception ex)
+            {
+                Log.Trace("ERROR : " + ex.Message);
+            }
         }
 
         private async void Process_Exit_SSH(object sender, EventArgs e)

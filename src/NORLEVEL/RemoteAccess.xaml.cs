@@ -433,7 +433,7 @@ namespace NORLEVEL
             {
                 Log.Debug(he.Message);
 				string message = Global.rmLookup.GetString("AMCServiceErrorMessage");
-				MessageBox.Show(this, message, Global.APPNAME, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+				this.Dispatcher.Invoke((Action)(() => MessageBox.Show(this, message, Global.APPNAME, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK)));
                 throw;
             }
             return Deserialized.targetIDPassword.Password;
@@ -441,33 +441,41 @@ namespace NORLEVEL
 
         public async void sendPasswordToNamedPipeAsync()
         {
-
-            string password = await GetTargetPasswordForTargetID();
-            string message = password;
-            Task[] taskArray = new Task[1];
-            for (int i = 0; i < taskArray.Length; i++)
+            try
             {
-                taskArray[i] = Task.Run(() =>
+                string password = await GetTargetPasswordForTargetID();
+                string message = password;
+                Task[] taskArray = new Task[1];
+                for (int i = 0; i < taskArray.Length; i++)
                 {
-                    PipeSecurity pipeSecurity = new PipeSecurity();
-                    using (WindowsIdentity currentIdentity = WindowsIdentity.GetCurrent())
+                    taskArray[i] = Task.Run(() =>
                     {
-                        pipeSecurity.AddAccessRule(new PipeAccessRule(currentIdentity.User, PipeAccessRights.FullControl, AccessControlType.Allow));
-                    }
-                    pipeSecurity.AddAccessRule(new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null), PipeAccessRights.FullControl, AccessControlType.Allow));
-                    var SendPassPipe = NamedPipeServerStreamAcl.Create("myLANLETRANamedPipe", PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.None, 0, 0, pipeSecurity);
-                    StreamReader streamReader = new StreamReader(SendPassPipe);
+                        PipeSecurity pipeSecurity = new PipeSecurity();
+                        using (WindowsIdentity currentIdentity = WindowsIdentity.GetCurrent())
+                        {
+                            pipeSecurity.AddAccessRule(new PipeAccessRule(currentIdentity.User, PipeAccessRights.FullControl, AccessControlType.Allow));
+                        }
+                        pipeSecurity.AddAccessRule(new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null), PipeAccessRights.FullControl, AccessControlType.Allow));
+                        using (var SendPassPipe = NamedPipeServerStreamAcl.Create("myLANLETRANamedPipe", PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.None, 0, 0, pipeSecurity))
+                        {
+                            StreamReader streamReader = new StreamReader(SendPassPipe);
 
-                    SendPassPipe.WaitForConnection();
-                    StreamWriter streamWriter = new StreamWriter(SendPassPipe);
-                    streamWriter.Write(message);
-                    streamWriter.Write('\0');
-                    streamWriter.Flush();
-                    SendPassPipe.WaitForPipeDrain();
-                    SendPassPipe.Dispose();
-                });
+                            SendPassPipe.WaitForConnection();
+                            StreamWriter streamWriter = new StreamWriter(SendPassPipe);
+                            streamWriter.Write(message);
+                            streamWriter.Write('\0');
+                            streamWriter.Flush();
+                            SendPassPipe.WaitForPipeDrain();
+                            SendPassPipe.Dispose();
+                        }
+                    });
+                }
+                Task.WaitAll(taskArray);
             }
-            Task.WaitAll(taskArray);
+            catch (Exception ex)
+            {
+                Log.Trace("ERROR : " + ex.Message);
+            }
         }
 
         /// <summary>
@@ -540,7 +548,7 @@ namespace NORLEVEL
             }
 
             RestResponse.error = (WinError)JSONDoubleSerializable.ReadToObject(jsonstrResponse.error, typeof(WinError));
-            if (RestResponse.KVM_instances == null)
+            if (RestResponse.KVM_instances.Count == 0 && RestResponse.error.ErrorCode != 0)
             {
                 remoteAccessCheckSessionState.Text = RestResponse.error.ErrorMessage;
                 kvmRedirectionNotSupported();

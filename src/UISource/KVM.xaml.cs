@@ -233,8 +233,23 @@ namespace NORLEVEL
             KVMRedirectionRequest.KVM_redirection_request.RedirectionInstance = (uint)redirection_Instance;
             JsonSerializable<SerializeKVMRedirectionRequest>.Serialize(KVMRedirectionRequest, ref json);
             Log.Debug("Sending '" + command + "' Start sending");
-            httprequest = Global.ConstructHttpRequest(command, json);
-            string output = await Global.RestRequestAsync(httprequest);
+            string output;
+            try
+            {
+                httprequest = Global.ConstructHttpRequest(command, json);
+                output = await Global.RestRequestAsync(httprequest);
+            }
+            catch (Exception ex)
+            {
+                Log.Trace("ERROR : " + ex.Message);
+                busyIcon.Visibility = Visibility.Hidden;
+                Fetching_BootToBIOS_Label.Visibility = Visibility.Hidden;
+                confirmationCanvas_Textblock.Foreground = System.Windows.Media.Brushes.Red;
+                confirmation_canvas.Visibility = Visibility.Visible;
+                confirmationCanvas_Textblock.Text = Utils.StringEndsWithDot(ex.Message.ToString());
+                close.IsEnabled = true;
+                return;
+            }
             Log.Trace("Response received for '" + command + "'");
 
             busyIcon.Visibility = Visibility.Hidden;
@@ -248,12 +263,12 @@ namespace NORLEVEL
             deserializeOutput.KVM_start = new KVMRedirectionStart();
             deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeStringOutput.error, typeof(WinError));
 
-            if (deserializeStringOutput.KVM_start != null)
+            if (deserializeStringOutput.KVM_start != null || deserializeOutput.error.ErrorCode != 0)
             {
-                deserializeOutput.KVM_start = (KVMRedirectionStart)JSONDoubleSerializable.ReadToObject(deserializeStringOutput.KVM_start, typeof(KVMRedirectionStart));
                 try
                 {
                     Global.CheckForHostErrorRest(deserializeOutput.error);
+                    deserializeOutput.KVM_start = (KVMRedirectionStart)JSONDoubleSerializable.ReadToObject(deserializeStringOutput.KVM_start, typeof(KVMRedirectionStart));
                     targetHostName = deserializeOutput.KVM_start.IP4Address.ToString();
                     portNumber = deserializeOutput.KVM_start.RedirectionPort;
                 }
@@ -356,7 +371,7 @@ namespace NORLEVEL
         private void StartSSHConnection(string cwd, string kvmkeypath)
         {
             string command = System.IO.Path.Combine(cwd, "ssh.exe");
-            var arguments = string.Format("-i \"{0}\" -o StrictHostKeyChecking=no -L 6900:{1}:5900 kvm@{1}", kvmkeypath, targetHostName);
+            var arguments = string.Format("-i \"{0}\" -o StrictHostKeyChecking=accept-new -L 6900:{1}:5900 kvm@{1}", kvmkeypath, targetHostName);
             m_pSSHProcess = RunCommand(command, arguments);            
             Log.Trace("SSH connection launched for host " + targetHostName);
         }
@@ -444,47 +459,54 @@ namespace NORLEVEL
         private async void Send_KVM_Close_Command()
         {
             if (sendSSHCloseCommand) return;
+            sendSSHCloseCommand = true;
             string json = null;
             string command = "dash-KVMRedirection";
             SerializeKVMRedirectionRequest KVMRedirectionRequest = new SerializeKVMRedirectionRequest();
             Session Session = new Session();
 
-            JsonSerializable<Session>.Deserialize(ref Session, await Global.SESSIONIDJSON);
-            KVMRedirectionRequest.session.UniqueID = Session.UniqueID;
-            KVMRedirectionRequest.KVM_redirection_request.TargetID = (uint)targetID;
-            KVMRedirectionRequest.KVM_redirection_request.RedirectionAction = Redirection_Action.SessionEnd;
-            KVMRedirectionRequest.KVM_redirection_request.RedirectionInstance = (uint)redirection_Instance;
-            JsonSerializable<SerializeKVMRedirectionRequest>.Serialize(KVMRedirectionRequest, ref json);
-            Log.Debug("Sending '" + command + "' SessionEnd ");
-            httprequest = Global.ConstructHttpRequest(command, json);
-            string output = await Global.RestRequestAsync(httprequest);
-            Log.Trace("Response received for '" + command + "'Redirection_Action - " + KVMRedirectionRequest.KVM_redirection_request.RedirectionAction.ToString());
-
-
-            DeserializeRestError deserializeOutput = new DeserializeRestError();
-
-            DeserializeRestErrorStrings deserializeStringOutput = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(output, typeof(DeserializeRestErrorStrings));
-            deserializeOutput.error = new WinError();
-            deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeStringOutput.error, typeof(WinError));
             try
             {
-                Global.CheckForHostErrorRest(deserializeOutput.error);
-            }
-            catch (HostException ex)
-            {
-                Dispatcher.Invoke(new Action(() =>
+                JsonSerializable<Session>.Deserialize(ref Session, await Global.SESSIONIDJSON);
+                KVMRedirectionRequest.session.UniqueID = Session.UniqueID;
+                KVMRedirectionRequest.KVM_redirection_request.TargetID = (uint)targetID;
+                KVMRedirectionRequest.KVM_redirection_request.RedirectionAction = Redirection_Action.SessionEnd;
+                KVMRedirectionRequest.KVM_redirection_request.RedirectionInstance = (uint)redirection_Instance;
+                JsonSerializable<SerializeKVMRedirectionRequest>.Serialize(KVMRedirectionRequest, ref json);
+                Log.Debug("Sending '" + command + "' SessionEnd ");
+                httprequest = Global.ConstructHttpRequest(command, json);
+                string output = await Global.RestRequestAsync(httprequest);
+                Log.Trace("Response received for '" + command + "'Redirection_Action - " + KVMRedirectionRequest.KVM_redirection_request.RedirectionAction.ToString());
+
+
+                DeserializeRestError deserializeOutput = new DeserializeRestError();
+
+                DeserializeRestErrorStrings deserializeStringOutput = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(output, typeof(DeserializeRestErrorStrings));
+                deserializeOutput.error = new WinError();
+                deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeStringOutput.error, typeof(WinError));
+                try
                 {
-                    if (ex.ErrorCode > 0)
+                    Global.CheckForHostErrorRest(deserializeOutput.error);
+                }
+                catch (HostException ex)
+                {
+                    Dispatcher.Invoke(new Action(() =>
                     {
-                        Log.Trace(ex.Message);
-                    }
-                    else
-                    {
-                        Log.Trace("KVM session ended with error.");
-                    }
-                }));
+                        if (ex.ErrorCode > 0)
+                        {
+                            Log.Trace(ex.Message);
+                        }
+                        else
+                        {
+                            Log.Trace("KVM session ended with error.");
+                        }
+                    }));
+                }
             }
-            sendSSHCloseCommand = true;
+            catch (Exception ex)
+            {
+                Log.Trace("ERROR : " + ex.Message);
+            }
         }
 
         private void LaunchRTKViewerLauncher()
@@ -597,40 +619,47 @@ namespace NORLEVEL
             SerializeKVMRedirectionRequest KVMRedirectionRequest = new SerializeKVMRedirectionRequest();
             Session Session = new Session();
 
-            JsonSerializable<Session>.Deserialize(ref Session, await Global.SESSIONIDJSON);
-            KVMRedirectionRequest.session.UniqueID = Session.UniqueID;
-            KVMRedirectionRequest.KVM_redirection_request.TargetID = (uint)targetID;
-            KVMRedirectionRequest.KVM_redirection_request.RedirectionAction = Redirection_Action.Disable;
-            KVMRedirectionRequest.KVM_redirection_request.RedirectionInstance = (uint)redirection_Instance;
-            JsonSerializable<SerializeKVMRedirectionRequest>.Serialize(KVMRedirectionRequest, ref json);
-            Log.Debug("Sending '" + command + "' Disable");
-            httprequest = Global.ConstructHttpRequest(command, json);
-            string output = await Global.RestRequestAsync(httprequest);
-            Log.Trace("Response received for '" + command + "'Redirection_Action - " + KVMRedirectionRequest.KVM_redirection_request.RedirectionAction.ToString());
-            RemoveProcess();
-
-            DeserializeRestError deserializeOutput = new DeserializeRestError();
-
-            DeserializeRestErrorStrings deserializeStringOutput = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(output, typeof(DeserializeRestErrorStrings));
-            deserializeOutput.error = new WinError();
-            deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeStringOutput.error, typeof(WinError));
             try
             {
-                Global.CheckForHostErrorRest(deserializeOutput.error);
-            }
-            catch (HostException ex)
-            {
-                Dispatcher.Invoke(new Action(() =>
+                JsonSerializable<Session>.Deserialize(ref Session, await Global.SESSIONIDJSON);
+                KVMRedirectionRequest.session.UniqueID = Session.UniqueID;
+                KVMRedirectionRequest.KVM_redirection_request.TargetID = (uint)targetID;
+                KVMRedirectionRequest.KVM_redirection_request.RedirectionAction = Redirection_Action.Disable;
+                KVMRedirectionRequest.KVM_redirection_request.RedirectionInstance = (uint)redirection_Instance;
+                JsonSerializable<SerializeKVMRedirectionRequest>.Serialize(KVMRedirectionRequest, ref json);
+                Log.Debug("Sending '" + command + "' Disable");
+                httprequest = Global.ConstructHttpRequest(command, json);
+                string output = await Global.RestRequestAsync(httprequest);
+                Log.Trace("Response received for '" + command + "'Redirection_Action - " + KVMRedirectionRequest.KVM_redirection_request.RedirectionAction.ToString());
+                RemoveProcess();
+
+                DeserializeRestError deserializeOutput = new DeserializeRestError();
+
+                DeserializeRestErrorStrings deserializeStringOutput = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(output, typeof(DeserializeRestErrorStrings));
+                deserializeOutput.error = new WinError();
+                deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeStringOutput.error, typeof(WinError));
+                try
                 {
-                    if (ex.ErrorCode > 0)
+                    Global.CheckForHostErrorRest(deserializeOutput.error);
+                }
+                catch (HostException ex)
+                {
+                    Dispatcher.Invoke(new Action(() =>
                     {
-                        Log.Trace(ex.Message);
-                    }
-                    else
-                    {
-                        Log.Trace("KVM session ended with error.");
-                    }
-                }));
+                        if (ex.ErrorCode > 0)
+                        {
+                            Log.Trace(ex.Message);
+                        }
+                        else
+                        {
+                            Log.Trace("KVM session ended with error.");
+                        }
+                    }));
+                }
+            }
+            catch (Exception ex)
+            {
+                Log.Trace("ERROR : " + ex.Message);
             }
         }
 
@@ -889,6 +918,8 @@ namespace NORLEVEL
 
         public async void sendPasswordToNamedPipeAsync()
         {
+            try
+            {
                 string pwd = await GetTargetPasswordForTargetID();
                 Task[] taskAy = new Task[1];
 
@@ -897,18 +928,31 @@ namespace NORLEVEL
                     string ndmsg = pwd;
                     taskAy[task] = Task.Run(() =>
                     {
-                        NamedPipeServerStream ps = new NamedPipeServerStream("myLANLETRANamedPipe", PipeDirection.InOut, 1, PipeTransmissionMode.Byte);
-                        StreamReader sr = new StreamReader(ps);
-                        ps.WaitForConnection();
+                        PipeSecurity pipeSecurity = new PipeSecurity();
+                        using (WindowsIdentity currentIdentity = WindowsIdentity.GetCurrent())
+                        {
+                            pipeSecurity.AddAccessRule(new PipeAccessRule(currentIdentity.User, PipeAccessRights.FullControl, AccessControlType.Allow));
+                        }
+                        pipeSecurity.AddAccessRule(new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null), PipeAccessRights.FullControl, AccessControlType.Allow));
+                        using (NamedPipeServerStream ps = NamedPipeServerStreamAcl.Create("myLANLETRANamedPipe", PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.None, 0, 0, pipeSecurity))
+                        {
+                            StreamReader sr = new StreamReader(ps);
+                            ps.WaitForConnection();
                             StreamWriter writer = new StreamWriter(ps);
-                        writer.Write(ndmsg);
+                            writer.Write(ndmsg);
                             writer.Write('\0');
                             writer.Flush();
                             ps.WaitForPipeDrain();
                             ps.Dispose();
+                        }
                     });
                 }
                 System.Threading.Tasks.Task.WaitAll(taskAy);
+            }
+            catch (Exception ex)
+            {
+                Log.Trace("ERROR : " + ex.Message);
+            }
         }
 
         private async Task<string> GetTargetPasswordForTargetID()
@@ -937,7 +981,7 @@ namespace NORLEVEL
             {
                 Log.Debug(hostException.Message);
                 string formatstr = Global.rmLookup.GetString("AMCServiceErrorMessage");
-                MessageBox.Show(this, formatstr, Global.APPNAME, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+                Dispatcher.Invoke(new Action(() => MessageBox.Show(this, formatstr, Global.APPNAME, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK)));
                 throw;
             }
 
