@@ -544,8 +544,7 @@ namespace NORLEVEL
                             string request = null;
                             string command = Command.CHECKDOMAINACCOUNT;
                             Session requestsession = new Session();
-                            string session = null;
-                            session = await Global.SESSIONIDJSON;
+                            string session = await Global.SESSIONIDJSON;
                             JsonSerializable<Session>.Deserialize(ref requestsession, session);
                             SerializeDomainAccountRequest checkdomainaccount = new SerializeDomainAccountRequest();
                             AuthenticationList domainuser = selectedItem_Authentication.ElementAt(ActiveDirectoryUser_Index.ElementAt(j));
@@ -558,7 +557,6 @@ namespace NORLEVEL
 
                             DeserializeRestError responseCheckValidDomainUser = new DeserializeRestError();
                             DeserializeRestErrorStrings responseCheckValidDomainUserStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorStrings));
-                            responseCheckValidDomainUser.error = new WinError();
                             responseCheckValidDomainUser.error = (WinError)JSONDoubleSerializable.ReadToObject(responseCheckValidDomainUserStrings.error, typeof(WinError));
                             try
                             {
@@ -600,8 +598,7 @@ namespace NORLEVEL
                 SettingClass setSettings = new SettingClass();
                 Load_SetSettings(ref setSettings, ref validAuthentication_List);
                 Session requestsession1 = new Session();
-                string session1 = null;
-                session1 = await Global.SESSIONIDJSON;
+                string session1 = await Global.SESSIONIDJSON;
                 JsonSerializable<Session>.Deserialize(ref requestsession1, session1);
                 SerializeSetSettingsRequest Apply_Settings = new SerializeSetSettingsRequest();
                 Apply_Settings.settings = setSettings;
@@ -617,7 +614,6 @@ namespace NORLEVEL
 
                     DeserializeRestError responseApply_Settings = new DeserializeRestError();
                     DeserializeRestErrorStrings responseApply_SettingsStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorStrings));
-                    responseApply_Settings.error = new WinError();
                     responseApply_Settings.error = (WinError)JSONDoubleSerializable.ReadToObject(responseApply_SettingsStrings.error, typeof(WinError));
                     try
                     {
@@ -1143,18 +1139,14 @@ namespace NORLEVEL
                 Log.Trace("DASH Settings window loading");
                 this.busyIcon.Visibility = Visibility.Visible;
                 Authentication_grid.Visibility = Visibility.Hidden;
-                string request = null;
                 string command = Command.GETALLSETTINGS;
-                request = await Global.SESSIONIDJSON;
+                string request = await Global.SESSIONIDJSON;
                 Log.Debug("Sending '" + command + "'.");
                 string response = await Global.RestRequestAsync(command, request);
                 Log.Debug("'" + command + "' completed");
 
                 DeserializeRestErrorSettings responseSettings = new DeserializeRestErrorSettings();
-                DeserializeRestErrorSettingsStrings responseSettingsStrings = new DeserializeRestErrorSettingsStrings();
-                responseSettingsStrings = (DeserializeRestErrorSettingsStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorSettingsStrings));
-                responseSettings.error = new WinError();
-                responseSettings.settings = new SettingClass();
+                DeserializeRestErrorSettingsStrings responseSettingsStrings = (DeserializeRestErrorSettingsStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorSettingsStrings));
                 responseSettings.error = (WinError)JSONDoubleSerializable.ReadToObject(responseSettingsStrings.error, typeof(WinError));
                 responseSettings.settings = (SettingClass)JSONDoubleSerializable.ReadToObject(responseSettingsStrings.settings, typeof(SettingClass));
                 try
