@@ -176,11 +176,11 @@ namespace NORLEVEL
             {
 
                 cmb_selecttheme.SelectedIndex = 0;
-                Global.cmb_selectthemeValue = 0;
+                Global.cmb_selectthemeValue = (int)ThemeTypes.Aero2;
             }
             else
             {
-                if (Global.cmb_selectthemeValue == 0 || Global.cmb_selectthemeValue == -1)
+                if (Global.cmb_selectthemeValue == (int)ThemeTypes.Aero2 || Global.cmb_selectthemeValue == -1)
                 {
 
                     cmb_selecttheme.SelectedIndex = 0;
