@@ -2395,14 +2395,14 @@ namespace NORLEVEL
             if (!this.IsInitialized)
                 return;
             TextBox sdr = sender as TextBox;
-            var registerControl = sdr.ToolTip as ToolTip;
+            var toolTip = sdr.ToolTip as ToolTip;
             if (sdr.Text == string.Empty)
             {
-                registerControl.Visibility = System.Windows.Visibility.Visible;    
+                toolTip.Visibility = System.Windows.Visibility.Visible;    
             }
             else
             {
-                registerControl.Visibility = System.Windows.Visibility.Collapsed;
+                toolTip.Visibility = System.Windows.Visibility.Collapsed;
             }
         }
 
