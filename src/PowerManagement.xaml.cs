@@ -122,8 +122,7 @@ namespace NORLEVEL
                     group_Name_Combobox.IsEnabled = true;
                     group_Name_Combobox.ItemsSource = groupsInfo_Dictionary.Keys;
                     if(group_Name_Combobox.Items.Count > 0) {
-                        int i = this.group_Name_Combobox.Items.IndexOf(groupName);
-                        group_Name_Combobox.SelectedIndex = i;
+                        group_Name_Combobox.SelectedIndex = this.group_Name_Combobox.Items.IndexOf(groupName);
                     }
                     groupPowerStateList = new List<SupportedPowerState>();
                     bGroupPowerCommands_Wait = RunGroupPowerCommands();
@@ -135,8 +134,7 @@ namespace NORLEVEL
                     systemInfo_Dictionary = system_Info_Dictionary;
                     target_Name_Combobox.ItemsSource = systemInfo_Dictionary.Keys;
 
-                    int j = this.target_Name_Combobox.Items.IndexOf(targetName);
-                    target_Name_Combobox.SelectedIndex = j;
+                    target_Name_Combobox.SelectedIndex = this.target_Name_Combobox.Items.IndexOf(targetName);
 
                     targetPowerStateList = new List<SupportedPowerState>();
                     groupPowerStateList = new List<SupportedPowerState>();
@@ -151,8 +149,7 @@ namespace NORLEVEL
 
                     group_Name_Combobox.ItemsSource = groupsInfo_Dictionary.Keys;
                     if(group_Name_Combobox.Items.Count > 0) {
-                        int i = this.group_Name_Combobox.Items.IndexOf(groupName);
-                        group_Name_Combobox.SelectedIndex = i;
+                        group_Name_Combobox.SelectedIndex = this.group_Name_Combobox.Items.IndexOf(groupName);
                     }
                     PowerManagement_Groupbox.Visibility = Visibility.Hidden;
                     Fetch_CurrentPowerState.Visibility = Visibility.Visible;
@@ -348,14 +345,13 @@ namespace NORLEVEL
             if(deserializeSupportedStates.supported_power_states != null) {
                 List<SupportedPowerState> requestedPowerStates = new List<SupportedPowerState>();
                 for (int j = 0; j < deserializeSupportedStates.supported_power_states.Count; j++) {
-                    SupportedPowerState value = new SupportedPowerState();
-                    value = deserializeSupportedStates.supported_power_states[j];
+                    SupportedPowerState value = deserializeSupportedStates.supported_power_states[j];
                     requestedPowerStates.Add(value);
                 }
                 targetPowerStateList = requestedPowerStates;
                 Log.Trace("current power state of system '" + targetName + "' is " + currentPowerState.PowerState);
                 if(!currentPowerState.PowerState.Equals(Global.rmLookup.GetString("NotApplicable"))) {
-                    dynamic outValue = new ExpandoObject();
+                    dynamic outValue;
                     if(Technical_To_HumanReadable_Name_Mapping.TryGetValue(currentPowerState.PowerStateValue, out outValue)) {
                         currentPowerStateTextbox.Text = outValue.currentPowerStateName;
                         target_CurrentPowerState_Label.Content = currentPowerStateLabel_String + " '" + outValue.currentPowerStateName + "' ";
@@ -490,8 +486,7 @@ namespace NORLEVEL
                     if (successResult) {
                         if (deserializeSupportedStates.supported_power_states != null) {
                             for (int j = 0; j < deserializeSupportedStates.supported_power_states.Count; j++) {
-                                SupportedPowerState value = new SupportedPowerState();
-                                value = deserializeSupportedStates.supported_power_states[j];
+                                SupportedPowerState value = deserializeSupportedStates.supported_power_states[j];
                                 groupPowerStateList.Add(value);
                             }
                         }
@@ -591,7 +586,7 @@ namespace NORLEVEL
             groupPowerStateList.RemoveAll(state => !Technical_To_HumanReadable_Name_Mapping.ContainsKey(state.Value));
 
             for (int i = 0; i < groupPowerStateList.Count; i++) {
-                dynamic outValue = new ExpandoObject();
+                dynamic outValue;
                 if (Technical_To_HumanReadable_Name_Mapping.ContainsKey(groupPowerStateList.ElementAt(i).Value))
                 {
                     Technical_To_HumanReadable_Name_Mapping.TryGetValue(groupPowerStateList.ElementAt(i).Value, out outValue);
@@ -620,7 +615,7 @@ namespace NORLEVEL
             PowerStateDescriptionTextbox.Text = String.Empty;
             powerStatesCombobox.Items.Clear();
             for (int i = 0; i < targetPowerStateList.Count; i++) {
-                dynamic outValue = new ExpandoObject();
+                dynamic outValue;
                 if(Technical_To_HumanReadable_Name_Mapping.ContainsKey(targetPowerStateList.ElementAt(i).Value)) {
                     Technical_To_HumanReadable_Name_Mapping.TryGetValue(targetPowerStateList.ElementAt(i).Value, out outValue);
                     powerStatesCombobox.Items.Add(outValue.powerStateToApply);
@@ -948,8 +943,7 @@ namespace NORLEVEL
 
                 if (outputparameters.supported_power_states != null) {
                     for (int j = 0; j < outputparameters.supported_power_states.Count; j++) {
-                        SupportedPowerState value = new SupportedPowerState();
-                        value = outputparameters.supported_power_states[j];
+                        SupportedPowerState value = outputparameters.supported_power_states[j];
                         groupPowerStateList.Add(value);
                     }
                 }
@@ -958,7 +952,7 @@ namespace NORLEVEL
                 groupPowerStateList.RemoveAll(state => !Technical_To_HumanReadable_Name_Mapping.ContainsKey(state.Value));
                 //Update UI
                 for (int i = 0; i < groupPowerStateList.Count; i++) {
-                    dynamic outValue = new ExpandoObject();
+                    dynamic outValue;
 
                     if (Technical_To_HumanReadable_Name_Mapping.ContainsKey(groupPowerStateList.ElementAt(i).Value)) {
                         Technical_To_HumanReadable_Name_Mapping.TryGetValue(groupPowerStateList.ElementAt(i).Value, out outValue);//Map technical action name to human readable format
@@ -1057,8 +1051,7 @@ namespace NORLEVEL
                     //Update groupPowerStateList
                     if (outputparameters.supported_power_states != null) {
                         for (int j = 0; j < outputparameters.supported_power_states.Count; j++) {
-                            SupportedPowerState value = new SupportedPowerState();
-                            value = outputparameters.supported_power_states[j];
+                            SupportedPowerState value = outputparameters.supported_power_states[j];
                             groupPowerStateList.Add(value);
                         }
                     }
@@ -1113,9 +1106,8 @@ namespace NORLEVEL
                     //Update systemInfo_Dictionary
                     Dictionary<string, int> systemInfo = new Dictionary<string, int>();
                     for (int j = 0; j < outputParameters.target.Count; j++) {
-                        Targets outvalue = new Targets();
-                        outvalue = outputParameters.target[j];
-                        systemInfo.Add(outvalue.DNSName, outvalue.TargetID);
+                        Targets target = outputParameters.target[j];
+                        systemInfo.Add(target.DNSName, target.TargetID);
                     }
                     systemInfo_Dictionary = systemInfo;
                     
@@ -1347,7 +1339,7 @@ namespace NORLEVEL
             targetPowerStateList.RemoveAll(state => !Technical_To_HumanReadable_Name_Mapping.ContainsKey(state.Value));
 
             for (int i = 0; i < targetPowerStateList.Count; i++) {
-                dynamic outValue = new ExpandoObject();
+                dynamic outValue;
                 if (Technical_To_HumanReadable_Name_Mapping.ContainsKey(targetPowerStateList.ElementAt(i).Value)) {
                     Technical_To_HumanReadable_Name_Mapping.TryGetValue(targetPowerStateList.ElementAt(i).Value, out outValue);
                     powerStatesCombobox.Items.Add(outValue.powerStateToApply);
