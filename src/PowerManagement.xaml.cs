@@ -932,14 +932,14 @@ namespace NORLEVEL
                 string response = await GetGroupSupportedPowerStates();
 
                 DeserializeRestErrorSupportedPowerState outputparameters = new DeserializeRestErrorSupportedPowerState();
-                DeserializeRestErrorSupportedPowerStateList del = (DeserializeRestErrorSupportedPowerStateList)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorSupportedPowerStateList));
+                DeserializeRestErrorSupportedPowerStateList deserializedSupportedStates = (DeserializeRestErrorSupportedPowerStateList)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorSupportedPowerStateList));
                 outputparameters.supported_power_states = new List<SupportedPowerState>();
-                if (del.supported_power_states != null) {
-                    foreach (string supportedstate in del.supported_power_states) {
+                if (deserializedSupportedStates.supported_power_states != null) {
+                    foreach (string supportedstate in deserializedSupportedStates.supported_power_states) {
                         outputparameters.supported_power_states.Add((SupportedPowerState)JSONDoubleSerializable.ReadToObject(supportedstate, typeof(SupportedPowerState)));
                     }
                 }
-                outputparameters.error = (WinError)JSONDoubleSerializable.ReadToObject(del.error, typeof(WinError));
+                outputparameters.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedSupportedStates.error, typeof(WinError));
 
                 if (outputparameters.supported_power_states != null) {
                     for (int j = 0; j < outputparameters.supported_power_states.Count; j++) {
@@ -1031,15 +1031,15 @@ namespace NORLEVEL
 
                     groupPowerStateList.Clear();
                     DeserializeRestErrorSupportedPowerState outputparameters = new DeserializeRestErrorSupportedPowerState();
-                    DeserializeRestErrorSupportedPowerStateList del = (DeserializeRestErrorSupportedPowerStateList)JSONDoubleSerializable.ReadToObject(groupSupportedPowerStates_Response, typeof(DeserializeRestErrorSupportedPowerStateList));
+                    DeserializeRestErrorSupportedPowerStateList deserializedSupportedStates = (DeserializeRestErrorSupportedPowerStateList)JSONDoubleSerializable.ReadToObject(groupSupportedPowerStates_Response, typeof(DeserializeRestErrorSupportedPowerStateList));
                     outputparameters.supported_power_states = new List<SupportedPowerState>();
 
-                    if (del.supported_power_states != null) {
-                        foreach (string supportedstate in del.supported_power_states) {
+                    if (deserializedSupportedStates.supported_power_states != null) {
+                        foreach (string supportedstate in deserializedSupportedStates.supported_power_states) {
                             outputparameters.supported_power_states.Add((SupportedPowerState)JSONDoubleSerializable.ReadToObject(supportedstate, typeof(SupportedPowerState)));
                         }
                     }
-                    outputparameters.error = (WinError)JSONDoubleSerializable.ReadToObject(del.error, typeof(WinError));
+                    outputparameters.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedSupportedStates.error, typeof(WinError));
 
                     try {
                         Global.CheckForHostErrorRest(outputparameters.error);
@@ -1059,9 +1059,9 @@ namespace NORLEVEL
                     string request = null;
                     string command = Command.GETGROUPINFO;
                     Session session = new Session();
-                    string webPowerResponse = await Global.SESSIONIDJSON;
+                    string sessionResponse = await Global.SESSIONIDJSON;
 
-                    JsonSerializable<Session>.Deserialize(ref session, webPowerResponse);
+                    JsonSerializable<Session>.Deserialize(ref session, sessionResponse);
                     SerializeGroupInfoRequest serializeGroupInfoRequest = new SerializeGroupInfoRequest();
                     serializeGroupInfoRequest.group.GroupID = selectedItemGroupID;
                     serializeGroupInfoRequest.session.UniqueID = session.UniqueID;
