@@ -176,7 +176,7 @@ namespace NORLEVEL
                 serialize.session = session;
                 serialize.boot_config.TargetID = (uint)targetID;
                 serialize.boot_config.BootConfigInstance = (uint)bootInstance;
-                serialize.boot_config.BootConfigAction = (BootConfigRequest.BootConfig_Action)bootConfigurationAction;
+                serialize.boot_config.BootConfigAction = bootConfigurationAction;
                 serialize.boot_config.BootDevicesNewOrder = bootOrder;
 
                 JsonSerializable<SerializeBootconfigRequest>.Serialize(serialize, ref request);
@@ -213,7 +213,7 @@ namespace NORLEVEL
                 serialize.session = session;
                 serialize.boot_config.TargetID = (uint)targetID;
                 serialize.boot_config.BootConfigInstance = (uint)bootInstance;
-                serialize.boot_config.BootConfigAction = (BootConfigRequest.BootConfig_Action)bootConfigurationAction;
+                serialize.boot_config.BootConfigAction = bootConfigurationAction;
                 serialize.boot_config.BootDevicesNewOrder = bootOrder;
                 serialize.boot_config.BootConfigIsDefault = (bool)IsDefault.IsChecked == true ? true : false;
 
@@ -250,7 +250,7 @@ namespace NORLEVEL
                 serialize.session = session;
                 serialize.boot_config.TargetID = (uint)targetID;
                 serialize.boot_config.BootConfigInstance = (uint)bootInstance;
-                serialize.boot_config.BootConfigAction = (BootConfigRequest.BootConfig_Action)bootConfigurationAction;
+                serialize.boot_config.BootConfigAction = bootConfigurationAction;
                 serialize.boot_config.BootDevicesNewOrder = bootOrder;
                 serialize.boot_config.BootConfigIsNext = Isnext;
 
