@@ -909,8 +909,8 @@ namespace NORLEVEL
                 BootConfigEmumerate Itemselected = bootConfigurationResponse_List.ElementAt(i);
                 if (Itemselected.BootConfigName.Equals(elementname))
                 {
-                    bool IsDefaultChecked_best = (bool)IsDefault.IsChecked == true ? true : false;
-                    bool IsCurrentChecked_best = IsCurrent_label.Text.Trim() == "Yes" ? true : false;
+                    bool IsDefaultChecked = (bool)IsDefault.IsChecked == true ? true : false;
+                    bool IsCurrentChecked = IsCurrent_label.Text.Trim() == "Yes" ? true : false;
                     int ChangedNextConfiguration = 0;
                     if (!IsNext.IsEnabled && !IsNextSingle.IsEnabled)
                         ChangedNextConfiguration = (int)BootConfigNextValues.BootConfigNextOff;
@@ -926,10 +926,10 @@ namespace NORLEVEL
                     else if ((bool)IsNext.IsChecked == false && (bool)IsNextSingle.IsChecked == false)
                         ChangedNextConfiguration = (int)BootConfigNextValues.BootConfigNextSet; // Will Not Be Used Next
 
-                    if (Itemselected.BootConfigIsDefault == IsDefaultChecked_best)
+                    if (Itemselected.BootConfigIsDefault == IsDefaultChecked)
                     {
                         IsDefaultchanged = false;
-                        if (Itemselected.BootConfigIsCurrent == IsCurrentChecked_best)
+                        if (Itemselected.BootConfigIsCurrent == IsCurrentChecked)
                         {
                             if (Itemselected.BootConfigIsNext == ChangedNextConfiguration)
                             {
