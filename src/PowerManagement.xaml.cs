@@ -712,7 +712,6 @@ namespace NORLEVEL
             string response = await Global.RestRequestAsync(httprequest);
             DeserializeRestError deserializeOutput = new DeserializeRestError();
             DeserializeRestErrorStrings deserializedStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorStrings));
-            deserializeOutput.error = new WinError();
             deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedStrings.error, typeof(WinError));
 
             try {
@@ -757,7 +756,6 @@ namespace NORLEVEL
             string response = await Global.RestRequestAsync(httprequest);
             DeserializeRestError deserializeOutput = new DeserializeRestError();
             DeserializeRestErrorStrings deserializedStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorStrings));
-            deserializeOutput.error = new WinError();
             deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedStrings.error, typeof(WinError));
             
             try {

@@ -411,7 +411,6 @@ namespace NORLEVEL
                 {
                     DeserializeRestError deserializeRestError = new DeserializeRestError();
                     DeserializeRestErrorStrings deserializeErrorStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorStrings));
-                    deserializeRestError.error = new WinError();
                     deserializeRestError.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeErrorStrings.error, typeof(WinError));
                     if (deserializeRestError.error.ErrorCode > 0)
                     {
@@ -432,7 +431,6 @@ namespace NORLEVEL
                 {
                     DeserializeRestError deserializeRestError = new DeserializeRestError();
                     DeserializeRestErrorStrings deserializeErrorStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(Isdefaultresponse, typeof(DeserializeRestErrorStrings));
-                    deserializeRestError.error = new WinError();
                     deserializeRestError.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeErrorStrings.error, typeof(WinError));
                     if (deserializeRestError.error.ErrorCode > 0)
                     {
@@ -452,7 +450,6 @@ namespace NORLEVEL
                 {
                     DeserializeRestError deserializeRestError = new DeserializeRestError();
                     DeserializeRestErrorStrings deserializeErrorStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(Isnextresponse, typeof(DeserializeRestErrorStrings));
-                    deserializeRestError.error = new WinError();
                     deserializeRestError.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeErrorStrings.error, typeof(WinError));
                     if (deserializeRestError.error.ErrorCode > 0)
                     {
