@@ -190,7 +190,7 @@ namespace NORLEVEL
                 GetISOPath();
                 #region 
                 string commandGetList = "Get-FWImageList";
-                DeserializeRestErrorImagesList DF;
+                DeserializeRestErrorImagesList deserializeOutputGetListStrings;
                 DeserializeRestErrorImages deserializeOutputGetList;
                 string request;
                 string tmpSESSIONIDJSON = await Global.SESSIONIDJSON;
@@ -201,16 +201,16 @@ namespace NORLEVEL
                 Log.Debug("'" + commandGetList + "'completed");
 
                 deserializeOutputGetList = new DeserializeRestErrorImages();
-                DF = (DeserializeRestErrorImagesList)JSONDoubleSerializable.ReadToObject(responseXMLGetList, typeof(DeserializeRestErrorImagesList));
+                deserializeOutputGetListStrings = (DeserializeRestErrorImagesList)JSONDoubleSerializable.ReadToObject(responseXMLGetList, typeof(DeserializeRestErrorImagesList));
                 deserializeOutputGetList.images = new List<DeployImage>();
-                if (DF.images != null)
+                if (deserializeOutputGetListStrings.images != null)
                 {
-                    foreach (string imageString in DF.images)
+                    foreach (string imageString in deserializeOutputGetListStrings.images)
                     {
                         deserializeOutputGetList.images.Add((DeployImage)JSONDoubleSerializable.ReadToObject(imageString, typeof(DeployImage)));
                     }
                 }
-                deserializeOutputGetList.error = (WinError)JSONDoubleSerializable.ReadToObject(DF.error, typeof(WinError));
+                deserializeOutputGetList.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeOutputGetListStrings.error, typeof(WinError));
                 #endregion
                 #region commndGetList
                 string commandGetConfig = "";
@@ -248,16 +248,16 @@ namespace NORLEVEL
                 DeserializeRestErrorFirmwareUpgradeEnumerate deserializeOutput;                
 
                 deserializeOutput = new DeserializeRestErrorFirmwareUpgradeEnumerate();
-                var DF1 = (DeserializeRestErrorFirmwareUpgradeEnumerateList)JSONDoubleSerializable.ReadToObject(responseXML, typeof(DeserializeRestErrorFirmwareUpgradeEnumerateList));
+                var deserializeOutputStrings = (DeserializeRestErrorFirmwareUpgradeEnumerateList)JSONDoubleSerializable.ReadToObject(responseXML, typeof(DeserializeRestErrorFirmwareUpgradeEnumerateList));
                 deserializeOutput.fwinstances = new List<FirmwareUpgradeEnumerate>();
-                if (DF1.fwinstances != null)
+                if (deserializeOutputStrings.fwinstances != null)
                 {
-                    foreach (string instance in DF1.fwinstances)
+                    foreach (string instance in deserializeOutputStrings.fwinstances)
                     {
                         deserializeOutput.fwinstances.Add((FirmwareUpgradeEnumerate)JSONDoubleSerializable.ReadToObject(instance, typeof(FirmwareUpgradeEnumerate)));
                     }
                 }
-                deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(DF1.error, typeof(WinError));
+                deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeOutputStrings.error, typeof(WinError));
                 
                 try
                 {
@@ -825,9 +825,9 @@ namespace NORLEVEL
 
             DeserializeRestError deserializeOutput = new DeserializeRestError();
 
-            var DeserializeRestError1 = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(responseXml, typeof(DeserializeRestErrorStrings));
+            var deserializeOutputStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(responseXml, typeof(DeserializeRestErrorStrings));
             deserializeOutput.error = new WinError();
-            deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(DeserializeRestError1.error, typeof(WinError));            
+            deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeOutputStrings.error, typeof(WinError));            
                         
             try
             {
@@ -900,9 +900,9 @@ namespace NORLEVEL
                     Log.Debug("'" + responseXML + "'completed");
 
                     DeserializeRestError deserializeOutput = new DeserializeRestError();                    
-                    var DeserializeRestError1 = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(responseXML, typeof(DeserializeRestErrorStrings));
+                    var deserializeOutputStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(responseXML, typeof(DeserializeRestErrorStrings));
                     deserializeOutput.error = new WinError();
-                    deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(DeserializeRestError1.error, typeof(WinError));
+                    deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeOutputStrings.error, typeof(WinError));
 
                     try
                     {
@@ -910,7 +910,7 @@ namespace NORLEVEL
                     }
                     catch (HostException ex)
                     {
-                        string rebootTxt = "Firmware '" + fwname + "' Upgrade task failed.";
+                        string failedTxt = "Firmware '" + fwname + "' Upgrade task failed.";
                         Log.Trace("Error : " + ex.Message);
 
                         busyIcon.Visibility = System.Windows.Visibility.Hidden;
@@ -918,10 +918,10 @@ namespace NORLEVEL
                         if (ex.Message == null || ex.Message.Equals("") == true)
                         {
                             confirmationCanvas_Textblock.Foreground = System.Windows.Media.Brushes.Red;
-                            confirmationCanvas_Textblock.Text = rebootTxt;
+                            confirmationCanvas_Textblock.Text = failedTxt;
                             confirmationCanvas_Textblock.Visibility = System.Windows.Visibility.Visible;
                             LoadCanvas(1);
-                            return rebootTxt;
+                            return failedTxt;
                         }
                         confirmationCanvas_Textblock.Foreground = System.Windows.Media.Brushes.Red;
                         confirmationCanvas_Textblock.Text = ex.Message;
@@ -939,14 +939,14 @@ namespace NORLEVEL
                 }
 
             }
-            catch (Exception _deserialerror)
+            catch (Exception ex)
             {
-                Log.Trace("Error : " + _deserialerror.Message);
+                Log.Trace("Error : " + ex.Message);
                 confirmationCanvas_Textblock.Foreground = System.Windows.Media.Brushes.Red;
-                confirmationCanvas_Textblock.Text = Utils.StringEndsWithDot(_deserialerror.Message);
+                confirmationCanvas_Textblock.Text = Utils.StringEndsWithDot(ex.Message);
                 confirmationCanvas_Textblock.Visibility = System.Windows.Visibility.Visible;
                 LoadCanvas(1);
-                return _deserialerror.Message;
+                return ex.Message;
             }            
             finally
             {
@@ -1003,9 +1003,9 @@ namespace NORLEVEL
 
                         DeserializeRestError deserializeOutput = new DeserializeRestError();
                         
-                        var DeserializeRestError1 = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(responseXML, typeof(DeserializeRestErrorStrings));
+                        var deserializeOutputStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(responseXML, typeof(DeserializeRestErrorStrings));
                         deserializeOutput.error = new WinError();
-                        deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(DeserializeRestError1.error, typeof(WinError));
+                        deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeOutputStrings.error, typeof(WinError));
 
                         try
                         {
@@ -1261,12 +1261,12 @@ namespace NORLEVEL
 
         private void GetISOPath()
         {
-            string tempPath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
-            DirectoryInfo dirInfo = new DirectoryInfo(tempPath + @"\..\bin");
+            string exePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            DirectoryInfo dirInfo = new DirectoryInfo(exePath + @"\..\bin");
 
             if (dirInfo.Exists == true)
             {
-                string strFile = tempPath + @"\..\bin\AMC_Service";
+                string strFile = exePath + @"\..\bin\AMC_Service";
                 if (File.Exists(strFile) == true)
                 {
                     string confFullname = dirInfo.GetFiles("AMC_Service")[0].FullName;
