@@ -305,8 +305,8 @@ namespace NORLEVEL
                 {
                     for (int ctr = 0; ctr < DeployImageDataList.Count; ctr++)
                     {
-                        string checkInstance = deserializeOutputGetConfig.btiConfig.RedirectionUSBUri[0];
-                        if (DeployImageDataList[ctr].ImageURL.Equals(checkInstance))
+                        string redirectionUri = deserializeOutputGetConfig.btiConfig.RedirectionUSBUri[0];
+                        if (DeployImageDataList[ctr].ImageURL.Equals(redirectionUri))
                         {
                             isRedirectionProgress = deserializeOutputGetConfig.btiConfig.IsTRedirectionActive;
 
@@ -917,8 +917,7 @@ namespace NORLEVEL
         // where other processes can read it; the file is deleted when PuTTY exits or does not start.
         internal static Process StartPutty(TextRedirectionConnect connect, EventHandler exited)
         {
-            TextRedirectionConnect textRedirectionConnectInfo = new TextRedirectionConnect();
-            textRedirectionConnectInfo = connect;
+            TextRedirectionConnect textRedirectionConnectInfo = connect;
 
             string connectionmode = textRedirectionConnectInfo.RedirectionProtocol.ToLower();
             string putty_arguments = string.Empty;

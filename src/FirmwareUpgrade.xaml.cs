@@ -109,7 +109,7 @@ namespace NORLEVEL
 
             this.GroupboxHeader.Text = Global.rmLookup.GetString("FirmwareUpgrade_GroupboxHeader").ToString();
             this.Fetching_FirmwareUpgrade_Label.Content = Global.rmLookup.GetString("FirmwareUpgrade_Fetching_Firmware_Upgrade_Instances");
-            this.FirmwareUpgrade_Datagrid_Scheme.Header = Global.rmLookup.GetString("FirmwareUpgrade_Url_Datagrid_Select");
+            this.FirmwareUpgrade_Datagrid_Select.Header = Global.rmLookup.GetString("FirmwareUpgrade_Url_Datagrid_Select");
             this.FirmwareUpgrade_Datagrid_imageName.Header = Global.rmLookup.GetString("FirmwareUpgrade_Url_Datagrid_Name");
             this.FirmwareUpgrade_Datagrid_imageURL.Header = Global.rmLookup.GetString("FirmwareUpgrade_Url_Datagrid_Url");
             this.FirmwareUpgrade_Datagrid_deleteButton.Header = Global.rmLookup.GetString("FirmwareUpgrade_Url_Datagrid_Delete");
