@@ -218,7 +218,6 @@ namespace NORLEVEL
                 DeserializeRestErrorBootTextImageStrings deserializeOutputGetConfigStrings =
                     (DeserializeRestErrorBootTextImageStrings)JSONDoubleSerializable.ReadToObject(responseGetConfig, typeof(DeserializeRestErrorBootTextImageStrings));
 
-                deserializeOutputGetConfig.error = new WinError();
                 deserializeOutputGetConfig.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeOutputGetConfigStrings.error, typeof(WinError));
                 
                 try
@@ -749,7 +748,6 @@ namespace NORLEVEL
 
              DeserializeRestError deserializeOutput = new DeserializeRestError();
              DeserializeRestErrorStrings deserializeOutputStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorStrings));
-             deserializeOutput.error = new WinError();
              deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeOutputStrings.error, typeof(WinError));
             
              try
@@ -804,8 +802,6 @@ namespace NORLEVEL
             
             DeserializeRestErrorTextConnect deserializeOutputConnect = new DeserializeRestErrorTextConnect();
             DeserializeRestErrorTextConnectStrings deserializeOutputConnectStrings = (DeserializeRestErrorTextConnectStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorTextConnectStrings));
-            deserializeOutputConnect.error = new WinError();
-            deserializeOutputConnect.text_connect = new TextRedirectionConnect();
 
             deserializeOutputConnect.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeOutputConnectStrings.error, typeof(WinError));
             deserializeOutputConnect.text_connect = (TextRedirectionConnect)JSONDoubleSerializable.ReadToObject(deserializeOutputConnectStrings.text_connect, typeof(TextRedirectionConnect));
@@ -870,7 +866,6 @@ namespace NORLEVEL
 
             DeserializeRestError deserializeOutput = new DeserializeRestError();
             DeserializeRestErrorStrings deserializeOutputStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorStrings));
-            deserializeOutput.error = new WinError();
             deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeOutputStrings.error, typeof(WinError));
 
             try
@@ -984,7 +979,6 @@ namespace NORLEVEL
 
             DeserializeRestError deserializeOutput = new DeserializeRestError();
             DeserializeRestErrorStrings deserializeOutputStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorStrings));
-            deserializeOutput.error = new WinError();
             deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeOutputStrings.error, typeof(WinError));
             
             // Exception while disconnect text redirection

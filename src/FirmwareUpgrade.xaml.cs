@@ -826,7 +826,6 @@ namespace NORLEVEL
             DeserializeRestError deserializeOutput = new DeserializeRestError();
 
             var deserializeOutputStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(responseXml, typeof(DeserializeRestErrorStrings));
-            deserializeOutput.error = new WinError();
             deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeOutputStrings.error, typeof(WinError));            
                         
             try
@@ -901,7 +900,6 @@ namespace NORLEVEL
 
                     DeserializeRestError deserializeOutput = new DeserializeRestError();                    
                     var deserializeOutputStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(responseXML, typeof(DeserializeRestErrorStrings));
-                    deserializeOutput.error = new WinError();
                     deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeOutputStrings.error, typeof(WinError));
 
                     try
@@ -1004,7 +1002,6 @@ namespace NORLEVEL
                         DeserializeRestError deserializeOutput = new DeserializeRestError();
                         
                         var deserializeOutputStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(responseXML, typeof(DeserializeRestErrorStrings));
-                        deserializeOutput.error = new WinError();
                         deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeOutputStrings.error, typeof(WinError));
 
                         try
