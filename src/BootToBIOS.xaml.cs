@@ -255,12 +255,11 @@ namespace NORLEVEL
             Log.Trace("SSH connection launched for host " + targetHostName);
         }
 
-        private Process RunCommand(string cwd, string command)
+        private Process RunCommand(string fileName, string arguments)
         {
             Process processSSh = new Process();
-            string fileName = cwd;
             processSSh.StartInfo.FileName = fileName;
-            processSSh.StartInfo.Arguments = command;
+            processSSh.StartInfo.Arguments = arguments;
             processSSh.StartInfo.UseShellExecute = false;
             processSSh.StartInfo.LoadUserProfile = true;
             processSSh.StartInfo.CreateNoWindow = true;
