@@ -376,12 +376,11 @@ namespace NORLEVEL
             Log.Trace("SSH connection launched for host " + targetHostName);
         }
 
-        private Process RunCommand(string cwd, string command)
+        private Process RunCommand(string fileName, string arguments)
         {
             Process process = new Process();
-                string dir = cwd;
-                process.StartInfo.FileName = dir;
-                process.StartInfo.Arguments = command ;
+                process.StartInfo.FileName = fileName;
+                process.StartInfo.Arguments = arguments ;
                 process.StartInfo.UseShellExecute = false;
                 process.StartInfo.LoadUserProfile = true;
                 process.StartInfo.CreateNoWindow = true;
