@@ -430,9 +430,9 @@ namespace NORLEVEL
             for (int j = 0; j < ipInterfaceCollection.Count; j++)
             {
               
-                String ElementName = ipInterfaceCollection[j].IPv4Address;
+                String ipv4Address = ipInterfaceCollection[j].IPv4Address;
                 
-                if (ElementName == "0.0.0.0")
+                if (ipv4Address == "0.0.0.0")
                     continue;
 
                 if (ipInterfaceCollection[j].ElementName == "Management IP Interface")
@@ -448,8 +448,8 @@ namespace NORLEVEL
                 isMarvelExtendedMode = true;
 
             //Start the redirection
-            string redirectionProtocol = comboBox_BootToBoisKVMRedirectionName.SelectedItem.ToString();
-            redirection_Instance = await getKVMRedirectionEnumerationInstance(redirectionProtocol);
+            string redirectionSAPName = comboBox_BootToBoisKVMRedirectionName.SelectedItem.ToString();
+            redirection_Instance = await getKVMRedirectionEnumerationInstance(redirectionSAPName);
 
 
             Fetching_BootToBIOS_Label.Text = "System is rebooting ...\nThese operations may take few minutes to complete.";
