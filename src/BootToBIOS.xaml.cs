@@ -393,8 +393,7 @@ namespace NORLEVEL
                 for (int i = 0; i < deserializeRestErrorInventory.inventory.Count; i++)
                 {
                     IpInterface ipInterface = new IpInterface();
-                    InventoryItem ipItem = new InventoryItem();
-                    ipItem = deserializeRestErrorInventory.inventory[i];
+                    InventoryItem ipItem = deserializeRestErrorInventory.inventory[i];
                     int instance = 0;
                     if (ipItem == null)
                     {
@@ -569,9 +568,8 @@ namespace NORLEVEL
                     if ((redirectionType == "VNC-RFB-DWB" || redirectionType == "VNC-RFB-BDA"))
                     {
 
-                        string sessionId = null;
                         string allSetCommand = Command.GETALLSETTINGS;
-                        sessionId = await Global.SESSIONIDJSON;
+                        string sessionId = await Global.SESSIONIDJSON;
                         Log.Debug("Sending '" + allSetCommand + "'.");
                         var allSettingsResponse = await Global.RestRequestAsync(allSetCommand, sessionId);
                         Log.Debug("'" + allSetCommand + "' completed");
@@ -930,7 +928,6 @@ namespace NORLEVEL
         private async Task<int> getKVMRedirectionEnumerationInstance(String ElementName)
         {
             DeserializeRestErrorKVMInstances deserializeOutput = new DeserializeRestErrorKVMInstances();
-            KVMRedirectionEmumerate redirection;
             int countInstance = 0;
 
             string httpResponse = null;
@@ -954,7 +951,6 @@ namespace NORLEVEL
                 httpResponse = await Global.RestRequestAsync(httprequest);
                 Log.Debug("'" + command + "' Enumerate completed");
 
-                redirection = new KVMRedirectionEmumerate();
                 DeserializeRestErrorKVMInstancesList deserializeRestErrorKVMInstancesList =
                     (DeserializeRestErrorKVMInstancesList)JSONDoubleSerializable.ReadToObject(httpResponse, typeof(DeserializeRestErrorKVMInstancesList));
                 deserializeOutput.KVM_instances = new List<KVMRedirectionEmumerate>();
