@@ -271,18 +271,18 @@ namespace NORLEVEL
         {
 
             string command = System.IO.Path.Combine(Directory.GetCurrentDirectory(), "AMDKVMViewer.exe");
-            string sshHostnameArgs = "127.0.0.1:6900 -encodings ultra";
+            string viewerArgs = "127.0.0.1:6900 -encodings ultra";
             if (ACMSEnabled)
             {
-                sshHostnameArgs += " r";
+                viewerArgs += " r";
             }
 
-            Process m_SSHProcess = new Process()
+            Process viewerProcess = new Process()
             {
                 StartInfo = new ProcessStartInfo
                 {
                     FileName = command,
-                    Arguments = sshHostnameArgs,
+                    Arguments = viewerArgs,
                     WindowStyle = ProcessWindowStyle.Hidden,
                     UseShellExecute = false,
                     CreateNoWindow = true,
@@ -291,9 +291,9 @@ namespace NORLEVEL
             };
 
             //Add the event handler for handling the process exit event
-            m_SSHProcess.Exited += new EventHandler(Process_Exit_SSH);
-            m_SSHProcess.StartInfo.RedirectStandardOutput = true;
-            m_SSHProcess.OutputDataReceived += (sobj, evt) =>
+            viewerProcess.Exited += new EventHandler(Process_Exit_SSH);
+            viewerProcess.StartInfo.RedirectStandardOutput = true;
+            viewerProcess.OutputDataReceived += (sobj, evt) =>
             {
                 if (!string.IsNullOrEmpty(evt.Data))
                 {
@@ -301,8 +301,8 @@ namespace NORLEVEL
                 }
             };
 
-            m_SSHProcess.StartInfo.RedirectStandardError = true;
-            m_SSHProcess.ErrorDataReceived += (sobj, evt) =>
+            viewerProcess.StartInfo.RedirectStandardError = true;
+            viewerProcess.ErrorDataReceived += (sobj, evt) =>
             {
                 if (!string.IsNullOrEmpty(evt.Data))
                 {
@@ -312,10 +312,10 @@ namespace NORLEVEL
 
             // start the process
             // then begin asynchronous read
-            m_SSHProcess.Start();
-            Global.VNCProcess_List.Add(m_SSHProcess.Id);
-            m_SSHProcess.BeginOutputReadLine();
-            m_SSHProcess.BeginErrorReadLine();
+            viewerProcess.Start();
+            Global.VNCProcess_List.Add(viewerProcess.Id);
+            viewerProcess.BeginOutputReadLine();
+            viewerProcess.BeginErrorReadLine();
         }
 
         private async void Start_Button_Click(object sender, RoutedEventArgs e)
