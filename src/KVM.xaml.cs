@@ -305,12 +305,12 @@ namespace NORLEVEL
                     string getAllSettingsOutput = await Global.RestRequestAsync(getAllSetCommand, jsonInput);
                     Log.Debug("'" + getAllSetCommand + "' completed");
 
-                    DeserializeRestErrorSettings deserializeOutput_SAP = new DeserializeRestErrorSettings();
+                    DeserializeRestErrorSettings deserializeSettingsOutput = new DeserializeRestErrorSettings();
 
-                    DeserializeRestErrorSettingsStrings deserializeStringOutput_SAP = (DeserializeRestErrorSettingsStrings)JSONDoubleSerializable.ReadToObject(getAllSettingsOutput, typeof(DeserializeRestErrorSettingsStrings));
-                    deserializeOutput_SAP.settings = new SettingClass();
-                    deserializeOutput_SAP.settings = (SettingClass)JSONDoubleSerializable.ReadToObject(deserializeStringOutput_SAP.settings, typeof(SettingClass));
-                    Start_KVM_Viewer(deserializeOutput_SAP.settings.acmsSettings.Enable);
+                    DeserializeRestErrorSettingsStrings deserializeSettingsStringOutput = (DeserializeRestErrorSettingsStrings)JSONDoubleSerializable.ReadToObject(getAllSettingsOutput, typeof(DeserializeRestErrorSettingsStrings));
+                    deserializeSettingsOutput.settings = new SettingClass();
+                    deserializeSettingsOutput.settings = (SettingClass)JSONDoubleSerializable.ReadToObject(deserializeSettingsStringOutput.settings, typeof(SettingClass));
+                    Start_KVM_Viewer(deserializeSettingsOutput.settings.acmsSettings.Enable);
                     start.IsEnabled = false;
                     close.IsEnabled = true;
                     Visibility = Visibility.Hidden;
@@ -391,13 +391,13 @@ namespace NORLEVEL
 
         private void Start_KVM_Viewer(bool ACMSEnabled)
         {
-            string cwd = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "AMDKVMViewer.exe");
+            string viewerPath = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "AMDKVMViewer.exe");
             string kvmArg = "127.0.0.1:6900 -encodings ultra";
             if(ACMSEnabled)
             {
                 kvmArg += " r";
             }
-            Process proc = new Process { StartInfo = { FileName = cwd, Arguments = kvmArg, WindowStyle = ProcessWindowStyle.Hidden, UseShellExecute = false, CreateNoWindow = true }, EnableRaisingEvents = true };
+            Process proc = new Process { StartInfo = { FileName = viewerPath, Arguments = kvmArg, WindowStyle = ProcessWindowStyle.Hidden, UseShellExecute = false, CreateNoWindow = true }, EnableRaisingEvents = true };
 
             proc.Exited += Process_Exit_SSH;
             proc.StartInfo.RedirectStandardOutput = true;
