@@ -297,9 +297,8 @@ namespace NORLEVEL
                 }
                 if ((strRedirectionProtocolName == "VNC-RFB-DWB") || (strRedirectionProtocolName == "VNC-RFB-BDA"))
                 {
-                    string jsonInput = null;
                     string getAllSetCommand = Command.GETALLSETTINGS;
-                    jsonInput = await Global.SESSIONIDJSON;
+                    string jsonInput = await Global.SESSIONIDJSON;
 
                     Log.Debug("Sending '" + getAllSetCommand + "'.");
                     string getAllSettingsOutput = await Global.RestRequestAsync(getAllSetCommand, jsonInput);
@@ -824,7 +823,6 @@ namespace NORLEVEL
                 httprequest = Global.ConstructHttpRequest(command, json);
                 string output = await Global.RestRequestAsync(httprequest);
                 Log.Debug("'" + command + "' Enumerate completed");
-                KVMRedirectionEmumerate vncInfo = new KVMRedirectionEmumerate();
 
                 DeserializeRestErrorKVMInstancesList deserializeStringOutput = (DeserializeRestErrorKVMInstancesList)JSONDoubleSerializable.ReadToObject(output, typeof(DeserializeRestErrorKVMInstancesList));
                 deserializeOutput.KVM_instances = new List<KVMRedirectionEmumerate>();
@@ -920,12 +918,11 @@ namespace NORLEVEL
             try
             {
                 string pwd = await GetTargetPasswordForTargetID();
-                Task[] taskAy = new Task[1];
+                Task[] taskArray = new Task[1];
 
-                for (int task = 0; task < taskAy.Length; ++task)
+                for (int task = 0; task < taskArray.Length; ++task)
                 {
-                    string ndmsg = pwd;
-                    taskAy[task] = Task.Run(() =>
+                    taskArray[task] = Task.Run(() =>
                     {
                         PipeSecurity pipeSecurity = new PipeSecurity();
                         using (WindowsIdentity currentIdentity = WindowsIdentity.GetCurrent())
@@ -938,7 +935,7 @@ namespace NORLEVEL
                             StreamReader sr = new StreamReader(ps);
                             ps.WaitForConnection();
                             StreamWriter writer = new StreamWriter(ps);
-                            writer.Write(ndmsg);
+                            writer.Write(pwd);
                             writer.Write('\0');
                             writer.Flush();
                             ps.WaitForPipeDrain();
@@ -946,7 +943,7 @@ namespace NORLEVEL
                         }
                     });
                 }
-                System.Threading.Tasks.Task.WaitAll(taskAy);
+                System.Threading.Tasks.Task.WaitAll(taskArray);
             }
             catch (Exception ex)
             {
