@@ -690,9 +690,9 @@ namespace NORLEVEL
                 deserializeOutput.KVM_instances = new List<KVMRedirectionEmumerate>();
                 if (deserializeStringOutput.KVM_instances != null)
                 {
-                    foreach (string KVM_instances in deserializeStringOutput.KVM_instances)
+                    foreach (string kvmInstance in deserializeStringOutput.KVM_instances)
                     {
-                        deserializeOutput.KVM_instances.Add((KVMRedirectionEmumerate)JSONDoubleSerializable.ReadToObject(KVM_instances, typeof(KVMRedirectionEmumerate)));
+                        deserializeOutput.KVM_instances.Add((KVMRedirectionEmumerate)JSONDoubleSerializable.ReadToObject(kvmInstance, typeof(KVMRedirectionEmumerate)));
                     }
                 }
                 
@@ -828,9 +828,9 @@ namespace NORLEVEL
                 deserializeOutput.KVM_instances = new List<KVMRedirectionEmumerate>();
                 if (deserializeStringOutput.KVM_instances != null)
                 {
-                    foreach (string KVM_instances in deserializeStringOutput.KVM_instances)
+                    foreach (string kvmInstance in deserializeStringOutput.KVM_instances)
                     {
-                        deserializeOutput.KVM_instances.Add((KVMRedirectionEmumerate)JSONDoubleSerializable.ReadToObject(KVM_instances, typeof(KVMRedirectionEmumerate)));
+                        deserializeOutput.KVM_instances.Add((KVMRedirectionEmumerate)JSONDoubleSerializable.ReadToObject(kvmInstance, typeof(KVMRedirectionEmumerate)));
                     }
                 }
                 deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeStringOutput.error, typeof(WinError));
