@@ -173,8 +173,8 @@ namespace NORLEVEL
                         dispatcherTimer.Tick -= new EventHandler(getaccentcolor);
                         dispatcherTimer.Stop();
                         Log.Trace("DASH Remote access window closed");
-                        Thread da = new Thread(sendPasswordToNamedPipeAsync);
-                        da.Start();                        
+                        Thread pipeThread = new Thread(sendPasswordToNamedPipeAsync);
+                        pipeThread.Start();                        
                     }
                     catch (Exception ex)
                     {
@@ -420,11 +420,11 @@ namespace NORLEVEL
             Log.Debug("'" + String.Format(Command.GETTARGETPASSWORD) + "' completed.");
 
             DeserializeRestErrorTargetPassword Deserialized = new DeserializeRestErrorTargetPassword();
-            DeserializeRestErrorTargetPasswordStrings targetidpassword = (DeserializeRestErrorTargetPasswordStrings)JSONDoubleSerializable.ReadToObject(RestResponse, typeof(DeserializeRestErrorTargetPasswordStrings));
+            DeserializeRestErrorTargetPasswordStrings deserializeStringOutput = (DeserializeRestErrorTargetPasswordStrings)JSONDoubleSerializable.ReadToObject(RestResponse, typeof(DeserializeRestErrorTargetPasswordStrings));
             Deserialized.error = new WinError();
             Deserialized.targetIDPassword = new TargetIDPassword();
-            Deserialized.error = (WinError)JSONDoubleSerializable.ReadToObject(targetidpassword.error, typeof(WinError));
-            Deserialized.targetIDPassword = (TargetIDPassword)JSONDoubleSerializable.ReadToObject(targetidpassword.targetIDPassword, typeof(TargetIDPassword));
+            Deserialized.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeStringOutput.error, typeof(WinError));
+            Deserialized.targetIDPassword = (TargetIDPassword)JSONDoubleSerializable.ReadToObject(deserializeStringOutput.targetIDPassword, typeof(TargetIDPassword));
             try
             {
                 Global.CheckForHostErrorRest(Deserialized.error);
@@ -444,7 +444,6 @@ namespace NORLEVEL
             try
             {
                 string password = await GetTargetPasswordForTargetID();
-                string message = password;
                 Task[] taskArray = new Task[1];
                 for (int i = 0; i < taskArray.Length; i++)
                 {
@@ -462,7 +461,7 @@ namespace NORLEVEL
 
                             SendPassPipe.WaitForConnection();
                             StreamWriter streamWriter = new StreamWriter(SendPassPipe);
-                            streamWriter.Write(message);
+                            streamWriter.Write(password);
                             streamWriter.Write('\0');
                             streamWriter.Flush();
                             SendPassPipe.WaitForPipeDrain();
