@@ -555,7 +555,7 @@ namespace NORLEVEL
             }
             else
             {
-                bool KVMInstances = false;
+                bool kvmInstanceFound = false;
                 if (RestResponse.KVM_instances != null)
                 {
                     for (int i = 0; i < RestResponse.KVM_instances.Count; i++)
@@ -592,12 +592,12 @@ namespace NORLEVEL
                             in_Band_KVM.IsEnabled = true;
                             in_Band_KVM.IsChecked = true;
                             Remote_Desktop.IsChecked = false;
-                            KVMInstances = true;
+                            kvmInstanceFound = true;
                             finish.IsEnabled = true;
                         }
                     }//for loop close
                 }//if close
-                if (!KVMInstances)
+                if (!kvmInstanceFound)
                 {
                     remoteAccessCheckSessionState.Text = "Supported KVM Redirection Instance not found.";
                     Log.Trace("Supported KVM Redirection Instance not found");
