@@ -369,9 +369,9 @@ namespace NORLEVEL
             deserializeRestErrorInventory.inventory = new List<InventoryItem>();
             if (deserializeRestErroInventoryItemList.inventory != null)
             {
-                foreach (string inventoryList in deserializeRestErroInventoryItemList.inventory)
+                foreach (string inventoryItem in deserializeRestErroInventoryItemList.inventory)
                 {
-                    deserializeRestErrorInventory.inventory.Add((InventoryItem)JSONDoubleSerializable.ReadToObject(inventoryList, typeof(InventoryItem)));
+                    deserializeRestErrorInventory.inventory.Add((InventoryItem)JSONDoubleSerializable.ReadToObject(inventoryItem, typeof(InventoryItem)));
                 }
             }
             deserializeRestErrorInventory.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeRestErroInventoryItemList.error, typeof(WinError));
@@ -1024,8 +1024,8 @@ namespace NORLEVEL
         {
             if (Global.VNCProcess_List.Count > 0)
             {
-                Process[] PreviousProcess = Process.GetProcesses();
-                var Currentprocess = new List<int>(PreviousProcess.Select(p => p.Id));
+                Process[] runningProcesses = Process.GetProcesses();
+                var Currentprocess = new List<int>(runningProcesses.Select(p => p.Id));
 
                 List<int> cachingProcess = Global.VNCProcess_List.Cast<int>().ToList();
                 if (cachingProcess != null)
