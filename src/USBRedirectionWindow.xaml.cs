@@ -167,7 +167,7 @@ namespace NORLEVEL
             JsonSerializable<SerializeUSBRedirectionRequest>.Serialize(new SerializeUSBRedirectionRequest()
             {
                 session = { UniqueID = session.UniqueID },
-                USB_redirection_request = { TargetID = (int)targetID, RedirectionAction = usbRedirectionAction, RedirectionInstance = redirection_Instance, RedirectionUSBUri = USBUri }
+                USB_redirection_request = { TargetID = targetID, RedirectionAction = usbRedirectionAction, RedirectionInstance = redirection_Instance, RedirectionUSBUri = USBUri }
             }, ref request);
             Log.Debug("Sending '" + command + "' Connect sending");
             httprequest = Global.ConstructHttpRequest(command, request);
@@ -327,8 +327,7 @@ namespace NORLEVEL
                 {
                     for (int counter = 0; counter < deserializedResponse.USB_instances.Count; counter++)
                     {
-                        USBRedirectionEmumerate usb_Redirection_Emumerate = new USBRedirectionEmumerate();
-                        usb_Redirection_Emumerate = deserializedResponse.USB_instances[counter];
+                        USBRedirectionEmumerate usb_Redirection_Emumerate = deserializedResponse.USB_instances[counter];
                         if (usb_Redirection_Emumerate == null || usb_Redirection_Emumerate.RedirectionSAPName == null)
                         {
                             Log.Trace("USB Redirection data found in the resposnse is not valid.");
@@ -668,7 +667,6 @@ namespace NORLEVEL
             DeserializeRestError deserializedResponse = new DeserializeRestError();
             DeserializeRestErrorStrings UpdatedResponse = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorStrings));
 
-            deserializedResponse.error = new WinError();
             deserializedResponse.error = (WinError)JSONDoubleSerializable.ReadToObject(UpdatedResponse.error, typeof(WinError));
 
             try
@@ -713,7 +711,6 @@ namespace NORLEVEL
             DeserializeRestError deserializedResponse = new DeserializeRestError();
             DeserializeRestErrorStrings UpdatedResponse = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorStrings));
 
-            deserializedResponse.error = new WinError();
             deserializedResponse.error = (WinError)JSONDoubleSerializable.ReadToObject(UpdatedResponse.error, typeof(WinError));
 
             try
