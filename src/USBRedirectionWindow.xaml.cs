@@ -865,12 +865,12 @@ namespace NORLEVEL
 
         public void GetISOPath()
         {
-            var xmlFilePath = System.IO.Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
-            var dirInfo = new System.IO.DirectoryInfo(xmlFilePath + @"\..\bin");
+            var appFolderPath = System.IO.Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            var dirInfo = new System.IO.DirectoryInfo(appFolderPath + @"\..\bin");
 
             if (dirInfo.Exists)
             {
-                var fileName = System.IO.Path.Combine(xmlFilePath, @"..\bin", "AMC_Service");
+                var fileName = System.IO.Path.Combine(appFolderPath, @"..\bin", "AMC_Service");
                 if (System.IO.File.Exists(fileName))
                 {
                     FilesAMC = dirInfo.GetFiles("AMC_Service");
