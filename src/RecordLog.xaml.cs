@@ -443,11 +443,9 @@ namespace NORLEVEL
         /// <param name="response"></param>
         private void PopulateUI(LogEntry[] response)
         {
-            LogEntry l = new LogEntry();
-
             for (int i = 0; i < response.Length; i++)
             {
-                l = (LogEntry)response[i];
+                LogEntry l = response[i];
 
                 //convert epoch to yyyy-MM-ddTHH:mm:ss formatted string
                 l.TS = Epoch2String(l.TS);
