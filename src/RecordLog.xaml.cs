@@ -126,13 +126,13 @@ namespace NORLEVEL
                 string payload = null;
                 string commandGetRecordLog = "LogEntryAll-System";
 
-                Session SESSIONIDJSON = new Session();
-                JsonSerializable<Session>.Deserialize(ref SESSIONIDJSON, await Global.SESSIONIDJSON);
+                Session session = new Session();
+                JsonSerializable<Session>.Deserialize(ref session, await Global.SESSIONIDJSON);
 
                 // Prepare payload for posting data.
                 SerializeRecordLogRequest rr;
                 rr = new SerializeRecordLogRequest();
-                rr.session.UniqueID = SESSIONIDJSON.UniqueID;
+                rr.session.UniqueID = session.UniqueID;
                 rr.bticonfig_req.TargetID = targetID;
                 JsonSerializable<SerializeRecordLogRequest>.Serialize(rr, ref payload);
 
