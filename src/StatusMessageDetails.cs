@@ -12,8 +12,8 @@ namespace NORLEVEL
     public partial class StatusMessageDetails : System.Windows.Window
     {
         string logID = null;
-        string timE = null;
-        string sever = null;
+        string time = null;
+        string severity = null;
         string logName = null;
         string descr = null;       
         int rowno;
@@ -41,8 +41,8 @@ namespace NORLEVEL
                 rl = recordlog;
 
                 logID = rl.logID;
-                timE = rl.time;
-                sever = rl.severity;
+                time = rl.time;
+                severity = rl.severity;
                 logName = rl.logName;
                 descr = rl.desc;
                 rowno = rl.rowNo;
@@ -54,9 +54,9 @@ namespace NORLEVEL
         private void showData()
         {
             TextBlockSL.Text = logID;
-            TextBlockSEV.Text = sever;
+            TextBlockSEV.Text = severity;
             TextBlockLN.Text = logName;
-            TextBlockTS.Text = timE;
+            TextBlockTS.Text = time;
             TextBlockMSG.Text = descr;
 
 
