@@ -150,8 +150,7 @@ namespace NORLEVEL
 
                 for (int i = 0, exh = 0; i < deserializeInventoryItem.inventory.Count; i++, exh++)
                 {
-                    InventoryItem inventoryItem = new InventoryItem();
-                    inventoryItem = deserializeInventoryItem.inventory[i];
+                    InventoryItem inventoryItem = deserializeInventoryItem.inventory[i];
 
                     if (inventoryItem == null)
                     {
