@@ -190,8 +190,8 @@ namespace NORLEVEL
 
                         if (j % 2 == 0)
                         {
-                            BrushConverter rowsBcolor = new BrushConverter();
-                            Brush rowsBackColor = (Brush)rowsBcolor.ConvertFromString(Global.rmLookup.GetString("SilverColourCode"));
+                            BrushConverter brushConverter = new BrushConverter();
+                            Brush rowsBackColor = (Brush)brushConverter.ConvertFromString(Global.rmLookup.GetString("SilverColourCode"));
 
 
                             keys_Textblock.Background = rowsBackColor;
