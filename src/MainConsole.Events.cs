@@ -25,8 +25,7 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets selectedRow = new Targets();
-                    selectedRow = (Targets)systemgrid.SelectedItem;
+                    Targets selectedRow = (Targets)systemgrid.SelectedItem;
                     int lv_TargetID = selectedRow.TargetID;
                     string lv_DNSName = selectedRow.DNSName;
                     /* Boot Text Image task GUI will be displayed at the system where 
@@ -60,8 +59,7 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets selectedRow = new Targets();
-                    selectedRow = (Targets)systemgrid.SelectedItem;
+                    Targets selectedRow = (Targets)systemgrid.SelectedItem;
                     int lv_TargetID = selectedRow.TargetID;
                     string lv_DNSName = selectedRow.DNSName;
                     string lv_IPAddress = selectedRow.IP4Address;
@@ -97,8 +95,7 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets selectedRow = new Targets();
-                    selectedRow = (Targets)systemgrid.SelectedItem;
+                    Targets selectedRow = (Targets)systemgrid.SelectedItem;
                     int lv_TargetID = selectedRow.TargetID;
                     string lv_DNSName = selectedRow.DNSName;
                     string lv_IPAddress = selectedRow.IP4Address;
@@ -133,8 +130,7 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets selectedRow = new Targets();
-                    selectedRow = (Targets)systemgrid.SelectedItem;
+                    Targets selectedRow = (Targets)systemgrid.SelectedItem;
                     int lv_TargetID = selectedRow.TargetID;
                     string lv_DNSName = selectedRow.DNSName;
 
@@ -167,8 +163,7 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets selectedRow = new Targets();
-                    selectedRow = (Targets)systemgrid.SelectedItem;
+                    Targets selectedRow = (Targets)systemgrid.SelectedItem;
                     int lv_TargetID = selectedRow.TargetID;
                     string lv_DNSName = selectedRow.DNSName;
 
@@ -203,8 +198,7 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets selectedRow = new Targets();
-                    selectedRow = (Targets)systemgrid.SelectedItem;
+                    Targets selectedRow = (Targets)systemgrid.SelectedItem;
                     int lv_TargetID = selectedRow.TargetID;
                     string lv_DNSName = selectedRow.DNSName;
 
@@ -240,8 +234,7 @@ namespace NORLEVEL
                 string lv_DNSName, lv_group = null;
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets selectedRow = new Targets();
-                    selectedRow = (Targets)systemgrid.SelectedItem;
+                    Targets selectedRow = (Targets)systemgrid.SelectedItem;
                     lv_TargetID = selectedRow.TargetID;
                     lv_DNSName = selectedRow.DNSName;
                     TreeViewItem selectedtreeItem = selectedTreeItem as TreeViewItem;

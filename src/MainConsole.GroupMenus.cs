@@ -22,10 +22,9 @@ namespace NORLEVEL
         {
             if (systemgrid.SelectedItems.Count == 1)
             {
-                Targets sltttDataDevice = new Targets();
-                sltttDataDevice = ((Targets)systemgrid.SelectedItem);
-                int targetID = sltttDataDevice.TargetID;
-                string dnsName = sltttDataDevice.DNSName;
+                Targets selectedRow = (Targets)systemgrid.SelectedItem;
+                int targetID = selectedRow.TargetID;
+                string dnsName = selectedRow.DNSName;
                 InventoryRefresh objInventoryRefresh = new InventoryRefresh(targetID, dnsName);
                 objInventoryRefresh.Owner = this;
                 objInventoryRefresh.ShowDialog();

@@ -95,8 +95,7 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets target = new Targets();
-                    target = (Targets)systemgrid.SelectedItem;
+                    Targets target = (Targets)systemgrid.SelectedItem;
 
                     int id = target.TargetID;
                     String ipaddress = (target as Targets).DNSName;
@@ -146,8 +145,7 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets target = new Targets();
-                    target = (Targets)systemgrid.SelectedItem;
+                    Targets target = (Targets)systemgrid.SelectedItem;
 
                     int id = target.TargetID;
                     String ipaddress = target.DNSName;
@@ -292,8 +290,7 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets target = new Targets();
-                    target = (Targets)systemgrid.SelectedItem;
+                    Targets target = (Targets)systemgrid.SelectedItem;
 
                     int id = target.TargetID;
                     String ipaddress = (target as Targets).IP4Address;
@@ -397,8 +394,7 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets target = new Targets();
-                    target = (Targets)systemgrid.SelectedItem;
+                    Targets target = (Targets)systemgrid.SelectedItem;
                     int id = target.TargetID;
                     String ipaddress = (target as Targets).DNSName;
                     PowerManagement objPower = new PowerManagement(PowerUIMode.Target, id, ipaddress, 0, null, null, null);
@@ -580,8 +576,7 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets target = new Targets();
-                    target = (Targets)systemgrid.SelectedItem;
+                    Targets target = (Targets)systemgrid.SelectedItem;
 
                     Int32 id = target.TargetID;
                     String systemName = target.DNSName;
@@ -766,8 +761,7 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets target = new Targets();
-                    target = (Targets)systemgrid.SelectedItem;
+                    Targets target = (Targets)systemgrid.SelectedItem;
 
                     int id = target.TargetID;
                     String ipaddress = (target as Targets).DNSName;
@@ -827,8 +821,7 @@ namespace NORLEVEL
         {
             if (systemgrid.SelectedItems.Count == 1)
             {
-                Targets target = new Targets();
-                target = (Targets)systemgrid.SelectedItem;
+                Targets target = (Targets)systemgrid.SelectedItem;
 
                 int id = target.TargetID;
                 String ipaddress = (target as Targets).DNSName;
@@ -855,8 +848,7 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets target = new Targets();
-                    target = (Targets)systemgrid.SelectedItem;
+                    Targets target = (Targets)systemgrid.SelectedItem;
 
                     int id = target.TargetID;
                     String ipaddress = target.DNSName;
