@@ -98,7 +98,7 @@ namespace NORLEVEL
                     Targets target = (Targets)systemgrid.SelectedItem;
 
                     int id = target.TargetID;
-                    String ipaddress = (target as Targets).DNSName;
+                    String dnsName = target.DNSName;
                     int groupId = 0;
                     String groupName = null;
 
@@ -110,7 +110,7 @@ namespace NORLEVEL
                         groupId = treeItemContainer.groupID;
                     }
 
-                    PowerManagement objPower = new PowerManagement(PowerUIMode.Both, id, ipaddress, groupId, groupName, groupHeaders, systemHeaders);
+                    PowerManagement objPower = new PowerManagement(PowerUIMode.Both, id, dnsName, groupId, groupName, groupHeaders, systemHeaders);
                     objPower.Owner = this;
                     try
                     {
@@ -148,10 +148,10 @@ namespace NORLEVEL
                     Targets target = (Targets)systemgrid.SelectedItem;
 
                     int id = target.TargetID;
-                    String ipaddress = target.DNSName;
+                    String dnsName = target.DNSName;
 
                     USBRedirection objUSB = new USBRedirection(USBUIMode.Target,
-                        id, ipaddress, 0, null, null)
+                        id, dnsName, 0, null, null)
                     {
                         USBredirection_on_System_Radiobutton = { IsChecked = true, Visibility = System.Windows.Visibility.Visible },
                         USBredirection_System_Grid = { Visibility = System.Windows.Visibility.Visible },
@@ -293,7 +293,7 @@ namespace NORLEVEL
                     Targets target = (Targets)systemgrid.SelectedItem;
 
                     int id = target.TargetID;
-                    String ipaddress = (target as Targets).IP4Address;
+                    String ipaddress = target.IP4Address;
                     RemoteAccess objRemote = new RemoteAccess(id, ipaddress);
                     objRemote.ShowInTaskbar = false;
                     objRemote.Owner = this;
@@ -396,10 +396,10 @@ namespace NORLEVEL
                 {
                     Targets target = (Targets)systemgrid.SelectedItem;
                     int id = target.TargetID;
-                    String ipaddress = (target as Targets).DNSName;
-                    PowerManagement objPower = new PowerManagement(PowerUIMode.Target, id, ipaddress, 0, null, null, null);
+                    String dnsName = target.DNSName;
+                    PowerManagement objPower = new PowerManagement(PowerUIMode.Target, id, dnsName, 0, null, null, null);
 
-                    objPower.Title = objPower.Title + " [" + ipaddress + "]";
+                    objPower.Title = objPower.Title + " [" + dnsName + "]";
                     objPower.Owner = this;
                     objPower.ShowDialog();
 
@@ -764,7 +764,7 @@ namespace NORLEVEL
                     Targets target = (Targets)systemgrid.SelectedItem;
 
                     int id = target.TargetID;
-                    String ipaddress = (target as Targets).DNSName;
+                    String dnsName = target.DNSName;
                     int groupId = 0;
                     String groupName = null;
 
@@ -776,7 +776,7 @@ namespace NORLEVEL
                         groupId = treeItemContainer.groupID;
                     }
                     FirmwareUpgrade objFirm = new FirmwareUpgrade(
-                         PowerUIMode.Target, id, ipaddress, 0, null);
+                         PowerUIMode.Target, id, dnsName, 0, null);
 
                     objFirm.Owner = this;
                     objFirm.ShowDialog();
@@ -824,10 +824,10 @@ namespace NORLEVEL
                 Targets target = (Targets)systemgrid.SelectedItem;
 
                 int id = target.TargetID;
-                String ipaddress = (target as Targets).DNSName;
+                String dnsName = target.DNSName;
 
                 FirmwareUpgrade objFirm = new FirmwareUpgrade(
-                     PowerUIMode.Target, id, ipaddress, 0, null);
+                     PowerUIMode.Target, id, dnsName, 0, null);
                 objFirm.Owner = this;
                 _ = objFirm.ShowDialog();
 
@@ -851,9 +851,9 @@ namespace NORLEVEL
                     Targets target = (Targets)systemgrid.SelectedItem;
 
                     int id = target.TargetID;
-                    String ipaddress = target.DNSName;
+                    String dnsName = target.DNSName;
 
-                    RecordLog objRecord = new RecordLog(id, ipaddress);
+                    RecordLog objRecord = new RecordLog(id, dnsName);
                     objRecord.Owner = this;
                     objRecord.ShowDialog();
 
