@@ -242,8 +242,7 @@ namespace NORLEVEL
 
                     SerializeTargetActionRequest targetActionRequest = new SerializeTargetActionRequest();
                     Session session = new Session();
-                    String sesID = await Global.SESSIONIDJSON;
-                    JsonSerializable<Session>.Deserialize(ref session, sesID);
+                    JsonSerializable<Session>.Deserialize(ref session, await Global.SESSIONIDJSON);
                     targetActionRequest.session.UniqueID = session.UniqueID;
 
                     targetActionRequest.target_action.TargetAction = Command.ADDTOGROUP;
@@ -445,18 +444,18 @@ namespace NORLEVEL
             if ((expandAll.IsExpanded == true) && (expandAll_Expanded_IsCheckedBefore == false))
                 return;
 
-            bool atleast_one_collapsed = true;
+            bool all_expanded = true;
 
             foreach (Expander exp in expander)
             {
                 if (exp.IsExpanded == false)
                 {
-                    atleast_one_collapsed = false;
+                    all_expanded = false;
                     break;
                 }
             }
 
-            if (atleast_one_collapsed)
+            if (all_expanded)
             {
                 expandAll.IsExpanded = true;
                 expandAll.Header = Global.rmLookup.GetString("CollapseAll");
@@ -534,8 +533,7 @@ namespace NORLEVEL
                 {
                     treeItemContainer = selectedGroup.Tag as TreeList;
                     await getGroupsAsync(treeItemContainer.groupID);
-                    TreeList container = new TreeList();
-                    container = (TreeList)computerGroups.Tag;
+                    TreeList container = (TreeList)computerGroups.Tag;
 
                 }
             }
@@ -613,7 +611,7 @@ namespace NORLEVEL
                 MessageBox.Show(this, "Text redirection sessions are in progress. End all the sessions and try again.", Global.APPNAME, MessageBoxButton.OK, MessageBoxImage.Warning);
                 e.Cancel = true;
             }
-            else if (GetProcess())
+            else if (IsRemoteViewerRunning())
             {
                 if (Global.VNCProcess_List.Count > 0)
                 {
@@ -684,7 +682,7 @@ namespace NORLEVEL
 
         }
 
-        private bool GetProcess()
+        private bool IsRemoteViewerRunning()
         {
             bool ret = false;
             foreach (System.Diagnostics.Process myproc in
