@@ -134,15 +134,13 @@ namespace NORLEVEL
         /// <returns>List of selected TargetIds</returns>
         private List<int> GetSystemGrid_SelectedItems()
         {
-            List<int> targetID = new List<int>();
+            List<int> targetIDs = new List<int>();
 
             foreach (Targets row in systemgrid.SelectedItems)
             {
-                Targets eachRow = new Targets();
-                int u = row.TargetID;
-                targetID.Add(u);
+                targetIDs.Add(row.TargetID);
             }
-            return targetID;
+            return targetIDs;
         }
 
         /// <summary>
@@ -516,9 +514,8 @@ namespace NORLEVEL
                 }
             }
 
-            TargetAuthenticationInfo targetInfo = new TargetAuthenticationInfo();
+            TargetAuthenticationInfo targetInfo = deserializedResponse.target_settings;
             string schemeString = string.Empty;
-            targetInfo = deserializedResponse.target_settings;
 
             Authentication_Schemes.authenticationScheme_Dictionary.TryGetValue(targetInfo.Scheme, out schemeString);
             if (targetInfo.Scheme.Equals(Authentication.GSSUSER))
@@ -620,18 +617,18 @@ namespace NORLEVEL
         /// <summary>
         ///  Below method is set Enable or disable to Delete and Rename ribbon menu.
         /// </summary>
-        /// <param name="TargetID">Group ID</param>
+        /// <param name="groupID">Group ID</param>
 
-        private void Group_Ribbon_MenuItems(int TargetID)
+        private void Group_Ribbon_MenuItems(int groupID)
         {
-            if (TargetID.Equals(Global.DASH_SYSTEM_GROUPID))
+            if (groupID.Equals(Global.DASH_SYSTEM_GROUPID))
             {
                 Delete_Group.IsEnabled = false;
                 Rename_Group.IsEnabled = false;
             }
             else
             {
-                if (TargetID.Equals(0))
+                if (groupID.Equals(0))
                 {
                     Delete_Group.IsEnabled = false;
                     Rename_Group.IsEnabled = false;
