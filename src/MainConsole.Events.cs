@@ -517,16 +517,16 @@ namespace NORLEVEL
         private void systemgrid_PreviewMouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
 
-            DependencyObject dropDownListObj = (DependencyObject)e.OriginalSource;
-            DependencyObject dropDownRootObj = (DependencyObject)e.OriginalSource;
-            while (dropDownRootObj != null && !(dropDownRootObj is GridViewColumnHeader))
+            DependencyObject clickedObj = (DependencyObject)e.OriginalSource;
+            DependencyObject columnHeaderObj = (DependencyObject)e.OriginalSource;
+            while (columnHeaderObj != null && !(columnHeaderObj is GridViewColumnHeader))
             {
-                dropDownRootObj = VisualTreeHelper.GetParent(dropDownRootObj);
+                columnHeaderObj = VisualTreeHelper.GetParent(columnHeaderObj);
             }
 
-            if (dropDownListObj is TextBlock)
+            if (clickedObj is TextBlock)
             {
-                if (dropDownRootObj is GridViewColumnHeader)
+                if (columnHeaderObj is GridViewColumnHeader)
                 {
                     systemgrid.ContextMenu = null;
                     e.Handled = true;
