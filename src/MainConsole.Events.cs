@@ -293,16 +293,16 @@ namespace NORLEVEL
 
             ComboBoxItem cbi_Information = new ComboBoxItem();
             cbi_Information.Content = "   " + Global.INFORMATION;
-            cbi_Information.Tag = 1;
+            cbi_Information.Tag = (int)Event.Information;
 
             ComboBoxItem cbi_Warning = new ComboBoxItem();
             cbi_Warning.Content = "   " + Global.WARNING;
 
-            cbi_Warning.Tag = 2;
+            cbi_Warning.Tag = (int)Event.Warning;
 
             ComboBoxItem cbi_Error = new ComboBoxItem();
             cbi_Error.Content = "   " + Global.ERROR;
-            cbi_Error.Tag = 4;
+            cbi_Error.Tag = (int)Event.Error;
             ComboBoxItem cbi_ErrorAndWarning = new ComboBoxItem();
             cbi_ErrorAndWarning.Content = "   " + Global.ERROR + " and " + Global.WARNING;
             cbi_ErrorAndWarning.Tag = 6;
