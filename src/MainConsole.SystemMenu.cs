@@ -488,7 +488,7 @@ namespace NORLEVEL
                 Log.Trace("Add New Group");
                 string jsonResponse = null;
                 string jsonRequest = null;
-                string url = Command.GROUPCOMMAND;
+                string command = Command.GROUPCOMMAND;
                 Session session = new Session();
                 JsonSerializable<Session>.Deserialize(ref session, await Global.SESSIONIDJSON);
                 SerializeGroupActionRequest request = new SerializeGroupActionRequest();
@@ -496,10 +496,10 @@ namespace NORLEVEL
                 request.group_action.GroupName = Add_Group_window.newGroupNametextbox.Text;
                 request.session.UniqueID = session.UniqueID;
 
-                Log.Debug("Sending '" + url + "' for group: " + Add_Group_window.newGroupNametextbox.Text);
+                Log.Debug("Sending '" + command + "' for group: " + Add_Group_window.newGroupNametextbox.Text);
                 JsonSerializable<SerializeGroupActionRequest>.Serialize(request, ref jsonRequest);
-                jsonResponse = await Global.RestRequestAsync(url, jsonRequest);
-                Log.Debug("'" + url + "' completed.");
+                jsonResponse = await Global.RestRequestAsync(command, jsonRequest);
+                Log.Debug("'" + command + "' completed.");
                 DeserializeRestError dre = new DeserializeRestError();
                 DeserializeRestErrorStrings restErrorStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(jsonResponse, typeof(DeserializeRestErrorStrings));
                 dre.error = new WinError();
