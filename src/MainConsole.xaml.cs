@@ -408,7 +408,7 @@ public partial class MainConsole : Window
 
                 try
                 {
-                    Global.CheckForHostErrorRest(sessionResponse.error as WinError);
+                    Global.CheckForHostErrorRest(sessionResponse.error);
                 }
                 catch (HostException ex)
                 {
