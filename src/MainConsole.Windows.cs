@@ -102,11 +102,11 @@ namespace NORLEVEL
                     int groupId = 0;
                     String groupName = null;
 
-                    TreeViewItem groups = selectedTreeItem;
-                    if (groups != null)
+                    TreeViewItem selectedGroup = selectedTreeItem;
+                    if (selectedGroup != null)
                     {
-                        groupName = groups.Header.ToString();
-                        treeItemContainer = groups.Tag as TreeList;
+                        groupName = selectedGroup.Header.ToString();
+                        treeItemContainer = selectedGroup.Tag as TreeList;
                         groupId = treeItemContainer.groupID;
                     }
 
@@ -207,11 +207,11 @@ namespace NORLEVEL
                     return;
                 }
 
-                TreeViewItem groups = selectedTreeItem;
-                if (groups != null)
+                TreeViewItem selectedGroup = selectedTreeItem;
+                if (selectedGroup != null)
                 {
-                    String groupName = groups.Header.ToString();
-                    treeItemContainer = groups.Tag as TreeList;
+                    String groupName = selectedGroup.Header.ToString();
+                    treeItemContainer = selectedGroup.Tag as TreeList;
 
                     List<Targets> existingSystems = new List<Targets>();
                     for (Int32 i = 0; i < systemgrid.Items.Count; i++)
@@ -318,11 +318,11 @@ namespace NORLEVEL
         {
             try
             {
-                TreeViewItem groups = selectedTreeItem;
-                if (groups != null)
+                TreeViewItem selectedGroup = selectedTreeItem;
+                if (selectedGroup != null)
                 {
-                    String groupName = groups.Header.ToString();
-                    treeItemContainer = groups.Tag as TreeList;
+                    String groupName = selectedGroup.Header.ToString();
+                    treeItemContainer = selectedGroup.Tag as TreeList;
 
                     USBRedirection objUSB = new USBRedirection(USBUIMode.Group, 0, null, treeItemContainer.groupID, groupName, groupHeaders)
                     {
@@ -422,11 +422,11 @@ namespace NORLEVEL
 
         private void LaunchPowerManagementOnGroup(object sender, RoutedEventArgs e)
         {
-            TreeViewItem groups = selectedTreeItem;
-            if (groups != null)
+            TreeViewItem selectedGroup = selectedTreeItem;
+            if (selectedGroup != null)
             {
-                String groupName = groups.Header.ToString();
-                treeItemContainer = groups.Tag as TreeList;
+                String groupName = selectedGroup.Header.ToString();
+                treeItemContainer = selectedGroup.Tag as TreeList;
 
                 PowerManagement objPower = new PowerManagement(PowerUIMode.Group, 0, null, treeItemContainer.groupID, groupName, groupHeaders, null);
                 objPower.Title = objPower.Title + " [" + groupName + "]";
@@ -766,11 +766,11 @@ namespace NORLEVEL
                     int groupId = 0;
                     String groupName = null;
 
-                    TreeViewItem groups = selectedTreeItem;
-                    if (groups != null)
+                    TreeViewItem selectedGroup = selectedTreeItem;
+                    if (selectedGroup != null)
                     {
-                        groupName = groups.Header.ToString();
-                        treeItemContainer = groups.Tag as TreeList;
+                        groupName = selectedGroup.Header.ToString();
+                        treeItemContainer = selectedGroup.Tag as TreeList;
                         groupId = treeItemContainer.groupID;
                     }
                     FirmwareUpgrade objFirm = new FirmwareUpgrade(
@@ -798,11 +798,11 @@ namespace NORLEVEL
         }
         private void LaunchFirmwareUpgradeOnGroup(object sender, RoutedEventArgs e)
         {
-            TreeViewItem groups = selectedTreeItem;
-            if (groups != null)
+            TreeViewItem selectedGroup = selectedTreeItem;
+            if (selectedGroup != null)
             {
-                String groupName = groups.Header.ToString();
-                treeItemContainer = groups.Tag as TreeList;
+                String groupName = selectedGroup.Header.ToString();
+                treeItemContainer = selectedGroup.Tag as TreeList;
 
                 FirmwareUpgrade objFirm = new FirmwareUpgrade(
                      PowerUIMode.Group, 0, groupName, treeItemContainer.groupID, groupName);
