@@ -108,11 +108,11 @@ namespace NORLEVEL
 
         private async Task<string> SendIndicationCommand(IndicationRequest.Indication_Action indicationAction, string[] filterList, int targetID)
         {
-            String k = null;
+            String request = null;
             String cmd = Command.INDICATION;
             Session s = new Session();
             JsonSerializable<Session>.Deserialize(ref s, await Global.SESSIONIDJSON);
-            SerializeAlertRequest t = new SerializeAlertRequest()
+            SerializeAlertRequest alertRequest = new SerializeAlertRequest()
                                         {
                                             session = {UniqueID = s.UniqueID},
                                             indication_req =
@@ -122,9 +122,9 @@ namespace NORLEVEL
                                                     FilterList = filterList,
                                                 }
                                          };
-            JsonSerializable<SerializeAlertRequest>.Serialize(t, ref k);
+            JsonSerializable<SerializeAlertRequest>.Serialize(alertRequest, ref request);
             Log.Debug("Sending '" + cmd + "'");
-            httprequest = Global.ConstructHttpRequest(cmd, k);
+            httprequest = Global.ConstructHttpRequest(cmd, request);
             string r = await Global.RestRequestAsync(httprequest);
             Log.Debug("'" + cmd + "' Completed");
             return r;
@@ -145,17 +145,17 @@ namespace NORLEVEL
                 Fetching_indication_Label.Visibility = Visibility.Hidden;
                 indication_Groupbox.Visibility = Visibility.Visible;
 
-                DeserializeRestErrorIndication jB = new DeserializeRestErrorIndication();
-                DeserializeRestErrorIndicationStrings jsonA = (DeserializeRestErrorIndicationStrings)JSONDoubleSerializable.ReadToObject(r, typeof(DeserializeRestErrorIndicationStrings));
-                jB.error = new WinError();
-                jB.indication_instance = new IndicationEnumerate();
+                DeserializeRestErrorIndication deserializedResponse = new DeserializeRestErrorIndication();
+                DeserializeRestErrorIndicationStrings deserializedResponseStrings = (DeserializeRestErrorIndicationStrings)JSONDoubleSerializable.ReadToObject(r, typeof(DeserializeRestErrorIndicationStrings));
+                deserializedResponse.error = new WinError();
+                deserializedResponse.indication_instance = new IndicationEnumerate();
 
-                jB.error = (WinError)JSONDoubleSerializable.ReadToObject(jsonA.error, typeof(WinError));
-                if (jsonA.indication_instance != null) jB.indication_instance = (IndicationEnumerate)JSONDoubleSerializable.ReadToObject(jsonA.indication_instance, typeof(IndicationEnumerate));
+                deserializedResponse.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedResponseStrings.error, typeof(WinError));
+                if (deserializedResponseStrings.indication_instance != null) deserializedResponse.indication_instance = (IndicationEnumerate)JSONDoubleSerializable.ReadToObject(deserializedResponseStrings.indication_instance, typeof(IndicationEnumerate));
 
                 try //error checking goes here
                 {
-                    Global.CheckForHostErrorRest(jB.error);
+                    Global.CheckForHostErrorRest(deserializedResponse.error);
                 }
                 catch(HostException ex)
                 {
@@ -171,7 +171,7 @@ namespace NORLEVEL
                 moveRight_Button.Margin = new Thickness(15, (leftListbox_Grid.ActualHeight / 2) - 35, 0, 0);
                 moveLeft_Button.Margin = new Thickness(15, 25, 0, 0);
 
-                if (jB.indication_instance == null || jsonA.indication_instance == null)
+                if (deserializedResponse.indication_instance == null || deserializedResponseStrings.indication_instance == null)
                 {
                     Log.Trace("No indication data found in the resposnse");
                     indication_Groupbox.Visibility = Visibility.Hidden;
@@ -182,10 +182,10 @@ namespace NORLEVEL
                     return;
                 }
 
-                IndicationEnumerate jsonI = new IndicationEnumerate();
-                jsonI = jB.indication_instance;
+                IndicationEnumerate indicationInstance = new IndicationEnumerate();
+                indicationInstance = deserializedResponse.indication_instance;
 
-                if (jsonI == null)
+                if (indicationInstance == null)
                 {
                     Log.Trace("Indication data found in the resposnse is not valid");
                     indication_Groupbox.Visibility = Visibility.Hidden;
@@ -196,33 +196,33 @@ namespace NORLEVEL
                     return;
                 }
 
-                if (jsonI.FilterCollection != null)
+                if (indicationInstance.FilterCollection != null)
                 {
-                    Array.Sort(jsonI.FilterCollection);
-                    for (int i = 0; i < jsonI.FilterCollection.Count(); i++)
+                    Array.Sort(indicationInstance.FilterCollection);
+                    for (int i = 0; i < indicationInstance.FilterCollection.Count(); i++)
                     {
                         LeftListItems listitem = new LeftListItems();
-                        listitem.getselectedItem = jsonI.FilterCollection.ElementAt(i);
+                        listitem.getselectedItem = indicationInstance.FilterCollection.ElementAt(i);
                         leftListItems.Add(listitem);
                     }
                 }
-                if (jsonI.FiltersSubscribed != null)
+                if (indicationInstance.FiltersSubscribed != null)
                 {
-                    Array.Sort(jsonI.FiltersSubscribed);
-                    for (int i = 0; i < jsonI.FiltersSubscribed.Count(); i++)
+                    Array.Sort(indicationInstance.FiltersSubscribed);
+                    for (int i = 0; i < indicationInstance.FiltersSubscribed.Count(); i++)
                     {
                         RightListItems rlistitem = new RightListItems();
-                        rlistitem.getselectedItem = jsonI.FiltersSubscribed.ElementAt(i);
+                        rlistitem.getselectedItem = indicationInstance.FiltersSubscribed.ElementAt(i);
                         rightListItems.Add(rlistitem);
                     }
                 }
-                if (!String.IsNullOrEmpty(jsonI.Scheme))
+                if (!String.IsNullOrEmpty(indicationInstance.Scheme))
                 {
-                    if (jsonI.Scheme =="HTTP")
+                    if (indicationInstance.Scheme =="HTTP")
                     {
                         this.http_checkbox.IsChecked = true;
                     }
-                    else if(jsonI.Scheme =="HTTPS")
+                    else if(indicationInstance.Scheme =="HTTPS")
                     {
                         this.https_checkbox.IsChecked = true;
                     }
@@ -276,7 +276,7 @@ namespace NORLEVEL
 
         private void moveRight_Button_Click(object sender, RoutedEventArgs e)
         {
-            bool removeDuplicate = false;
+            bool isDuplicate = false;
             if (Leftlstbox.SelectedItem == null) return;
             string listItemToMove = (Leftlstbox.SelectedItem as LeftListItems).getselectedItem;
             
@@ -284,12 +284,12 @@ namespace NORLEVEL
             {
                 if ((Rightlstbox.Items.GetItemAt(i) as RightListItems).getselectedItem.Equals(listItemToMove.ToString()))
                 {
-                    removeDuplicate = true;
+                    isDuplicate = true;
                     break;
                 }
             }
 
-            if (!removeDuplicate)
+            if (!isDuplicate)
             {
                 RightListItems listItem = new RightListItems();
                 listItem.getselectedItem = listItemToMove;
@@ -349,15 +349,15 @@ namespace NORLEVEL
                 Connecting_Host_Label.Visibility = Visibility.Hidden;
                 busyIcon.Visibility = Visibility.Hidden;
                 LoadCanvas(1);
-                DeserializeRestError jB = new DeserializeRestError();
-                DeserializeRestErrorStrings jsonA = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(r, typeof(DeserializeRestErrorStrings));
-                jB.error = new WinError();
+                DeserializeRestError deserializedResponse = new DeserializeRestError();
+                DeserializeRestErrorStrings deserializedResponseStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(r, typeof(DeserializeRestErrorStrings));
+                deserializedResponse.error = new WinError();
 
-                jB.error = (WinError)JSONDoubleSerializable.ReadToObject(jsonA.error, typeof(WinError));
+                deserializedResponse.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedResponseStrings.error, typeof(WinError));
 
                 try //error checking goes here
                 {
-                    Global.CheckForHostErrorRest(jB.error);
+                    Global.CheckForHostErrorRest(deserializedResponse.error);
                 }
                 catch(HostException ex)
                 {
