@@ -147,7 +147,6 @@ namespace NORLEVEL
 
                 DeserializeRestErrorIndication deserializedResponse = new DeserializeRestErrorIndication();
                 DeserializeRestErrorIndicationStrings deserializedResponseStrings = (DeserializeRestErrorIndicationStrings)JSONDoubleSerializable.ReadToObject(r, typeof(DeserializeRestErrorIndicationStrings));
-                deserializedResponse.error = new WinError();
                 deserializedResponse.indication_instance = new IndicationEnumerate();
 
                 deserializedResponse.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedResponseStrings.error, typeof(WinError));
@@ -182,8 +181,7 @@ namespace NORLEVEL
                     return;
                 }
 
-                IndicationEnumerate indicationInstance = new IndicationEnumerate();
-                indicationInstance = deserializedResponse.indication_instance;
+                IndicationEnumerate indicationInstance = deserializedResponse.indication_instance;
 
                 if (indicationInstance == null)
                 {
@@ -351,7 +349,6 @@ namespace NORLEVEL
                 LoadCanvas(1);
                 DeserializeRestError deserializedResponse = new DeserializeRestError();
                 DeserializeRestErrorStrings deserializedResponseStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(r, typeof(DeserializeRestErrorStrings));
-                deserializedResponse.error = new WinError();
 
                 deserializedResponse.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedResponseStrings.error, typeof(WinError));
 
