@@ -41,20 +41,20 @@ namespace NORLEVEL
             Session s = new Session();
             JsonSerializable<Session>.Deserialize(ref s, await Global.SESSIONIDJSON);
 
-            SerializeInventoryRequest k = new SerializeInventoryRequest() { target = { TargetID = this.TargetID }, session = { UniqueID = s.UniqueID } };
+            SerializeInventoryRequest inventoryRequest = new SerializeInventoryRequest() { target = { TargetID = this.TargetID }, session = { UniqueID = s.UniqueID } };
             String jsonString = null;
-            JsonSerializable<SerializeInventoryRequest>.Serialize(k, ref jsonString);
+            JsonSerializable<SerializeInventoryRequest>.Serialize(inventoryRequest, ref jsonString);
             String responseString = await Global.RestRequestAsync(cmd, jsonString);
             busyIcon.Visibility = Visibility.Hidden;
 
-            DeserializeRestError jB = new DeserializeRestError();
-            DeserializeRestErrorStrings jsonA = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(responseString, typeof(DeserializeRestErrorStrings));
-            jB.error = new WinError();
+            DeserializeRestError deserializedResponse = new DeserializeRestError();
+            DeserializeRestErrorStrings deserializedResponseStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(responseString, typeof(DeserializeRestErrorStrings));
+            deserializedResponse.error = new WinError();
 
-            jB.error = (WinError)JSONDoubleSerializable.ReadToObject(jsonA.error, typeof(WinError));
+            deserializedResponse.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedResponseStrings.error, typeof(WinError));
             try
             {
-                Global.CheckForHostErrorRest(jB.error);
+                Global.CheckForHostErrorRest(deserializedResponse.error);
 
                 int fixCount = 25;
                 string displayName = TargetName;               
