@@ -36,7 +36,6 @@ namespace NORLEVEL
         private async void Window_Loaded(object sender, RoutedEventArgs e)
         {
             busyIcon.Visibility = Visibility.Visible;
-            String cmd = Command.BGINVENTORY;
 
             Session s = new Session();
             JsonSerializable<Session>.Deserialize(ref s, await Global.SESSIONIDJSON);
@@ -44,12 +43,11 @@ namespace NORLEVEL
             SerializeInventoryRequest inventoryRequest = new SerializeInventoryRequest() { target = { TargetID = this.TargetID }, session = { UniqueID = s.UniqueID } };
             String jsonString = null;
             JsonSerializable<SerializeInventoryRequest>.Serialize(inventoryRequest, ref jsonString);
-            String responseString = await Global.RestRequestAsync(cmd, jsonString);
+            String responseString = await Global.RestRequestAsync(Command.BGINVENTORY, jsonString);
             busyIcon.Visibility = Visibility.Hidden;
 
             DeserializeRestError deserializedResponse = new DeserializeRestError();
             DeserializeRestErrorStrings deserializedResponseStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(responseString, typeof(DeserializeRestErrorStrings));
-            deserializedResponse.error = new WinError();
 
             deserializedResponse.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedResponseStrings.error, typeof(WinError));
             try
