@@ -165,11 +165,11 @@ namespace NORLEVEL
                         //if Hostname validation is passed
                         if (ValidateHostName(ip_hostname))
                         {                          
-                            byte[] byte_count = Encoding.ASCII.GetBytes(ip_hostname);
+                            byte[] hostnameBytes = Encoding.ASCII.GetBytes(ip_hostname);
                             if (!char.IsNumber(ip_hostname[0]))
                             {
                                
-                                if (byte_count.Count() <= 253)
+                                if (hostnameBytes.Count() <= 253)
                                 {                                    
                                     ip_hostname_textbox.BorderBrush = Brushes.Black;
                                     alert_IPHostname.Visibility = Visibility.Hidden;
