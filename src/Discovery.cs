@@ -445,21 +445,19 @@ namespace NORLEVEL
                 SerializeDiscoveryRequest discoveryRequest = new SerializeDiscoveryRequest();
                 string request = null;
 
-                string command = Command.DASHDISCOVER;
                 Session session = new Session();
                 string json_session = await Global.SESSIONIDJSON;
                 JsonSerializable<Session>.Deserialize(ref session, json_session);
                 discoveryRequest.session.UniqueID = session.UniqueID;
                 discoveryRequest.disocvery_req = discoveryReq;
                 JsonSerializable<SerializeDiscoveryRequest>.Serialize(discoveryRequest, ref request);
-                httprequest=Global.ConstructHttpRequest(command, request);
+                httprequest=Global.ConstructHttpRequest(Command.DASHDISCOVER, request);
                 string rest_response = await Global.RestRequestAsync(httprequest);
                 back.IsEnabled = true;
                 finish.IsEnabled = true;
                 help.IsHitTestVisible = true;
                 DeserializeRestErrorDiscoveryResponse rest_result = new DeserializeRestErrorDiscoveryResponse();
                 DeserializeRestErrorDiscoveryResponseStrings result_string = (DeserializeRestErrorDiscoveryResponseStrings)JSONDoubleSerializable.ReadToObject(rest_response, typeof(DeserializeRestErrorDiscoveryResponseStrings));                       
-                rest_result.error= new WinError();                               
                 rest_result.disocvery_res = new DASHDiscoveryResponse();
                 rest_result.error = (WinError)JSONDoubleSerializable.ReadToObject(result_string.error, typeof(WinError));
                 if (result_string.disocvery_res != null)
