@@ -20,8 +20,8 @@ namespace NORLEVEL
         /// Initializes a new instance of the <see cref="AddTargettoGroup" /> class.
         /// </summary>
         /// <param name="currentGroupID">The group to which this window to be shown</param>
-        /// <param name="addTargetToGroup">List of all the groups</param>
-        public AddTargettoGroup(int currentGroupID, Dictionary<string, int> addTargetToGroup)
+        /// <param name="groupHeaders">List of all the groups</param>
+        public AddTargettoGroup(int currentGroupID, Dictionary<string, int> groupHeaders)
         {
             this.InitializeComponent();
 
@@ -34,16 +34,16 @@ namespace NORLEVEL
             int groupCount = 0;
 
             //// Adding list of group for subsriber to map
-            for (int i = 0; i < addTargetToGroup.Count; i++)
+            for (int i = 0; i < groupHeaders.Count; i++)
             {
-                int groupID = addTargetToGroup.ElementAt(i).Value;
+                int groupID = groupHeaders.ElementAt(i).Value;
                 if (groupID >= 100 && groupID != currentGroupID)
                 {
                     CheckBox groupNameCheckBox = new CheckBox();
                     groupNameCheckBox.Name = "groupNameCheckBox";
                     groupNameCheckBox.FontSize = 12;
-                    groupNameCheckBox.Content = addTargetToGroup.ElementAt(i).Key;
-                    groupNameCheckBox.Tag = addTargetToGroup.ElementAt(i).Value;
+                    groupNameCheckBox.Content = groupHeaders.ElementAt(i).Key;
+                    groupNameCheckBox.Tag = groupHeaders.ElementAt(i).Value;
                     groupNameCheckBox.Checked += new RoutedEventHandler(this.CheckboxChecked);
                     groupNameCheckBox.Unchecked += new RoutedEventHandler(this.CheckboxUnChecked);
                     groupNameCheckBox.Margin = new Thickness(3, 3, 0, 3);
