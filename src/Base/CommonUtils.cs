@@ -72,7 +72,7 @@ namespace NORLEVEL
 
         public string Post(string uri, string data, string contentType)
         {
-            if (!uri.Contains("get-ActivityLog") && !uri.Contains(Command.POWERSTATUS))
+            if (!uri.Contains(Command.ACTIVITYLOG) && !uri.Contains(Command.POWERSTATUS))
                 Log.Trace("REST URI: " + uri);
 
             string responseString = null;
