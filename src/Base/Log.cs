@@ -37,14 +37,14 @@ namespace NORLEVEL
             if (!File.Exists(fullLogfilePath))
             {
                     Trace("* Logfile initialized.");
-                GrantFullAccess(fullLogfilePath);
+                GrantModifyAccess(fullLogfilePath);
             }
             else
             {
                 Trace("*");
             }
         }
-        private static void GrantFullAccess(string filePath)
+        private static void GrantModifyAccess(string filePath)
         {
             // Grant "Everyone" Modify (read, write and the delete the log rotation needs) on the given path.
             DirectoryInfo fileInfo = new DirectoryInfo(filePath);
