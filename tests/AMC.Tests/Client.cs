@@ -39,7 +39,7 @@ namespace AMC.Tests
             return (T)JSONDoubleSerializable.ReadToObject(json, typeof(T));
         }
 
-        /// <summary>Sends a request the way the (H) windows do: ConstructHttpRequest, then RestRequestAsync.</summary>
+        /// <summary>Sends a request the way the windows that build their own request do: ConstructHttpRequest, then RestRequestAsync.</summary>
         internal static Task<string> Send(string command, string json)
         {
             return Global.RestRequestAsync(Global.ConstructHttpRequest(command, json));

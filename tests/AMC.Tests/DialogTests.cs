@@ -7,7 +7,7 @@ using Xunit;
 
 namespace AMC.Tests
 {
-    /// <summary>Jobs 18–23: power, boot configuration, alerts, inventory refresh, record log and health.</summary>
+    /// <summary>Power, boot configuration, alerts, inventory refresh, record log and health.</summary>
     [Collection(StandInCollection.Name)]
     public class DialogTests
     {

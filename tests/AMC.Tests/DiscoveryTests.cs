@@ -6,7 +6,7 @@ using Xunit;
 
 namespace AMC.Tests
 {
-    /// <summary>Jobs 16–17: discovery and settings.</summary>
+    /// <summary>Discovery and settings.</summary>
     [Collection(StandInCollection.Name)]
     public class DiscoveryTests
     {
@@ -87,7 +87,7 @@ namespace AMC.Tests
             return (await MainConsoleTests.GroupInfo(Global.DASH_SYSTEM_GROUPID)).Single(target => target.IP4Address == address).TargetID;
         }
 
-        /// <summary>GETSETTINGS as UIControl.GetSettings sends it.</summary>
+        /// <summary>GETSETTINGS as MainConsole.GetSettings sends it.</summary>
         private static async Task<KeyValue> Setting(string key)
         {
             SerializeSettingsRequest request = new SerializeSettingsRequest();

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace AMC.Tests
 {
-    /// <summary>Jobs 9–15: groups and their systems, and a system's authentication info.</summary>
+    /// <summary>Groups and their systems, and a system's authentication info.</summary>
     [Collection(StandInCollection.Name)]
     public class GroupTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace AMC.Tests
 {
-    /// <summary>Jobs 27–30: boot to text image, USB redirection, firmware upgrade and text redirection.</summary>
+    /// <summary>Boot to text image, USB redirection, firmware upgrade and text redirection.</summary>
     [Collection(StandInCollection.Name)]
     public class ImageTests
     {

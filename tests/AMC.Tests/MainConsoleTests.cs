@@ -6,7 +6,7 @@ using Xunit;
 
 namespace AMC.Tests
 {
-    /// <summary>Jobs 1–5: the main window's start, group tree, systems, inventory, activity log and power column.</summary>
+    /// <summary>The main window's start, group tree, systems, inventory, activity log and power column.</summary>
     [Collection(StandInCollection.Name)]
     public class MainConsoleTests
     {

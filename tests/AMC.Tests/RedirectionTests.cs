@@ -6,7 +6,7 @@ using Xunit;
 
 namespace AMC.Tests
 {
-    /// <summary>Jobs 24–26: KVM, remote access and boot to BIOS, all through "dash-KVMRedirection".</summary>
+    /// <summary>KVM, remote access and boot to BIOS, all through "dash-KVMRedirection".</summary>
     [Collection(StandInCollection.Name)]
     public class RedirectionTests
     {
