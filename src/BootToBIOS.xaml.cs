@@ -255,12 +255,11 @@ namespace NORLEVEL
             Log.Trace("SSH connection launched for host " + targetHostName);
         }
 
-        private Process RunCommand(string cwd, string command)
+        private Process RunCommand(string fileName, string arguments)
         {
             Process processSSh = new Process();
-            string fileName = cwd;
             processSSh.StartInfo.FileName = fileName;
-            processSSh.StartInfo.Arguments = command;
+            processSSh.StartInfo.Arguments = arguments;
             processSSh.StartInfo.UseShellExecute = false;
             processSSh.StartInfo.LoadUserProfile = true;
             processSSh.StartInfo.CreateNoWindow = true;
@@ -272,18 +271,18 @@ namespace NORLEVEL
         {
 
             string command = System.IO.Path.Combine(Directory.GetCurrentDirectory(), "AMDKVMViewer.exe");
-            string sshHostnameArgs = "127.0.0.1:6900 -encodings ultra";
+            string viewerArgs = "127.0.0.1:6900 -encodings ultra";
             if (ACMSEnabled)
             {
-                sshHostnameArgs += " r";
+                viewerArgs += " r";
             }
 
-            Process m_SSHProcess = new Process()
+            Process viewerProcess = new Process()
             {
                 StartInfo = new ProcessStartInfo
                 {
                     FileName = command,
-                    Arguments = sshHostnameArgs,
+                    Arguments = viewerArgs,
                     WindowStyle = ProcessWindowStyle.Hidden,
                     UseShellExecute = false,
                     CreateNoWindow = true,
@@ -292,9 +291,9 @@ namespace NORLEVEL
             };
 
             //Add the event handler for handling the process exit event
-            m_SSHProcess.Exited += new EventHandler(Process_Exit_SSH);
-            m_SSHProcess.StartInfo.RedirectStandardOutput = true;
-            m_SSHProcess.OutputDataReceived += (sobj, evt) =>
+            viewerProcess.Exited += new EventHandler(Process_Exit_SSH);
+            viewerProcess.StartInfo.RedirectStandardOutput = true;
+            viewerProcess.OutputDataReceived += (sobj, evt) =>
             {
                 if (!string.IsNullOrEmpty(evt.Data))
                 {
@@ -302,8 +301,8 @@ namespace NORLEVEL
                 }
             };
 
-            m_SSHProcess.StartInfo.RedirectStandardError = true;
-            m_SSHProcess.ErrorDataReceived += (sobj, evt) =>
+            viewerProcess.StartInfo.RedirectStandardError = true;
+            viewerProcess.ErrorDataReceived += (sobj, evt) =>
             {
                 if (!string.IsNullOrEmpty(evt.Data))
                 {
@@ -313,10 +312,10 @@ namespace NORLEVEL
 
             // start the process
             // then begin asynchronous read
-            m_SSHProcess.Start();
-            Global.VNCProcess_List.Add(m_SSHProcess.Id);
-            m_SSHProcess.BeginOutputReadLine();
-            m_SSHProcess.BeginErrorReadLine();
+            viewerProcess.Start();
+            Global.VNCProcess_List.Add(viewerProcess.Id);
+            viewerProcess.BeginOutputReadLine();
+            viewerProcess.BeginErrorReadLine();
         }
 
         private async void Start_Button_Click(object sender, RoutedEventArgs e)
@@ -370,9 +369,9 @@ namespace NORLEVEL
             deserializeRestErrorInventory.inventory = new List<InventoryItem>();
             if (deserializeRestErroInventoryItemList.inventory != null)
             {
-                foreach (string inventoryList in deserializeRestErroInventoryItemList.inventory)
+                foreach (string inventoryItem in deserializeRestErroInventoryItemList.inventory)
                 {
-                    deserializeRestErrorInventory.inventory.Add((InventoryItem)JSONDoubleSerializable.ReadToObject(inventoryList, typeof(InventoryItem)));
+                    deserializeRestErrorInventory.inventory.Add((InventoryItem)JSONDoubleSerializable.ReadToObject(inventoryItem, typeof(InventoryItem)));
                 }
             }
             deserializeRestErrorInventory.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeRestErroInventoryItemList.error, typeof(WinError));
@@ -394,8 +393,7 @@ namespace NORLEVEL
                 for (int i = 0; i < deserializeRestErrorInventory.inventory.Count; i++)
                 {
                     IpInterface ipInterface = new IpInterface();
-                    InventoryItem ipItem = new InventoryItem();
-                    ipItem = deserializeRestErrorInventory.inventory[i];
+                    InventoryItem ipItem = deserializeRestErrorInventory.inventory[i];
                     int instance = 0;
                     if (ipItem == null)
                     {
@@ -431,9 +429,9 @@ namespace NORLEVEL
             for (int j = 0; j < ipInterfaceCollection.Count; j++)
             {
               
-                String ElementName = ipInterfaceCollection[j].IPv4Address;
+                String ipv4Address = ipInterfaceCollection[j].IPv4Address;
                 
-                if (ElementName == "0.0.0.0")
+                if (ipv4Address == "0.0.0.0")
                     continue;
 
                 if (ipInterfaceCollection[j].ElementName == "Management IP Interface")
@@ -449,8 +447,8 @@ namespace NORLEVEL
                 isMarvelExtendedMode = true;
 
             //Start the redirection
-            string redirectionProtocol = comboBox_BootToBoisKVMRedirectionName.SelectedItem.ToString();
-            redirection_Instance = await getKVMRedirectionEnumerationInstance(redirectionProtocol);
+            string redirectionSAPName = comboBox_BootToBoisKVMRedirectionName.SelectedItem.ToString();
+            redirection_Instance = await getKVMRedirectionEnumerationInstance(redirectionSAPName);
 
 
             Fetching_BootToBIOS_Label.Text = "System is rebooting ...\nThese operations may take few minutes to complete.";
@@ -570,9 +568,8 @@ namespace NORLEVEL
                     if ((redirectionType == "VNC-RFB-DWB" || redirectionType == "VNC-RFB-BDA"))
                     {
 
-                        string sessionId = null;
                         string allSetCommand = Command.GETALLSETTINGS;
-                        sessionId = await Global.SESSIONIDJSON;
+                        string sessionId = await Global.SESSIONIDJSON;
                         Log.Debug("Sending '" + allSetCommand + "'.");
                         var allSettingsResponse = await Global.RestRequestAsync(allSetCommand, sessionId);
                         Log.Debug("'" + allSetCommand + "' completed");
@@ -931,7 +928,6 @@ namespace NORLEVEL
         private async Task<int> getKVMRedirectionEnumerationInstance(String ElementName)
         {
             DeserializeRestErrorKVMInstances deserializeOutput = new DeserializeRestErrorKVMInstances();
-            KVMRedirectionEmumerate redirection;
             int countInstance = 0;
 
             string httpResponse = null;
@@ -955,7 +951,6 @@ namespace NORLEVEL
                 httpResponse = await Global.RestRequestAsync(httprequest);
                 Log.Debug("'" + command + "' Enumerate completed");
 
-                redirection = new KVMRedirectionEmumerate();
                 DeserializeRestErrorKVMInstancesList deserializeRestErrorKVMInstancesList =
                     (DeserializeRestErrorKVMInstancesList)JSONDoubleSerializable.ReadToObject(httpResponse, typeof(DeserializeRestErrorKVMInstancesList));
                 deserializeOutput.KVM_instances = new List<KVMRedirectionEmumerate>();
@@ -1029,8 +1024,8 @@ namespace NORLEVEL
         {
             if (Global.VNCProcess_List.Count > 0)
             {
-                Process[] PreviousProcess = Process.GetProcesses();
-                var Currentprocess = new List<int>(PreviousProcess.Select(p => p.Id));
+                Process[] runningProcesses = Process.GetProcesses();
+                var Currentprocess = new List<int>(runningProcesses.Select(p => p.Id));
 
                 List<int> cachingProcess = Global.VNCProcess_List.Cast<int>().ToList();
                 if (cachingProcess != null)

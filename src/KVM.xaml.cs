@@ -297,20 +297,19 @@ namespace NORLEVEL
                 }
                 if ((strRedirectionProtocolName == "VNC-RFB-DWB") || (strRedirectionProtocolName == "VNC-RFB-BDA"))
                 {
-                    string jsonInput = null;
                     string getAllSetCommand = Command.GETALLSETTINGS;
-                    jsonInput = await Global.SESSIONIDJSON;
+                    string jsonInput = await Global.SESSIONIDJSON;
 
                     Log.Debug("Sending '" + getAllSetCommand + "'.");
                     string getAllSettingsOutput = await Global.RestRequestAsync(getAllSetCommand, jsonInput);
                     Log.Debug("'" + getAllSetCommand + "' completed");
 
-                    DeserializeRestErrorSettings deserializeOutput_SAP = new DeserializeRestErrorSettings();
+                    DeserializeRestErrorSettings deserializeSettingsOutput = new DeserializeRestErrorSettings();
 
-                    DeserializeRestErrorSettingsStrings deserializeStringOutput_SAP = (DeserializeRestErrorSettingsStrings)JSONDoubleSerializable.ReadToObject(getAllSettingsOutput, typeof(DeserializeRestErrorSettingsStrings));
-                    deserializeOutput_SAP.settings = new SettingClass();
-                    deserializeOutput_SAP.settings = (SettingClass)JSONDoubleSerializable.ReadToObject(deserializeStringOutput_SAP.settings, typeof(SettingClass));
-                    Start_KVM_Viewer(deserializeOutput_SAP.settings.acmsSettings.Enable);
+                    DeserializeRestErrorSettingsStrings deserializeSettingsStringOutput = (DeserializeRestErrorSettingsStrings)JSONDoubleSerializable.ReadToObject(getAllSettingsOutput, typeof(DeserializeRestErrorSettingsStrings));
+                    deserializeSettingsOutput.settings = new SettingClass();
+                    deserializeSettingsOutput.settings = (SettingClass)JSONDoubleSerializable.ReadToObject(deserializeSettingsStringOutput.settings, typeof(SettingClass));
+                    Start_KVM_Viewer(deserializeSettingsOutput.settings.acmsSettings.Enable);
                     start.IsEnabled = false;
                     close.IsEnabled = true;
                     Visibility = Visibility.Hidden;
@@ -376,12 +375,11 @@ namespace NORLEVEL
             Log.Trace("SSH connection launched for host " + targetHostName);
         }
 
-        private Process RunCommand(string cwd, string command)
+        private Process RunCommand(string fileName, string arguments)
         {
             Process process = new Process();
-                string dir = cwd;
-                process.StartInfo.FileName = dir;
-                process.StartInfo.Arguments = command ;
+                process.StartInfo.FileName = fileName;
+                process.StartInfo.Arguments = arguments ;
                 process.StartInfo.UseShellExecute = false;
                 process.StartInfo.LoadUserProfile = true;
                 process.StartInfo.CreateNoWindow = true;
@@ -392,13 +390,13 @@ namespace NORLEVEL
 
         private void Start_KVM_Viewer(bool ACMSEnabled)
         {
-            string cwd = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "AMDKVMViewer.exe");
+            string viewerPath = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "AMDKVMViewer.exe");
             string kvmArg = "127.0.0.1:6900 -encodings ultra";
             if(ACMSEnabled)
             {
                 kvmArg += " r";
             }
-            Process proc = new Process { StartInfo = { FileName = cwd, Arguments = kvmArg, WindowStyle = ProcessWindowStyle.Hidden, UseShellExecute = false, CreateNoWindow = true }, EnableRaisingEvents = true };
+            Process proc = new Process { StartInfo = { FileName = viewerPath, Arguments = kvmArg, WindowStyle = ProcessWindowStyle.Hidden, UseShellExecute = false, CreateNoWindow = true }, EnableRaisingEvents = true };
 
             proc.Exited += Process_Exit_SSH;
             proc.StartInfo.RedirectStandardOutput = true;
@@ -692,9 +690,9 @@ namespace NORLEVEL
                 deserializeOutput.KVM_instances = new List<KVMRedirectionEmumerate>();
                 if (deserializeStringOutput.KVM_instances != null)
                 {
-                    foreach (string KVM_instances in deserializeStringOutput.KVM_instances)
+                    foreach (string kvmInstance in deserializeStringOutput.KVM_instances)
                     {
-                        deserializeOutput.KVM_instances.Add((KVMRedirectionEmumerate)JSONDoubleSerializable.ReadToObject(KVM_instances, typeof(KVMRedirectionEmumerate)));
+                        deserializeOutput.KVM_instances.Add((KVMRedirectionEmumerate)JSONDoubleSerializable.ReadToObject(kvmInstance, typeof(KVMRedirectionEmumerate)));
                     }
                 }
                 
@@ -825,15 +823,14 @@ namespace NORLEVEL
                 httprequest = Global.ConstructHttpRequest(command, json);
                 string output = await Global.RestRequestAsync(httprequest);
                 Log.Debug("'" + command + "' Enumerate completed");
-                KVMRedirectionEmumerate vncInfo = new KVMRedirectionEmumerate();
 
                 DeserializeRestErrorKVMInstancesList deserializeStringOutput = (DeserializeRestErrorKVMInstancesList)JSONDoubleSerializable.ReadToObject(output, typeof(DeserializeRestErrorKVMInstancesList));
                 deserializeOutput.KVM_instances = new List<KVMRedirectionEmumerate>();
                 if (deserializeStringOutput.KVM_instances != null)
                 {
-                    foreach (string KVM_instances in deserializeStringOutput.KVM_instances)
+                    foreach (string kvmInstance in deserializeStringOutput.KVM_instances)
                     {
-                        deserializeOutput.KVM_instances.Add((KVMRedirectionEmumerate)JSONDoubleSerializable.ReadToObject(KVM_instances, typeof(KVMRedirectionEmumerate)));
+                        deserializeOutput.KVM_instances.Add((KVMRedirectionEmumerate)JSONDoubleSerializable.ReadToObject(kvmInstance, typeof(KVMRedirectionEmumerate)));
                     }
                 }
                 deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeStringOutput.error, typeof(WinError));
@@ -921,12 +918,11 @@ namespace NORLEVEL
             try
             {
                 string pwd = await GetTargetPasswordForTargetID();
-                Task[] taskAy = new Task[1];
+                Task[] taskArray = new Task[1];
 
-                for (int task = 0; task < taskAy.Length; ++task)
+                for (int task = 0; task < taskArray.Length; ++task)
                 {
-                    string ndmsg = pwd;
-                    taskAy[task] = Task.Run(() =>
+                    taskArray[task] = Task.Run(() =>
                     {
                         PipeSecurity pipeSecurity = new PipeSecurity();
                         using (WindowsIdentity currentIdentity = WindowsIdentity.GetCurrent())
@@ -939,7 +935,7 @@ namespace NORLEVEL
                             StreamReader sr = new StreamReader(ps);
                             ps.WaitForConnection();
                             StreamWriter writer = new StreamWriter(ps);
-                            writer.Write(ndmsg);
+                            writer.Write(pwd);
                             writer.Write('\0');
                             writer.Flush();
                             ps.WaitForPipeDrain();
@@ -947,7 +943,7 @@ namespace NORLEVEL
                         }
                     });
                 }
-                System.Threading.Tasks.Task.WaitAll(taskAy);
+                System.Threading.Tasks.Task.WaitAll(taskArray);
             }
             catch (Exception ex)
             {

@@ -25,8 +25,7 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets selectedRow = new Targets();
-                    selectedRow = (Targets)systemgrid.SelectedItem;
+                    Targets selectedRow = (Targets)systemgrid.SelectedItem;
                     int lv_TargetID = selectedRow.TargetID;
                     string lv_DNSName = selectedRow.DNSName;
                     /* Boot Text Image task GUI will be displayed at the system where 
@@ -60,8 +59,7 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets selectedRow = new Targets();
-                    selectedRow = (Targets)systemgrid.SelectedItem;
+                    Targets selectedRow = (Targets)systemgrid.SelectedItem;
                     int lv_TargetID = selectedRow.TargetID;
                     string lv_DNSName = selectedRow.DNSName;
                     string lv_IPAddress = selectedRow.IP4Address;
@@ -97,8 +95,7 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets selectedRow = new Targets();
-                    selectedRow = (Targets)systemgrid.SelectedItem;
+                    Targets selectedRow = (Targets)systemgrid.SelectedItem;
                     int lv_TargetID = selectedRow.TargetID;
                     string lv_DNSName = selectedRow.DNSName;
                     string lv_IPAddress = selectedRow.IP4Address;
@@ -133,8 +130,7 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets selectedRow = new Targets();
-                    selectedRow = (Targets)systemgrid.SelectedItem;
+                    Targets selectedRow = (Targets)systemgrid.SelectedItem;
                     int lv_TargetID = selectedRow.TargetID;
                     string lv_DNSName = selectedRow.DNSName;
 
@@ -167,8 +163,7 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets selectedRow = new Targets();
-                    selectedRow = (Targets)systemgrid.SelectedItem;
+                    Targets selectedRow = (Targets)systemgrid.SelectedItem;
                     int lv_TargetID = selectedRow.TargetID;
                     string lv_DNSName = selectedRow.DNSName;
 
@@ -203,8 +198,7 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets selectedRow = new Targets();
-                    selectedRow = (Targets)systemgrid.SelectedItem;
+                    Targets selectedRow = (Targets)systemgrid.SelectedItem;
                     int lv_TargetID = selectedRow.TargetID;
                     string lv_DNSName = selectedRow.DNSName;
 
@@ -240,8 +234,7 @@ namespace NORLEVEL
                 string lv_DNSName, lv_group = null;
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets selectedRow = new Targets();
-                    selectedRow = (Targets)systemgrid.SelectedItem;
+                    Targets selectedRow = (Targets)systemgrid.SelectedItem;
                     lv_TargetID = selectedRow.TargetID;
                     lv_DNSName = selectedRow.DNSName;
                     TreeViewItem selectedtreeItem = selectedTreeItem as TreeViewItem;
@@ -300,16 +293,16 @@ namespace NORLEVEL
 
             ComboBoxItem cbi_Information = new ComboBoxItem();
             cbi_Information.Content = "   " + Global.INFORMATION;
-            cbi_Information.Tag = 1;
+            cbi_Information.Tag = (int)Event.Information;
 
             ComboBoxItem cbi_Warning = new ComboBoxItem();
             cbi_Warning.Content = "   " + Global.WARNING;
 
-            cbi_Warning.Tag = 2;
+            cbi_Warning.Tag = (int)Event.Warning;
 
             ComboBoxItem cbi_Error = new ComboBoxItem();
             cbi_Error.Content = "   " + Global.ERROR;
-            cbi_Error.Tag = 4;
+            cbi_Error.Tag = (int)Event.Error;
             ComboBoxItem cbi_ErrorAndWarning = new ComboBoxItem();
             cbi_ErrorAndWarning.Content = "   " + Global.ERROR + " and " + Global.WARNING;
             cbi_ErrorAndWarning.Tag = 6;
@@ -524,16 +517,16 @@ namespace NORLEVEL
         private void systemgrid_PreviewMouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
 
-            DependencyObject dropDownListObj = (DependencyObject)e.OriginalSource;
-            DependencyObject dropDownRootObj = (DependencyObject)e.OriginalSource;
-            while (dropDownRootObj != null && !(dropDownRootObj is GridViewColumnHeader))
+            DependencyObject clickedObj = (DependencyObject)e.OriginalSource;
+            DependencyObject columnHeaderObj = (DependencyObject)e.OriginalSource;
+            while (columnHeaderObj != null && !(columnHeaderObj is GridViewColumnHeader))
             {
-                dropDownRootObj = VisualTreeHelper.GetParent(dropDownRootObj);
+                columnHeaderObj = VisualTreeHelper.GetParent(columnHeaderObj);
             }
 
-            if (dropDownListObj is TextBlock)
+            if (clickedObj is TextBlock)
             {
-                if (dropDownRootObj is GridViewColumnHeader)
+                if (columnHeaderObj is GridViewColumnHeader)
                 {
                     systemgrid.ContextMenu = null;
                     e.Handled = true;

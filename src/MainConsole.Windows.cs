@@ -95,23 +95,22 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets target = new Targets();
-                    target = (Targets)systemgrid.SelectedItem;
+                    Targets target = (Targets)systemgrid.SelectedItem;
 
                     int id = target.TargetID;
-                    String ipaddress = (target as Targets).DNSName;
+                    String dnsName = target.DNSName;
                     int groupId = 0;
                     String groupName = null;
 
-                    TreeViewItem groups = selectedTreeItem;
-                    if (groups != null)
+                    TreeViewItem selectedGroup = selectedTreeItem;
+                    if (selectedGroup != null)
                     {
-                        groupName = groups.Header.ToString();
-                        treeItemContainer = groups.Tag as TreeList;
+                        groupName = selectedGroup.Header.ToString();
+                        treeItemContainer = selectedGroup.Tag as TreeList;
                         groupId = treeItemContainer.groupID;
                     }
 
-                    PowerManagement objPower = new PowerManagement(PowerUIMode.Both, id, ipaddress, groupId, groupName, groupHeaders, systemHeaders);
+                    PowerManagement objPower = new PowerManagement(PowerUIMode.Both, id, dnsName, groupId, groupName, groupHeaders, systemHeaders);
                     objPower.Owner = this;
                     try
                     {
@@ -146,14 +145,13 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets target = new Targets();
-                    target = (Targets)systemgrid.SelectedItem;
+                    Targets target = (Targets)systemgrid.SelectedItem;
 
                     int id = target.TargetID;
-                    String ipaddress = target.DNSName;
+                    String dnsName = target.DNSName;
 
                     USBRedirection objUSB = new USBRedirection(USBUIMode.Target,
-                        id, ipaddress, 0, null, null)
+                        id, dnsName, 0, null, null)
                     {
                         USBredirection_on_System_Radiobutton = { IsChecked = true, Visibility = System.Windows.Visibility.Visible },
                         USBredirection_System_Grid = { Visibility = System.Windows.Visibility.Visible },
@@ -209,11 +207,11 @@ namespace NORLEVEL
                     return;
                 }
 
-                TreeViewItem groups = selectedTreeItem;
-                if (groups != null)
+                TreeViewItem selectedGroup = selectedTreeItem;
+                if (selectedGroup != null)
                 {
-                    String groupName = groups.Header.ToString();
-                    treeItemContainer = groups.Tag as TreeList;
+                    String groupName = selectedGroup.Header.ToString();
+                    treeItemContainer = selectedGroup.Tag as TreeList;
 
                     List<Targets> existingSystems = new List<Targets>();
                     for (Int32 i = 0; i < systemgrid.Items.Count; i++)
@@ -244,8 +242,7 @@ namespace NORLEVEL
 
                     SerializeTargetActionRequest targetActionRequest = new SerializeTargetActionRequest();
                     Session session = new Session();
-                    String sesID = await Global.SESSIONIDJSON;
-                    JsonSerializable<Session>.Deserialize(ref session, sesID);
+                    JsonSerializable<Session>.Deserialize(ref session, await Global.SESSIONIDJSON);
                     targetActionRequest.session.UniqueID = session.UniqueID;
 
                     targetActionRequest.target_action.TargetAction = Command.ADDTOGROUP;
@@ -292,11 +289,10 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets target = new Targets();
-                    target = (Targets)systemgrid.SelectedItem;
+                    Targets target = (Targets)systemgrid.SelectedItem;
 
                     int id = target.TargetID;
-                    String ipaddress = (target as Targets).IP4Address;
+                    String ipaddress = target.IP4Address;
                     RemoteAccess objRemote = new RemoteAccess(id, ipaddress);
                     objRemote.ShowInTaskbar = false;
                     objRemote.Owner = this;
@@ -322,11 +318,11 @@ namespace NORLEVEL
         {
             try
             {
-                TreeViewItem groups = selectedTreeItem;
-                if (groups != null)
+                TreeViewItem selectedGroup = selectedTreeItem;
+                if (selectedGroup != null)
                 {
-                    String groupName = groups.Header.ToString();
-                    treeItemContainer = groups.Tag as TreeList;
+                    String groupName = selectedGroup.Header.ToString();
+                    treeItemContainer = selectedGroup.Tag as TreeList;
 
                     USBRedirection objUSB = new USBRedirection(USBUIMode.Group, 0, null, treeItemContainer.groupID, groupName, groupHeaders)
                     {
@@ -397,13 +393,12 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets target = new Targets();
-                    target = (Targets)systemgrid.SelectedItem;
+                    Targets target = (Targets)systemgrid.SelectedItem;
                     int id = target.TargetID;
-                    String ipaddress = (target as Targets).DNSName;
-                    PowerManagement objPower = new PowerManagement(PowerUIMode.Target, id, ipaddress, 0, null, null, null);
+                    String dnsName = target.DNSName;
+                    PowerManagement objPower = new PowerManagement(PowerUIMode.Target, id, dnsName, 0, null, null, null);
 
-                    objPower.Title = objPower.Title + " [" + ipaddress + "]";
+                    objPower.Title = objPower.Title + " [" + dnsName + "]";
                     objPower.Owner = this;
                     objPower.ShowDialog();
 
@@ -427,11 +422,11 @@ namespace NORLEVEL
 
         private void LaunchPowerManagementOnGroup(object sender, RoutedEventArgs e)
         {
-            TreeViewItem groups = selectedTreeItem;
-            if (groups != null)
+            TreeViewItem selectedGroup = selectedTreeItem;
+            if (selectedGroup != null)
             {
-                String groupName = groups.Header.ToString();
-                treeItemContainer = groups.Tag as TreeList;
+                String groupName = selectedGroup.Header.ToString();
+                treeItemContainer = selectedGroup.Tag as TreeList;
 
                 PowerManagement objPower = new PowerManagement(PowerUIMode.Group, 0, null, treeItemContainer.groupID, groupName, groupHeaders, null);
                 objPower.Title = objPower.Title + " [" + groupName + "]";
@@ -449,18 +444,18 @@ namespace NORLEVEL
             if ((expandAll.IsExpanded == true) && (expandAll_Expanded_IsCheckedBefore == false))
                 return;
 
-            bool atleast_one_collapsed = true;
+            bool all_expanded = true;
 
             foreach (Expander exp in expander)
             {
                 if (exp.IsExpanded == false)
                 {
-                    atleast_one_collapsed = false;
+                    all_expanded = false;
                     break;
                 }
             }
 
-            if (atleast_one_collapsed)
+            if (all_expanded)
             {
                 expandAll.IsExpanded = true;
                 expandAll.Header = Global.rmLookup.GetString("CollapseAll");
@@ -538,8 +533,7 @@ namespace NORLEVEL
                 {
                     treeItemContainer = selectedGroup.Tag as TreeList;
                     await getGroupsAsync(treeItemContainer.groupID);
-                    TreeList container = new TreeList();
-                    container = (TreeList)computerGroups.Tag;
+                    TreeList container = (TreeList)computerGroups.Tag;
 
                 }
             }
@@ -580,8 +574,7 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets target = new Targets();
-                    target = (Targets)systemgrid.SelectedItem;
+                    Targets target = (Targets)systemgrid.SelectedItem;
 
                     Int32 id = target.TargetID;
                     String systemName = target.DNSName;
@@ -618,7 +611,7 @@ namespace NORLEVEL
                 MessageBox.Show(this, "Text redirection sessions are in progress. End all the sessions and try again.", Global.APPNAME, MessageBoxButton.OK, MessageBoxImage.Warning);
                 e.Cancel = true;
             }
-            else if (GetProcess())
+            else if (IsRemoteViewerRunning())
             {
                 if (Global.VNCProcess_List.Count > 0)
                 {
@@ -689,7 +682,7 @@ namespace NORLEVEL
 
         }
 
-        private bool GetProcess()
+        private bool IsRemoteViewerRunning()
         {
             bool ret = false;
             foreach (System.Diagnostics.Process myproc in
@@ -766,23 +759,22 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets target = new Targets();
-                    target = (Targets)systemgrid.SelectedItem;
+                    Targets target = (Targets)systemgrid.SelectedItem;
 
                     int id = target.TargetID;
-                    String ipaddress = (target as Targets).DNSName;
+                    String dnsName = target.DNSName;
                     int groupId = 0;
                     String groupName = null;
 
-                    TreeViewItem groups = selectedTreeItem;
-                    if (groups != null)
+                    TreeViewItem selectedGroup = selectedTreeItem;
+                    if (selectedGroup != null)
                     {
-                        groupName = groups.Header.ToString();
-                        treeItemContainer = groups.Tag as TreeList;
+                        groupName = selectedGroup.Header.ToString();
+                        treeItemContainer = selectedGroup.Tag as TreeList;
                         groupId = treeItemContainer.groupID;
                     }
                     FirmwareUpgrade objFirm = new FirmwareUpgrade(
-                         PowerUIMode.Target, id, ipaddress, 0, null);
+                         PowerUIMode.Target, id, dnsName, 0, null);
 
                     objFirm.Owner = this;
                     objFirm.ShowDialog();
@@ -806,11 +798,11 @@ namespace NORLEVEL
         }
         private void LaunchFirmwareUpgradeOnGroup(object sender, RoutedEventArgs e)
         {
-            TreeViewItem groups = selectedTreeItem;
-            if (groups != null)
+            TreeViewItem selectedGroup = selectedTreeItem;
+            if (selectedGroup != null)
             {
-                String groupName = groups.Header.ToString();
-                treeItemContainer = groups.Tag as TreeList;
+                String groupName = selectedGroup.Header.ToString();
+                treeItemContainer = selectedGroup.Tag as TreeList;
 
                 FirmwareUpgrade objFirm = new FirmwareUpgrade(
                      PowerUIMode.Group, 0, groupName, treeItemContainer.groupID, groupName);
@@ -827,14 +819,13 @@ namespace NORLEVEL
         {
             if (systemgrid.SelectedItems.Count == 1)
             {
-                Targets target = new Targets();
-                target = (Targets)systemgrid.SelectedItem;
+                Targets target = (Targets)systemgrid.SelectedItem;
 
                 int id = target.TargetID;
-                String ipaddress = (target as Targets).DNSName;
+                String dnsName = target.DNSName;
 
                 FirmwareUpgrade objFirm = new FirmwareUpgrade(
-                     PowerUIMode.Target, id, ipaddress, 0, null);
+                     PowerUIMode.Target, id, dnsName, 0, null);
                 objFirm.Owner = this;
                 _ = objFirm.ShowDialog();
 
@@ -855,13 +846,12 @@ namespace NORLEVEL
             {
                 if (systemgrid.SelectedItems.Count == 1)
                 {
-                    Targets target = new Targets();
-                    target = (Targets)systemgrid.SelectedItem;
+                    Targets target = (Targets)systemgrid.SelectedItem;
 
                     int id = target.TargetID;
-                    String ipaddress = target.DNSName;
+                    String dnsName = target.DNSName;
 
-                    RecordLog objRecord = new RecordLog(id, ipaddress);
+                    RecordLog objRecord = new RecordLog(id, dnsName);
                     objRecord.Owner = this;
                     objRecord.ShowDialog();
 

@@ -122,8 +122,7 @@ namespace NORLEVEL
                     group_Name_Combobox.IsEnabled = true;
                     group_Name_Combobox.ItemsSource = groupsInfo_Dictionary.Keys;
                     if(group_Name_Combobox.Items.Count > 0) {
-                        int i = this.group_Name_Combobox.Items.IndexOf(groupName);
-                        group_Name_Combobox.SelectedIndex = i;
+                        group_Name_Combobox.SelectedIndex = this.group_Name_Combobox.Items.IndexOf(groupName);
                     }
                     groupPowerStateList = new List<SupportedPowerState>();
                     bGroupPowerCommands_Wait = RunGroupPowerCommands();
@@ -135,8 +134,7 @@ namespace NORLEVEL
                     systemInfo_Dictionary = system_Info_Dictionary;
                     target_Name_Combobox.ItemsSource = systemInfo_Dictionary.Keys;
 
-                    int j = this.target_Name_Combobox.Items.IndexOf(targetName);
-                    target_Name_Combobox.SelectedIndex = j;
+                    target_Name_Combobox.SelectedIndex = this.target_Name_Combobox.Items.IndexOf(targetName);
 
                     targetPowerStateList = new List<SupportedPowerState>();
                     groupPowerStateList = new List<SupportedPowerState>();
@@ -151,8 +149,7 @@ namespace NORLEVEL
 
                     group_Name_Combobox.ItemsSource = groupsInfo_Dictionary.Keys;
                     if(group_Name_Combobox.Items.Count > 0) {
-                        int i = this.group_Name_Combobox.Items.IndexOf(groupName);
-                        group_Name_Combobox.SelectedIndex = i;
+                        group_Name_Combobox.SelectedIndex = this.group_Name_Combobox.Items.IndexOf(groupName);
                     }
                     PowerManagement_Groupbox.Visibility = Visibility.Hidden;
                     Fetch_CurrentPowerState.Visibility = Visibility.Visible;
@@ -348,14 +345,13 @@ namespace NORLEVEL
             if(deserializeSupportedStates.supported_power_states != null) {
                 List<SupportedPowerState> requestedPowerStates = new List<SupportedPowerState>();
                 for (int j = 0; j < deserializeSupportedStates.supported_power_states.Count; j++) {
-                    SupportedPowerState value = new SupportedPowerState();
-                    value = deserializeSupportedStates.supported_power_states[j];
+                    SupportedPowerState value = deserializeSupportedStates.supported_power_states[j];
                     requestedPowerStates.Add(value);
                 }
                 targetPowerStateList = requestedPowerStates;
                 Log.Trace("current power state of system '" + targetName + "' is " + currentPowerState.PowerState);
                 if(!currentPowerState.PowerState.Equals(Global.rmLookup.GetString("NotApplicable"))) {
-                    dynamic outValue = new ExpandoObject();
+                    dynamic outValue;
                     if(Technical_To_HumanReadable_Name_Mapping.TryGetValue(currentPowerState.PowerStateValue, out outValue)) {
                         currentPowerStateTextbox.Text = outValue.currentPowerStateName;
                         target_CurrentPowerState_Label.Content = currentPowerStateLabel_String + " '" + outValue.currentPowerStateName + "' ";
@@ -490,8 +486,7 @@ namespace NORLEVEL
                     if (successResult) {
                         if (deserializeSupportedStates.supported_power_states != null) {
                             for (int j = 0; j < deserializeSupportedStates.supported_power_states.Count; j++) {
-                                SupportedPowerState value = new SupportedPowerState();
-                                value = deserializeSupportedStates.supported_power_states[j];
+                                SupportedPowerState value = deserializeSupportedStates.supported_power_states[j];
                                 groupPowerStateList.Add(value);
                             }
                         }
@@ -591,7 +586,7 @@ namespace NORLEVEL
             groupPowerStateList.RemoveAll(state => !Technical_To_HumanReadable_Name_Mapping.ContainsKey(state.Value));
 
             for (int i = 0; i < groupPowerStateList.Count; i++) {
-                dynamic outValue = new ExpandoObject();
+                dynamic outValue;
                 if (Technical_To_HumanReadable_Name_Mapping.ContainsKey(groupPowerStateList.ElementAt(i).Value))
                 {
                     Technical_To_HumanReadable_Name_Mapping.TryGetValue(groupPowerStateList.ElementAt(i).Value, out outValue);
@@ -620,7 +615,7 @@ namespace NORLEVEL
             PowerStateDescriptionTextbox.Text = String.Empty;
             powerStatesCombobox.Items.Clear();
             for (int i = 0; i < targetPowerStateList.Count; i++) {
-                dynamic outValue = new ExpandoObject();
+                dynamic outValue;
                 if(Technical_To_HumanReadable_Name_Mapping.ContainsKey(targetPowerStateList.ElementAt(i).Value)) {
                     Technical_To_HumanReadable_Name_Mapping.TryGetValue(targetPowerStateList.ElementAt(i).Value, out outValue);
                     powerStatesCombobox.Items.Add(outValue.powerStateToApply);
@@ -717,7 +712,6 @@ namespace NORLEVEL
             string response = await Global.RestRequestAsync(httprequest);
             DeserializeRestError deserializeOutput = new DeserializeRestError();
             DeserializeRestErrorStrings deserializedStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorStrings));
-            deserializeOutput.error = new WinError();
             deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedStrings.error, typeof(WinError));
 
             try {
@@ -762,7 +756,6 @@ namespace NORLEVEL
             string response = await Global.RestRequestAsync(httprequest);
             DeserializeRestError deserializeOutput = new DeserializeRestError();
             DeserializeRestErrorStrings deserializedStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorStrings));
-            deserializeOutput.error = new WinError();
             deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedStrings.error, typeof(WinError));
             
             try {
@@ -937,19 +930,18 @@ namespace NORLEVEL
                 string response = await GetGroupSupportedPowerStates();
 
                 DeserializeRestErrorSupportedPowerState outputparameters = new DeserializeRestErrorSupportedPowerState();
-                DeserializeRestErrorSupportedPowerStateList del = (DeserializeRestErrorSupportedPowerStateList)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorSupportedPowerStateList));
+                DeserializeRestErrorSupportedPowerStateList deserializedSupportedStates = (DeserializeRestErrorSupportedPowerStateList)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorSupportedPowerStateList));
                 outputparameters.supported_power_states = new List<SupportedPowerState>();
-                if (del.supported_power_states != null) {
-                    foreach (string supportedstate in del.supported_power_states) {
+                if (deserializedSupportedStates.supported_power_states != null) {
+                    foreach (string supportedstate in deserializedSupportedStates.supported_power_states) {
                         outputparameters.supported_power_states.Add((SupportedPowerState)JSONDoubleSerializable.ReadToObject(supportedstate, typeof(SupportedPowerState)));
                     }
                 }
-                outputparameters.error = (WinError)JSONDoubleSerializable.ReadToObject(del.error, typeof(WinError));
+                outputparameters.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedSupportedStates.error, typeof(WinError));
 
                 if (outputparameters.supported_power_states != null) {
                     for (int j = 0; j < outputparameters.supported_power_states.Count; j++) {
-                        SupportedPowerState value = new SupportedPowerState();
-                        value = outputparameters.supported_power_states[j];
+                        SupportedPowerState value = outputparameters.supported_power_states[j];
                         groupPowerStateList.Add(value);
                     }
                 }
@@ -958,7 +950,7 @@ namespace NORLEVEL
                 groupPowerStateList.RemoveAll(state => !Technical_To_HumanReadable_Name_Mapping.ContainsKey(state.Value));
                 //Update UI
                 for (int i = 0; i < groupPowerStateList.Count; i++) {
-                    dynamic outValue = new ExpandoObject();
+                    dynamic outValue;
 
                     if (Technical_To_HumanReadable_Name_Mapping.ContainsKey(groupPowerStateList.ElementAt(i).Value)) {
                         Technical_To_HumanReadable_Name_Mapping.TryGetValue(groupPowerStateList.ElementAt(i).Value, out outValue);//Map technical action name to human readable format
@@ -1037,15 +1029,15 @@ namespace NORLEVEL
 
                     groupPowerStateList.Clear();
                     DeserializeRestErrorSupportedPowerState outputparameters = new DeserializeRestErrorSupportedPowerState();
-                    DeserializeRestErrorSupportedPowerStateList del = (DeserializeRestErrorSupportedPowerStateList)JSONDoubleSerializable.ReadToObject(groupSupportedPowerStates_Response, typeof(DeserializeRestErrorSupportedPowerStateList));
+                    DeserializeRestErrorSupportedPowerStateList deserializedSupportedStates = (DeserializeRestErrorSupportedPowerStateList)JSONDoubleSerializable.ReadToObject(groupSupportedPowerStates_Response, typeof(DeserializeRestErrorSupportedPowerStateList));
                     outputparameters.supported_power_states = new List<SupportedPowerState>();
 
-                    if (del.supported_power_states != null) {
-                        foreach (string supportedstate in del.supported_power_states) {
+                    if (deserializedSupportedStates.supported_power_states != null) {
+                        foreach (string supportedstate in deserializedSupportedStates.supported_power_states) {
                             outputparameters.supported_power_states.Add((SupportedPowerState)JSONDoubleSerializable.ReadToObject(supportedstate, typeof(SupportedPowerState)));
                         }
                     }
-                    outputparameters.error = (WinError)JSONDoubleSerializable.ReadToObject(del.error, typeof(WinError));
+                    outputparameters.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedSupportedStates.error, typeof(WinError));
 
                     try {
                         Global.CheckForHostErrorRest(outputparameters.error);
@@ -1057,8 +1049,7 @@ namespace NORLEVEL
                     //Update groupPowerStateList
                     if (outputparameters.supported_power_states != null) {
                         for (int j = 0; j < outputparameters.supported_power_states.Count; j++) {
-                            SupportedPowerState value = new SupportedPowerState();
-                            value = outputparameters.supported_power_states[j];
+                            SupportedPowerState value = outputparameters.supported_power_states[j];
                             groupPowerStateList.Add(value);
                         }
                     }
@@ -1066,9 +1057,9 @@ namespace NORLEVEL
                     string request = null;
                     string command = Command.GETGROUPINFO;
                     Session session = new Session();
-                    string webPowerResponse = await Global.SESSIONIDJSON;
+                    string sessionResponse = await Global.SESSIONIDJSON;
 
-                    JsonSerializable<Session>.Deserialize(ref session, webPowerResponse);
+                    JsonSerializable<Session>.Deserialize(ref session, sessionResponse);
                     SerializeGroupInfoRequest serializeGroupInfoRequest = new SerializeGroupInfoRequest();
                     serializeGroupInfoRequest.group.GroupID = selectedItemGroupID;
                     serializeGroupInfoRequest.session.UniqueID = session.UniqueID;
@@ -1113,9 +1104,8 @@ namespace NORLEVEL
                     //Update systemInfo_Dictionary
                     Dictionary<string, int> systemInfo = new Dictionary<string, int>();
                     for (int j = 0; j < outputParameters.target.Count; j++) {
-                        Targets outvalue = new Targets();
-                        outvalue = outputParameters.target[j];
-                        systemInfo.Add(outvalue.DNSName, outvalue.TargetID);
+                        Targets target = outputParameters.target[j];
+                        systemInfo.Add(target.DNSName, target.TargetID);
                     }
                     systemInfo_Dictionary = systemInfo;
                     
@@ -1347,7 +1337,7 @@ namespace NORLEVEL
             targetPowerStateList.RemoveAll(state => !Technical_To_HumanReadable_Name_Mapping.ContainsKey(state.Value));
 
             for (int i = 0; i < targetPowerStateList.Count; i++) {
-                dynamic outValue = new ExpandoObject();
+                dynamic outValue;
                 if (Technical_To_HumanReadable_Name_Mapping.ContainsKey(targetPowerStateList.ElementAt(i).Value)) {
                     Technical_To_HumanReadable_Name_Mapping.TryGetValue(targetPowerStateList.ElementAt(i).Value, out outValue);
                     powerStatesCombobox.Items.Add(outValue.powerStateToApply);

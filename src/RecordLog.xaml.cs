@@ -126,13 +126,13 @@ namespace NORLEVEL
                 string payload = null;
                 string commandGetRecordLog = "LogEntryAll-System";
 
-                Session SESSIONIDJSON = new Session();
-                JsonSerializable<Session>.Deserialize(ref SESSIONIDJSON, await Global.SESSIONIDJSON);
+                Session session = new Session();
+                JsonSerializable<Session>.Deserialize(ref session, await Global.SESSIONIDJSON);
 
                 // Prepare payload for posting data.
                 SerializeRecordLogRequest rr;
                 rr = new SerializeRecordLogRequest();
-                rr.session.UniqueID = SESSIONIDJSON.UniqueID;
+                rr.session.UniqueID = session.UniqueID;
                 rr.bticonfig_req.TargetID = targetID;
                 JsonSerializable<SerializeRecordLogRequest>.Serialize(rr, ref payload);
 
@@ -443,11 +443,9 @@ namespace NORLEVEL
         /// <param name="response"></param>
         private void PopulateUI(LogEntry[] response)
         {
-            LogEntry l = new LogEntry();
-
             for (int i = 0; i < response.Length; i++)
             {
-                l = (LogEntry)response[i];
+                LogEntry l = response[i];
 
                 //convert epoch to yyyy-MM-ddTHH:mm:ss formatted string
                 l.TS = Epoch2String(l.TS);

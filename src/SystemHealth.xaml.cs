@@ -150,8 +150,7 @@ namespace NORLEVEL
 
                 for (int i = 0, exh = 0; i < deserializeInventoryItem.inventory.Count; i++, exh++)
                 {
-                    InventoryItem inventoryItem = new InventoryItem();
-                    inventoryItem = deserializeInventoryItem.inventory[i];
+                    InventoryItem inventoryItem = deserializeInventoryItem.inventory[i];
 
                     if (inventoryItem == null)
                     {
@@ -191,8 +190,8 @@ namespace NORLEVEL
 
                         if (j % 2 == 0)
                         {
-                            BrushConverter rowsBcolor = new BrushConverter();
-                            Brush rowsBackColor = (Brush)rowsBcolor.ConvertFromString(Global.rmLookup.GetString("SilverColourCode"));
+                            BrushConverter brushConverter = new BrushConverter();
+                            Brush rowsBackColor = (Brush)brushConverter.ConvertFromString(Global.rmLookup.GetString("SilverColourCode"));
 
 
                             keys_Textblock.Background = rowsBackColor;

@@ -176,7 +176,7 @@ namespace NORLEVEL
                 serialize.session = session;
                 serialize.boot_config.TargetID = (uint)targetID;
                 serialize.boot_config.BootConfigInstance = (uint)bootInstance;
-                serialize.boot_config.BootConfigAction = (BootConfigRequest.BootConfig_Action)bootConfigurationAction;
+                serialize.boot_config.BootConfigAction = bootConfigurationAction;
                 serialize.boot_config.BootDevicesNewOrder = bootOrder;
 
                 JsonSerializable<SerializeBootconfigRequest>.Serialize(serialize, ref request);
@@ -213,7 +213,7 @@ namespace NORLEVEL
                 serialize.session = session;
                 serialize.boot_config.TargetID = (uint)targetID;
                 serialize.boot_config.BootConfigInstance = (uint)bootInstance;
-                serialize.boot_config.BootConfigAction = (BootConfigRequest.BootConfig_Action)bootConfigurationAction;
+                serialize.boot_config.BootConfigAction = bootConfigurationAction;
                 serialize.boot_config.BootDevicesNewOrder = bootOrder;
                 serialize.boot_config.BootConfigIsDefault = (bool)IsDefault.IsChecked == true ? true : false;
 
@@ -250,7 +250,7 @@ namespace NORLEVEL
                 serialize.session = session;
                 serialize.boot_config.TargetID = (uint)targetID;
                 serialize.boot_config.BootConfigInstance = (uint)bootInstance;
-                serialize.boot_config.BootConfigAction = (BootConfigRequest.BootConfig_Action)bootConfigurationAction;
+                serialize.boot_config.BootConfigAction = bootConfigurationAction;
                 serialize.boot_config.BootDevicesNewOrder = bootOrder;
                 serialize.boot_config.BootConfigIsNext = Isnext;
 
@@ -411,7 +411,6 @@ namespace NORLEVEL
                 {
                     DeserializeRestError deserializeRestError = new DeserializeRestError();
                     DeserializeRestErrorStrings deserializeErrorStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorStrings));
-                    deserializeRestError.error = new WinError();
                     deserializeRestError.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeErrorStrings.error, typeof(WinError));
                     if (deserializeRestError.error.ErrorCode > 0)
                     {
@@ -432,7 +431,6 @@ namespace NORLEVEL
                 {
                     DeserializeRestError deserializeRestError = new DeserializeRestError();
                     DeserializeRestErrorStrings deserializeErrorStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(Isdefaultresponse, typeof(DeserializeRestErrorStrings));
-                    deserializeRestError.error = new WinError();
                     deserializeRestError.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeErrorStrings.error, typeof(WinError));
                     if (deserializeRestError.error.ErrorCode > 0)
                     {
@@ -452,7 +450,6 @@ namespace NORLEVEL
                 {
                     DeserializeRestError deserializeRestError = new DeserializeRestError();
                     DeserializeRestErrorStrings deserializeErrorStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(Isnextresponse, typeof(DeserializeRestErrorStrings));
-                    deserializeRestError.error = new WinError();
                     deserializeRestError.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeErrorStrings.error, typeof(WinError));
                     if (deserializeRestError.error.ErrorCode > 0)
                     {
@@ -909,8 +906,8 @@ namespace NORLEVEL
                 BootConfigEmumerate Itemselected = bootConfigurationResponse_List.ElementAt(i);
                 if (Itemselected.BootConfigName.Equals(elementname))
                 {
-                    bool IsDefaultChecked_best = (bool)IsDefault.IsChecked == true ? true : false;
-                    bool IsCurrentChecked_best = IsCurrent_label.Text.Trim() == "Yes" ? true : false;
+                    bool IsDefaultChecked = (bool)IsDefault.IsChecked == true ? true : false;
+                    bool IsCurrentChecked = IsCurrent_label.Text.Trim() == "Yes" ? true : false;
                     int ChangedNextConfiguration = 0;
                     if (!IsNext.IsEnabled && !IsNextSingle.IsEnabled)
                         ChangedNextConfiguration = (int)BootConfigNextValues.BootConfigNextOff;
@@ -926,10 +923,10 @@ namespace NORLEVEL
                     else if ((bool)IsNext.IsChecked == false && (bool)IsNextSingle.IsChecked == false)
                         ChangedNextConfiguration = (int)BootConfigNextValues.BootConfigNextSet; // Will Not Be Used Next
 
-                    if (Itemselected.BootConfigIsDefault == IsDefaultChecked_best)
+                    if (Itemselected.BootConfigIsDefault == IsDefaultChecked)
                     {
                         IsDefaultchanged = false;
-                        if (Itemselected.BootConfigIsCurrent == IsCurrentChecked_best)
+                        if (Itemselected.BootConfigIsCurrent == IsCurrentChecked)
                         {
                             if (Itemselected.BootConfigIsNext == ChangedNextConfiguration)
                             {
