@@ -496,7 +496,6 @@ namespace NORLEVEL
             try
             {
                 DeserializeRestErrorKVMStartStrings deserializeRestErrorKVMStartStrings = (DeserializeRestErrorKVMStartStrings)JSONDoubleSerializable.ReadToObject(httpResponse1, typeof(DeserializeRestErrorKVMStartStrings));
-                deserializeRestErrorKVMStart.error = new WinError();
                 deserializeRestErrorKVMStart.KVM_start = new KVMRedirectionStart();
                 deserializeRestErrorKVMStart.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeRestErrorKVMStartStrings.error, typeof(WinError));
                 Log.Trace("DeserializeRestErrorKVMStartStrings: '" + deserializeRestErrorKVMStartStrings + "'");
@@ -576,7 +575,6 @@ namespace NORLEVEL
 
                         DeserializeRestErrorSettings deserializeObject = new DeserializeRestErrorSettings();
                         DeserializeRestErrorSettingsStrings deserializeObjectStrings = (DeserializeRestErrorSettingsStrings)JSONDoubleSerializable.ReadToObject(allSettingsResponse, typeof(DeserializeRestErrorSettingsStrings));
-                        deserializeObject.settings = new SettingClass();
                         deserializeObject.settings = (SettingClass)JSONDoubleSerializable.ReadToObject(deserializeObjectStrings.settings, typeof(SettingClass));
                         Start_KVM_Viewer(deserializeObject.settings.acmsSettings.Enable);
 
@@ -734,7 +732,6 @@ namespace NORLEVEL
 
                 DeserializeRestError deserializeRestError = new DeserializeRestError();
                 DeserializeRestErrorStrings deserializeRestErrorStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(httpResponse, typeof(DeserializeRestErrorStrings));
-                deserializeRestError.error = new WinError();
                 deserializeRestError.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeRestErrorStrings.error, typeof(WinError));
                 try
                 {

@@ -259,7 +259,6 @@ namespace NORLEVEL
             DeserializeRestErrorKVMStart deserializeOutput = new DeserializeRestErrorKVMStart();
 
             DeserializeRestErrorKVMStartStrings deserializeStringOutput = (DeserializeRestErrorKVMStartStrings)JSONDoubleSerializable.ReadToObject(output, typeof(DeserializeRestErrorKVMStartStrings));
-            deserializeOutput.error = new WinError();
             deserializeOutput.KVM_start = new KVMRedirectionStart();
             deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeStringOutput.error, typeof(WinError));
 
@@ -307,7 +306,6 @@ namespace NORLEVEL
                     DeserializeRestErrorSettings deserializeSettingsOutput = new DeserializeRestErrorSettings();
 
                     DeserializeRestErrorSettingsStrings deserializeSettingsStringOutput = (DeserializeRestErrorSettingsStrings)JSONDoubleSerializable.ReadToObject(getAllSettingsOutput, typeof(DeserializeRestErrorSettingsStrings));
-                    deserializeSettingsOutput.settings = new SettingClass();
                     deserializeSettingsOutput.settings = (SettingClass)JSONDoubleSerializable.ReadToObject(deserializeSettingsStringOutput.settings, typeof(SettingClass));
                     Start_KVM_Viewer(deserializeSettingsOutput.settings.acmsSettings.Enable);
                     start.IsEnabled = false;
@@ -480,7 +478,6 @@ namespace NORLEVEL
                 DeserializeRestError deserializeOutput = new DeserializeRestError();
 
                 DeserializeRestErrorStrings deserializeStringOutput = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(output, typeof(DeserializeRestErrorStrings));
-                deserializeOutput.error = new WinError();
                 deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeStringOutput.error, typeof(WinError));
                 try
                 {
@@ -581,7 +578,6 @@ namespace NORLEVEL
                 DeserializeRestError deserializeOutput = new DeserializeRestError();
 
                 DeserializeRestErrorStrings deserializeStringOutput = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(output, typeof(DeserializeRestErrorStrings));
-                deserializeOutput.error = new WinError();
                 deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeStringOutput.error, typeof(WinError));
                 try
                 {
@@ -634,7 +630,6 @@ namespace NORLEVEL
                 DeserializeRestError deserializeOutput = new DeserializeRestError();
 
                 DeserializeRestErrorStrings deserializeStringOutput = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(output, typeof(DeserializeRestErrorStrings));
-                deserializeOutput.error = new WinError();
                 deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeStringOutput.error, typeof(WinError));
                 try
                 {
@@ -963,9 +958,6 @@ namespace NORLEVEL
 
             DeserializeRestErrorTargetPassword deserializeOutput = new DeserializeRestErrorTargetPassword();
             DeserializeRestErrorTargetPasswordStrings deserializeStringOutput = (DeserializeRestErrorTargetPasswordStrings)JSONDoubleSerializable.ReadToObject(output, typeof(DeserializeRestErrorTargetPasswordStrings));
-
-            deserializeOutput.error = new WinError();
-            deserializeOutput.targetIDPassword = new TargetIDPassword();
 
             deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeStringOutput.error, typeof(WinError));
             deserializeOutput.targetIDPassword = (TargetIDPassword)JSONDoubleSerializable.ReadToObject(deserializeStringOutput.targetIDPassword, typeof(TargetIDPassword));

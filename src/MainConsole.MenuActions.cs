@@ -87,7 +87,6 @@ namespace NORLEVEL
 
                         DeserializeRestError deserializedResponse = new DeserializeRestError();
                         DeserializeRestErrorStrings deserializedResponseStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorStrings));
-                        deserializedResponse.error = new WinError();
                         deserializedResponse.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedResponseStrings.error, typeof(WinError));
                         try
                         {
@@ -223,7 +222,6 @@ namespace NORLEVEL
                 Log.Debug("'" + addGroupCommand + "' completed.");
                 DeserializeRestError deserializedResponse = new DeserializeRestError();
                 DeserializeRestErrorStrings deserializedResponseStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorStrings));
-                deserializedResponse.error = new WinError();
                 deserializedResponse.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedResponseStrings.error, typeof(WinError));
                 try
                 {
@@ -340,7 +338,6 @@ namespace NORLEVEL
 
                 DeserializeRestError deserializedResponse = new DeserializeRestError();
                 DeserializeRestErrorStrings deserializedResponseStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorStrings));
-                deserializedResponse.error = new WinError();
                 deserializedResponse.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedResponseStrings.error, typeof(WinError));
                 try
                 {
@@ -393,7 +390,6 @@ namespace NORLEVEL
 
                 DeserializeRestError deserializedResponse = new DeserializeRestError();
                 DeserializeRestErrorStrings deserializedResponseStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorStrings));
-                deserializedResponse.error = new WinError();
                 deserializedResponse.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedResponseStrings.error, typeof(WinError));
                 try
                 {
@@ -448,7 +444,6 @@ namespace NORLEVEL
 
                 DeserializeRestError deserializedResponse = new DeserializeRestError();
                 DeserializeRestErrorStrings deserializedResponseStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorStrings));
-                deserializedResponse.error = new WinError();
                 deserializedResponse.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedResponseStrings.error, typeof(WinError));
                 try
                 {
@@ -497,8 +492,6 @@ namespace NORLEVEL
 
             DeserializeRestErrorTargetSettings deserializedResponse = new DeserializeRestErrorTargetSettings();
             DeserializeRestErrorTargetSettingsStrings deserializedResponseStrings = (DeserializeRestErrorTargetSettingsStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorTargetSettingsStrings));
-            deserializedResponse.error = new WinError();
-            deserializedResponse.target_settings = new TargetAuthenticationInfo();
             deserializedResponse.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedResponseStrings.error, typeof(WinError));
             deserializedResponse.target_settings = (TargetAuthenticationInfo)JSONDoubleSerializable.ReadToObject(deserializedResponseStrings.target_settings, typeof(TargetAuthenticationInfo));
 
@@ -569,7 +562,6 @@ namespace NORLEVEL
 
                     DeserializeRestError deserializedResponse = new DeserializeRestError();
                     DeserializeRestErrorStrings deserializedResponseStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorStrings));
-                    deserializedResponse.error = new WinError();
                     deserializedResponse.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedResponseStrings.error, typeof(WinError));
                     try
                     {
@@ -718,8 +710,6 @@ namespace NORLEVEL
 
             DeserializeRestErrorADDomain deserializedResponse = new DeserializeRestErrorADDomain();
             DeserializeRestErrorADDomainStrings deserializedResponseStrings = (DeserializeRestErrorADDomainStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorADDomainStrings));
-            deserializedResponse.error = new WinError();
-            deserializedResponse.addomain = new ADDomain();
             deserializedResponse.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedResponseStrings.error, typeof(WinError));
             deserializedResponse.addomain = (ADDomain)JSONDoubleSerializable.ReadToObject(deserializedResponseStrings.addomain, typeof(ADDomain));
             try
@@ -750,8 +740,6 @@ namespace NORLEVEL
 
             DeserializeRestErrorKeyValue deserializedResponse = new DeserializeRestErrorKeyValue();
             DeserializeRestErrorKeyValueStrings deserializedResponseStrings = (DeserializeRestErrorKeyValueStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorKeyValueStrings));
-            deserializedResponse.error = new WinError();
-            deserializedResponse.value = new KeyValue();
             deserializedResponse.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedResponseStrings.error, typeof(WinError));
             deserializedResponse.value = (KeyValue)JSONDoubleSerializable.ReadToObject(deserializedResponseStrings.value, typeof(KeyValue));
             try

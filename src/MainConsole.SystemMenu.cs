@@ -502,7 +502,6 @@ namespace NORLEVEL
                 Log.Debug("'" + command + "' completed.");
                 DeserializeRestError dre = new DeserializeRestError();
                 DeserializeRestErrorStrings restErrorStrings = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(jsonResponse, typeof(DeserializeRestErrorStrings));
-                dre.error = new WinError();
                 dre.error = (WinError)JSONDoubleSerializable.ReadToObject(restErrorStrings.error, typeof(WinError));
                 try
                 {

@@ -258,7 +258,6 @@ namespace NORLEVEL
                     DeserializeRestErrorStrings dsRestErrorStrngs = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(response_String,
                         typeof(DeserializeRestErrorStrings));
 
-                    dsRestErr.error = new WinError();
                     dsRestErr.error = (WinError)JSONDoubleSerializable.ReadToObject(dsRestErrorStrngs.error,
                         typeof(WinError));
 

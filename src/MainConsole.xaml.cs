@@ -402,7 +402,6 @@ public partial class MainConsole : Window
                 DeserializeRestErrorSession sessionResponse = new DeserializeRestErrorSession();
 
                 DeserializeRestErrorSessionStrings rcvobj = (DeserializeRestErrorSessionStrings)JSONDoubleSerializable.ReadToObject(responseStr, typeof(DeserializeRestErrorSessionStrings));
-                sessionResponse.error = new WinError();
                 sessionResponse.session = new Session();
                 sessionResponse.error = (WinError)JSONDoubleSerializable.ReadToObject(rcvobj.error, typeof(WinError));
 

@@ -395,7 +395,6 @@ namespace NORLEVEL
                     DeserializeRestErrorPowerResponse deserializeOutput = new DeserializeRestErrorPowerResponse();
                     DeserializeRestErrorPowerResponseStrings deserializedStrings = (DeserializeRestErrorPowerResponseStrings)JSONDoubleSerializable.ReadToObject(currentPowerState_Response, typeof(DeserializeRestErrorPowerResponseStrings));
 
-                    deserializeOutput.error = new WinError();
                     deserializeOutput.power_response = new PowerResponse();
 
                     deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedStrings.error, typeof(WinError));
@@ -1229,9 +1228,6 @@ namespace NORLEVEL
                     bool successResult = true;
 
                     DeserializeRestErrorPowerResponseStrings deserializedStrings = (DeserializeRestErrorPowerResponseStrings)JSONDoubleSerializable.ReadToObject(await powerstate_Wait, typeof(DeserializeRestErrorPowerResponseStrings));
-
-                    deserializeOutput.error = new WinError();
-                    deserializeOutput.power_response = new PowerResponse();
 
                     deserializeOutput.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializedStrings.error, typeof(WinError));
                     deserializeOutput.power_response = (PowerResponse)JSONDoubleSerializable.ReadToObject(deserializedStrings.power_response, typeof(PowerResponse));

@@ -379,7 +379,6 @@ namespace NORLEVEL
                 //Deserialize the json object and store the result in object that is used to get the response string in ReST request format
                 DeserializeRestError win_response = new DeserializeRestError();
                 DeserializeRestErrorStrings jsonstrResponse = (DeserializeRestErrorStrings)JSONDoubleSerializable.ReadToObject(response, typeof(DeserializeRestErrorStrings));
-                win_response.error = new WinError();
                 win_response.error = (WinError)JSONDoubleSerializable.ReadToObject(jsonstrResponse.error, typeof(WinError));
                 //Check the host error
                 try
@@ -421,8 +420,6 @@ namespace NORLEVEL
 
             DeserializeRestErrorTargetPassword Deserialized = new DeserializeRestErrorTargetPassword();
             DeserializeRestErrorTargetPasswordStrings deserializeStringOutput = (DeserializeRestErrorTargetPasswordStrings)JSONDoubleSerializable.ReadToObject(RestResponse, typeof(DeserializeRestErrorTargetPasswordStrings));
-            Deserialized.error = new WinError();
-            Deserialized.targetIDPassword = new TargetIDPassword();
             Deserialized.error = (WinError)JSONDoubleSerializable.ReadToObject(deserializeStringOutput.error, typeof(WinError));
             Deserialized.targetIDPassword = (TargetIDPassword)JSONDoubleSerializable.ReadToObject(deserializeStringOutput.targetIDPassword, typeof(TargetIDPassword));
             try
