@@ -193,17 +193,17 @@ namespace NORLEVEL
         /// <summary>
         /// Utility method to perform ICacls during SSh commands
         /// </summary>
-        /// <param name="command1"></param>
-        /// <param name="command2"></param>
-        public void RunCommands_Icacls(string command1, string command2)
+        /// <param name="fileName"></param>
+        /// <param name="arguments"></param>
+        public void RunCommands_Icacls(string fileName, string arguments)
         {
-            Log.Trace("Command : " + command1 + " " + command2);
+            Log.Trace("Command : " + fileName + " " + arguments);
             Process process_RunCommands = new Process()
             {
                 StartInfo = new ProcessStartInfo()
                 {
-                    FileName = command1,
-                    Arguments = command2,
+                    FileName = fileName,
+                    Arguments = arguments,
                     RedirectStandardOutput = true,
                     UseShellExecute = false,
                     WindowStyle = ProcessWindowStyle.Minimized,

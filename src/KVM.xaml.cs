@@ -339,15 +339,15 @@ namespace NORLEVEL
                 RunCommands_Icacls(icaclsCommand.Item1, icaclsCommand.Item2);
             }
         }
-        public void RunCommands_Icacls(string command1, string command2)
+        public void RunCommands_Icacls(string fileName, string arguments)
         {
-            Log.Trace("Command : " + command1 + " " + command2);
+            Log.Trace("Command : " + fileName + " " + arguments);
             Process p = new Process
             {
                 StartInfo =
                 {
-                    FileName = command1,
-                    Arguments = command2,
+                    FileName = fileName,
+                    Arguments = arguments,
                     RedirectStandardOutput = true,
                     UseShellExecute = false,
                     WindowStyle = ProcessWindowStyle.Minimized,

@@ -577,9 +577,9 @@ namespace NORLEVEL
 
                     Int32 id = target.TargetID;
                     String systemName = target.DNSName;
-                    TextRedirection objPut = new TextRedirection(id, systemName);
-                    objPut.Owner = this;
-                    objPut.ShowDialog();
+                    TextRedirection objTextRedirection = new TextRedirection(id, systemName);
+                    objTextRedirection.Owner = this;
+                    objTextRedirection.ShowDialog();
 
                 }
                 else if (systemgrid.SelectedItems.Count > 1)
